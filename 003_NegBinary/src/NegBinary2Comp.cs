@@ -1,0 +1,154 @@
+using System;
+using RapidHDL;
+
+namespace NegBinary
+{
+   /// <summary>
+   /// Lookup table mapping a value to the other number system; the low select bit picks the
+   /// direction.
+   /// </summary>
+   class NegBinary2Comp : TruthTableComponent
+   {
+      public NodeVector I_INPUT;
+      public NodeVector I_TO_NEGA;
+      public NodeVector O_RESULT;
+
+      private int iInputWidth;
+   
+      private long lLowRangeNega = 0, lHighRangeNega = 0;
+      private long lLowRangeBinary = 0, lHighRangeBinary = 0;
+
+      public NegBinary2Comp(Component poParentComponent, string psName, int piInputWidth)
+         : base(poParentComponent, psName)
+      {
+         iInputWidth = piInputWidth;
+     
+         // Key is the data digits plus one direction bit; the output has two extra bits to hold
+         // either range.
+         GetTruthTable("NegaBinary2Comp", iInputWidth + 1, iInputWidth + 2);
+
+         I_INPUT = CreateNodeVector("I_INPUT", iInputWidth, NodeFlowType.Input);
+         I_TO_NEGA = CreateNodeVector("I_TO_NEGA", 1, NodeFlowType.Input);
+         O_RESULT = CreateNodeVector("O_RESULT", iInputWidth + 2, NodeFlowType.Output);
+      }
+
+      protected override void GenerateTruthTable()
+      {
+         long k, k2, k3, a = 0;
+         string sValue, bString;
+         bool fail = false;
+
+         // Finds the largest value representable in iInputWidth negabinary digits by stepping up
+         // until conversion throws.
+         while (!fail)
+         {
+            try
+            {
+               sValue = Convert.LongToNegBinary(a + 1, iInputWidth);
+               a += 1;
+            }
+            catch
+            {
+               fail = true;
+            }
+         }
+         lHighRangeNega = a;
+
+         fail = false;
+         // Continues down from the upper bound to find the most negative negabinary value.
+         while (!fail)
+         {
+            try
+            {
+               sValue = Convert.LongToNegBinary(a - 1, iInputWidth);
+               a -= 1;
+            }
+            catch
+            {
+               fail = true;
+            }
+         }
+         lLowRangeNega = a;
+
+         a= 0;
+         bString = Conversion.SignedLongToBinaryString(a, iInputWidth);
+
+         // Steps up until the round trip through SignedLongToBinaryString no longer returns the
+         // same value, so a-1 is the largest that fits.
+         while (a == Conversion.StringBinaryToSignedLong(bString))
+         {
+            a++;
+            bString = Conversion.SignedLongToBinaryString(a, iInputWidth);
+
+         }
+
+         lHighRangeBinary = a-1;
+
+         a = 0;
+         bString = Conversion.SignedLongToBinaryString(a, iInputWidth);
+
+         // Same round-trip test going down; a+1 is the most negative value that fits.
+         while (a == Conversion.StringBinaryToSignedLong(bString))
+         {
+            a--;
+            bString = Conversion.SignedLongToBinaryString(a, iInputWidth);
+
+         }
+
+         lLowRangeBinary = a+1;
+
+         TruthTable.AddTableEntry("default", new string('X', iInputWidth + 2));
+
+         // Loop bounds cover the union of both ranges, so each direction can add its own entries.
+         k = lLowRangeNega;
+         k2 = lHighRangeNega;
+
+         if (k > lLowRangeBinary)
+            k = lLowRangeBinary;
+
+         if (k2 < lHighRangeBinary)
+            k2 = lHighRangeBinary;
+
+
+         Console.WriteLine("Nega - " + lLowRangeNega + " " + lHighRangeNega);
+         Console.WriteLine("Binary - " + lLowRangeBinary + " " + lHighRangeBinary);
+
+         for (k3 = k; k3 <= k2; k3++)
+         {
+            string sInput = "";
+            string sOutput = "";
+
+            Console.WriteLine(k3.ToString()+ " - " + Convert.LongToNegBinary(k3, iInputWidth + 2)+ " , "+ Conversion.SignedLongToBinaryString(k3, iInputWidth + 2));
+         
+
+
+            // Negabinary to two's complement: key ends in select bit 0.
+            if (k3 >= lLowRangeNega && k3 <= lHighRangeNega)
+            {
+               sInput = Convert.LongToNegBinary(k3, iInputWidth) + "0";
+               sOutput = Conversion.SignedLongToBinaryString(k3, iInputWidth + 2);
+               TruthTable.AddTableEntry(sInput, sOutput);
+            }
+
+
+            // Two's complement to negabinary: key ends in select bit 1. One value can add entries
+            // in both directions.
+            if (k3 >= lLowRangeBinary && k3 <= lHighRangeBinary)
+            {
+               sInput = Conversion.SignedLongToBinaryString(k3, iInputWidth) + "1";
+               sOutput = Convert.LongToNegBinary(k3, iInputWidth + 2);
+               TruthTable.AddTableEntry(sInput, sOutput);
+            }
+
+         }
+      }
+
+
+      public override bool TransformStructureToVerilog()
+      {
+         base.WriteVerilogLookupTable();
+
+         return true;
+      }
+   }
+}

@@ -1,0 +1,110 @@
+using RapidHDL;
+using RapidHDL.Math;
+
+namespace RapidHDL
+{
+    /// <summary>
+    /// Demo application: one counter driven by the main clock, exposed to the host for control and
+    /// viewing, with an optional SDRAM interface and a scripted count check.
+    /// </summary>
+    public class DemoCounter : RapidHardware
+    {
+        /// <summary>
+        /// Returning true accepts these settings. ClockFrequency of 1 keeps the count slow enough
+        /// for the scripted checks below to line up with single steps.
+        /// </summary>
+        public override bool ConfigureSettings()
+        {
+            Settings.UseStart = false;
+            Settings.BuildHardware = true;
+            Settings.ForceBuildHardware = false;
+            Settings.RunFromXilinx = true;
+            Settings.ClockFrequency = 1;
+            Settings.UseSDRAM = true;
+            Settings.BuildRemote = false;
+            return true;
+        }
+
+        public override bool GenerateStructure(TopLevelComponent TopLevelComponent)
+        {
+            UpCounter mixCounterA;
+
+            // The meaning of the numeric arguments is set by UpCounter. The name "counter" must
+            // match the "counter.COUNT_O" path used in ConfigureSignalViews.
+            mixCounterA = new UpCounter(TopLevelComponent, "counter",
+                                        TopLevelComponent.MainClock, 14,
+                                        true, true, 0, 15, 1);
+            // Lets the host drive the counter's enable line under the name "enable".
+            SystemInterface.AddSignalSource("enable", mixCounterA.EnableIn, 1);
+            // The counter clears on the board's main reset, so each run starts from a known count.
+            mixCounterA.ResetIn.Connection = TopLevelComponent.MainReset;
+
+            //*********** Directly connect test bus for 1-to-1 testing ***********
+
+            TopLevelComponent.TestBusWrite.ConnectSubset
+              (0, 0, mixCounterA.CountOut, 4, 4);
+
+            // Bus bits 1 to 12 are tied to a 12-bit constant zero, so only bit 0 carries the
+            // counter bit and the rest read as 0.
+            TopLevelComponent.TestBusWrite.ConnectSubset
+              (1, 12, Operators.CONST(TopLevelComponent, 0, 12), 0, 11);
+
+            //*********** Configure SDRAM ***********
+
+            if (Settings.UseSDRAM)
+            {
+                // These sources exist only when UseSDRAM is set. The same flag guards the
+                // sdram_data_out view, so the two must stay in step.
+                SystemInterface.AddSignalSource("SysDataIn", TopLevelComponent.SDRAMInterface.SysDataIn, 0);
+                SystemInterface.FormatSignalSource("SysDataIn", SignalFormat.Unsigned);
+                SystemInterface.AddSignalSource("SysAddress", TopLevelComponent.SDRAMInterface.SysAddress, 0);
+                SystemInterface.FormatSignalSource("SysAddress", SignalFormat.Unsigned);
+                SystemInterface.AddSignalSource("SysStart", TopLevelComponent.SDRAMInterface.SysStart, 0);
+                SystemInterface.AddSignalSource("SysWrite", TopLevelComponent.SDRAMInterface.SysWrite, 0);
+            }
+
+            return true;
+        }
+
+        public override bool ConfigureSignalViews
+                           (TopLevelComponent TopLevelComponent)
+        {
+            // The "sdram_ifc" path is valid only when the SDRAM interface was built in
+            // GenerateStructure.
+            if (Settings.UseSDRAM)
+            {
+                SystemInterface.AddSignalView("sdram_data_out", "sdram_ifc.sys_data_out");
+                SystemInterface.FormatSignalView("sdram_data_out", SignalFormat.Unsigned);
+            }
+
+            // This view name is what the hardware script below refers to; renaming it here means
+            // renaming it there.
+            SystemInterface.AddSignalView("count", "counter.COUNT_O");
+            SystemInterface.FormatSignalView("count", SignalFormat.Unsigned);
+
+            return true;
+        }
+
+        public override bool GenerateHardwareScripts()
+        {
+            HardwareScript MyHardwareScript;
+
+            // The script checks that the count follows the step number: at step 8 it must read 8,
+            // and at step 10 it must read 10, after an echo and a pause at step 9.
+            MyHardwareScript = HardwareScripts.NewScript("test");
+
+            MyHardwareScript.SignalView(5, "count");
+
+            MyHardwareScript.SignalCheck(8, "count", "8");
+
+            MyHardwareScript.
+              Echo(9, "Echo Test");
+            MyHardwareScript.
+              Pause(9);
+            MyHardwareScript.SignalCheck(10, "count", "10");
+            MyHardwareScript.SignalView(11, "count");
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace RapidHDL
+{
+    public class ProgramInterface
+    {
+        public ProgramInterface()
+        {
+        }
+        public void Step()
+        {
+        }
+    }
+}

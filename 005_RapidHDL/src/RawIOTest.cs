@@ -1,0 +1,44 @@
+using PicoInterface;
+
+namespace RapidHDL
+{
+	public static class  RawIOTest
+	{
+		public static string Test(int piReps)
+		{
+
+			string sResult = "";
+			sResult += PicoIO.Attach("cfbase.bit");
+			sResult += "\n";
+			// Each value is written and read back from the same register. The first mismatch ends
+			// the run and returns the partial report.
+			PicoInvoke.WriteDevice(184549376, 5);
+			if (PicoInvoke.ReadDevice(184549376) != 5)
+			{
+				sResult += "Error On First Try";
+				return sResult + "\n";
+			}
+
+			int count;
+			for (int i = 0; i < piReps; i++)
+			{
+				for (int j = 0; j < 10; j++)
+				{
+					PicoInvoke.WriteDevice(184549376, j);
+					if (PicoInvoke.ReadDevice(184549376) != j)
+					{
+						// The register is read a second time here, and that value goes unused.
+						int iRead = PicoInvoke.ReadDevice(184549376);
+						sResult = sResult + "--" + PicoInvoke.GetLastError() + "--";
+						count = i * 10 + j;
+						sResult = sResult + "Error On Loop " + count + " and rep " + i;
+						return sResult + "\n";
+					}
+				}
+			}
+			count = piReps * 10 + 10;
+			sResult = sResult + "Passed " + count + " loops";
+			return sResult + "\n";
+		}
+	}
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Xml.Serialization;
+using System.Windows.Forms;
+
+
+namespace RapidHDL
+{
+    /// <summary>
+    /// Starts the application by opening the workbench window.
+    /// </summary>
+    class StartUp
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            Workbench foo = new Workbench();
+            foo.ShowWorkbench();
+        }
+    }
+}
