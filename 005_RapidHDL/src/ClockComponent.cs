@@ -23,6 +23,8 @@ namespace RapidHDL
         public NodeVector ClockIn;
         public NodeVector ClockOut;
 
+        internal ArrayList Registers { get { return oRegisters; } }
+
         public ClockComponent(Component poParentComponent, String psName)
             : base(poParentComponent, psName)
         {

@@ -6,6 +6,16 @@ namespace RapidHDL
 {
     public class Conversion
     {
+        /// <summary>
+        /// Tag in bits 15:14 of a word read from the card: the low and high data words, then the
+        /// word that completes the packet.
+        /// </summary>
+        public enum PacketIdTypes
+        {
+            DataLow = 1,
+            Data = 3
+        }
+
         public Conversion()
         {
         }

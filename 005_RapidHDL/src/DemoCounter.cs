@@ -49,34 +49,12 @@ namespace RapidHDL
             TopLevelComponent.TestBusWrite.ConnectSubset
               (1, 12, Operators.CONST(TopLevelComponent, 0, 12), 0, 11);
 
-            //*********** Configure SDRAM ***********
-
-            if (Settings.UseSDRAM)
-            {
-                // These sources exist only when UseSDRAM is set. The same flag guards the
-                // sdram_data_out view, so the two must stay in step.
-                SystemInterface.AddSignalSource("SysDataIn", TopLevelComponent.SDRAMInterface.SysDataIn, 0);
-                SystemInterface.FormatSignalSource("SysDataIn", SignalFormat.Unsigned);
-                SystemInterface.AddSignalSource("SysAddress", TopLevelComponent.SDRAMInterface.SysAddress, 0);
-                SystemInterface.FormatSignalSource("SysAddress", SignalFormat.Unsigned);
-                SystemInterface.AddSignalSource("SysStart", TopLevelComponent.SDRAMInterface.SysStart, 0);
-                SystemInterface.AddSignalSource("SysWrite", TopLevelComponent.SDRAMInterface.SysWrite, 0);
-            }
-
             return true;
         }
 
         public override bool ConfigureSignalViews
                            (TopLevelComponent TopLevelComponent)
         {
-            // The "sdram_ifc" path is valid only when the SDRAM interface was built in
-            // GenerateStructure.
-            if (Settings.UseSDRAM)
-            {
-                SystemInterface.AddSignalView("sdram_data_out", "sdram_ifc.sys_data_out");
-                SystemInterface.FormatSignalView("sdram_data_out", SignalFormat.Unsigned);
-            }
-
             // This view name is what the hardware script below refers to; renaming it here means
             // renaming it there.
             SystemInterface.AddSignalView("count", "counter.COUNT_O");

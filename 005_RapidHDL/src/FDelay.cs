@@ -18,7 +18,7 @@ namespace RapidHDL
 
         private ProgressBar pbWait;
         private Label lblWait;
-        private Timer tmrWait;
+        private System.Windows.Forms.Timer tmrWait;
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))

@@ -1,6 +1,17 @@
 namespace RapidHDL
 {
     /// <summary>
+    /// Order of script commands within one clock (HWScriptCommand.ScheduleTime): views, checks
+    /// and echoes keep the order they were added in, and a pause comes after them.
+    /// </summary>
+    public enum HWScriptCommandPriorities
+    {
+        SignalView = 10,
+        SignalCheck = 10,
+        Pause = 20
+    }
+
+    /// <summary>
     /// Base class for one timed step in a hardware script; the base versions return empty strings.
     /// </summary>
     public class HWScriptCommand

@@ -13,7 +13,7 @@ namespace RapidHDL
 		string sOutput;
 
 		public HWScriptEcho(RapidHardware poRapidHardware, int piClockTime, string psValue)
-			: base(poRapidHardware, piClockTime, HWScriptCommandType.STYPE_SIGVIEW)
+			: base(poRapidHardware, piClockTime, (int)HWScriptCommandPriorities.SignalView)
 		{
 			sOutput = psValue;
 		}

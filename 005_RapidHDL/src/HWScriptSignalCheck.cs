@@ -4,12 +4,12 @@ internal class HWScriptSignalCheck : HWScriptCommand {
     private SignalView oSignalView;
     private string sValue;
     private SignalFormat eSignalFormat;
-    public HWScriptSignalCheck(RapidHardware poRapidHardware,int piClockTime,string psSignalName,string psValue,SignalFormat peSignalFormat):base(poRapidHardware,piClockTime,(int)Waveforms.SignalChangeSequence.SignalCheck) {
+    public HWScriptSignalCheck(RapidHardware poRapidHardware,int piClockTime,string psSignalName,string psValue,SignalFormat peSignalFormat):base(poRapidHardware,piClockTime,(int)HWScriptCommandPriorities.SignalCheck) {
         oSignalView=oRapidHardware.SystemInterface.GetSignalView(psSignalName);
         sValue=psValue;
         eSignalFormat=peSignalFormat;
     }
-    public HWScriptSignalCheck(RapidHardware poRapidHardware,int piClockTime,string psSignalName,string psValue):base(poRapidHardware,piClockTime,(int)Waveforms.SignalChangeSequence.SignalCheck) {
+    public HWScriptSignalCheck(RapidHardware poRapidHardware,int piClockTime,string psSignalName,string psValue):base(poRapidHardware,piClockTime,(int)HWScriptCommandPriorities.SignalCheck) {
         oSignalView=oRapidHardware.SystemInterface.GetSignalView(psSignalName);
         sValue=psValue;
         // Without an explicit format, the signal's current display format is captured at

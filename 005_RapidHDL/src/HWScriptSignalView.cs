@@ -21,7 +21,7 @@ namespace RapidHDL
 		/// of failing later when the command runs.
 		/// </summary>
 		public HWScriptSignalView(RapidHardware poRapidHardware, int piClockTime, string psSignalName, SignalFormat peSignalFormat, string psFilterValue)
-			: base(poRapidHardware, piClockTime, HWScriptCommandType.STYPE_SIGVIEW)
+			: base(poRapidHardware, piClockTime, (int)HWScriptCommandPriorities.SignalView)
 		{
 			oSignalView = oRapidHardware.SystemInterface.GetSignalView(psSignalName);
 			if (oSignalView == null)
@@ -31,7 +31,7 @@ namespace RapidHDL
 			sFilterValue = psFilterValue;
 		}
 		public HWScriptSignalView(RapidHardware poRapidHardware, int piClockTime, string psSignalName, SignalFormat peSignalFormat)
-			: base(poRapidHardware, piClockTime, HWScriptCommandType.STYPE_SIGVIEW)
+			: base(poRapidHardware, piClockTime, (int)HWScriptCommandPriorities.SignalView)
 		{
 			oSignalView = oRapidHardware.SystemInterface.GetSignalView(psSignalName);
 			eSignalFormat = peSignalFormat;
@@ -41,7 +41,7 @@ namespace RapidHDL
 		/// Takes the format from the view itself, so an unknown name fails here on the null view.
 		/// </summary>
 		public HWScriptSignalView(RapidHardware poRapidHardware, int piClockTime, string psSignalName)
-			: base(poRapidHardware, piClockTime, HWScriptCommandType.STYPE_SIGVIEW)
+			: base(poRapidHardware, piClockTime, (int)HWScriptCommandPriorities.SignalView)
 		{
 			oSignalView = oRapidHardware.SystemInterface.GetSignalView(psSignalName);
 			eSignalFormat = oSignalView.SignalFormat;

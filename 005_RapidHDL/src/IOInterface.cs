@@ -157,7 +157,7 @@ namespace RapidHDL
             // into a string for the remote service.
             if (RemotePicoIO == null)
             {
-                PicoInterface.PicoIO.WriteArray(uaOutputBuffer, iOutputBufferIdx);
+                global::PicoInterface.PicoIO.WriteArray(uaOutputBuffer, iOutputBufferIdx);
             }
             else
             {
@@ -204,7 +204,7 @@ namespace RapidHDL
             {
                 // Always reads a full INPUT_BUFFER_LEN words, whatever the status reports beyond
                 // not empty.
-                PicoInterface.PicoIO.ReadArray(uaTempInputBuffer, INPUT_BUFFER_LEN);
+                global::PicoInterface.PicoIO.ReadArray(uaTempInputBuffer, INPUT_BUFFER_LEN);
             }
             else
             {
@@ -329,7 +329,7 @@ namespace RapidHDL
         private static void GetStatus()
         {
             if (RemotePicoIO == null)
-                iStatusReg = PicoInterface.PicoIO.ReadIOStatusReg();
+                iStatusReg = global::PicoInterface.PicoIO.ReadIOStatusReg();
             else
                 iStatusReg = RemotePicoIO.ReadIOStatusReg();
         }

@@ -1,5 +1,13 @@
 namespace RapidHDL
 {
+	/// <summary>
+	/// Route bits of a memory request's reply: 01 read, 11 write.
+	/// </summary>
+	public static class ROUTE
+	{
+		public const int BOTH = 3;
+	}
+
 	public class Packet
 	{
         public uint Data;

@@ -550,3 +550,95 @@ public class HelloWorldCompletedEventArgs : AsyncCompletedEventArgs
         }
     }
 }
+
+[DesignerCategory("code")]
+[GeneratedCode("wsdl", "2.0.50727.3038")]
+[DebuggerStepThrough]
+public class AttachCompletedEventArgs : AsyncCompletedEventArgs
+{
+    private object[] results;
+
+    internal AttachCompletedEventArgs(object[] results, Exception exception, bool cancelled, object userState)
+        : base(exception, cancelled, userState)
+    {
+        this.results = results;
+    }
+
+    public string Result
+    {
+        get
+        {
+            this.RaiseExceptionIfNecessary();
+            return (string)this.results[0];
+        }
+    }
+}
+
+[DesignerCategory("code")]
+[GeneratedCode("wsdl", "2.0.50727.3038")]
+[DebuggerStepThrough]
+public class ReadCompletedEventArgs : AsyncCompletedEventArgs
+{
+    private object[] results;
+
+    internal ReadCompletedEventArgs(object[] results, Exception exception, bool cancelled, object userState)
+        : base(exception, cancelled, userState)
+    {
+        this.results = results;
+    }
+
+    public int Result
+    {
+        get
+        {
+            this.RaiseExceptionIfNecessary();
+            return (int)this.results[0];
+        }
+    }
+}
+
+[DesignerCategory("code")]
+[GeneratedCode("wsdl", "2.0.50727.3038")]
+[DebuggerStepThrough]
+public class ReadIOStatusRegCompletedEventArgs : AsyncCompletedEventArgs
+{
+    private object[] results;
+
+    internal ReadIOStatusRegCompletedEventArgs(object[] results, Exception exception, bool cancelled, object userState)
+        : base(exception, cancelled, userState)
+    {
+        this.results = results;
+    }
+
+    public int Result
+    {
+        get
+        {
+            this.RaiseExceptionIfNecessary();
+            return (int)this.results[0];
+        }
+    }
+}
+
+[DesignerCategory("code")]
+[GeneratedCode("wsdl", "2.0.50727.3038")]
+[DebuggerStepThrough]
+public class ReadArrayCompletedEventArgs : AsyncCompletedEventArgs
+{
+    private object[] results;
+
+    internal ReadArrayCompletedEventArgs(object[] results, Exception exception, bool cancelled, object userState)
+        : base(exception, cancelled, userState)
+    {
+        this.results = results;
+    }
+
+    public string Result
+    {
+        get
+        {
+            this.RaiseExceptionIfNecessary();
+            return (string)this.results[0];
+        }
+    }
+}

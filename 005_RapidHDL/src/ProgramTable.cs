@@ -242,7 +242,7 @@ namespace RapidHDL
                 // iMin does not hold a true minimum. It ends up as the last constant whose
                 // magnitude beat the previous one, and MinBitWidth is applied to it to size the
                 // constant field.
-                if (Math.Abs((long)oEntry.iConstant) > iMin)
+                if (System.Math.Abs((long)oEntry.iConstant) > iMin)
                 {
                     if (oEntry.iConstant < 0)
                     {
@@ -295,7 +295,7 @@ namespace RapidHDL
 
                 if (iConst < 0)
                 {
-                    long lConst = Conversion.TwosComplementLong(Math.Abs((long)iConst), iConstWidth);
+                    long lConst = Conversion.TwosComplementLong(System.Math.Abs((long)iConst), iConstWidth);
                 }
 
                 dicConstantROM.Add(i, iConst);

@@ -395,7 +395,7 @@ namespace RapidHDL
             string lsAssign = "";
             // Only a full, equally sized, aligned range is written as a single whole-vector
             // assign.
-            if ((pnvA.Nodes.Count == pnvB.Nodes.Count) && (piStartA == piStartB) && (Math.Abs(piEndA - piStartA) == pnvA.Nodes.Count))
+            if ((pnvA.Nodes.Count == pnvB.Nodes.Count) && (piStartA == piStartB) && (System.Math.Abs(piEndA - piStartA) == pnvA.Nodes.Count))
             {
                 lsAssign = "assign " + psNameA + " = " + psNameB + ";";
             }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using RapidHDL.Blocks;
 
 namespace RapidHDL.Fabric
 {

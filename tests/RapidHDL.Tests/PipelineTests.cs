@@ -1,0 +1,71 @@
+using RapidHDL;
+using Xunit;
+
+namespace RapidHDL.Tests
+{
+    /// <summary>
+    /// A two-deep PipelineBuffer with its buses on signal sources and views.
+    /// </summary>
+    class BufferDesign : RapidHardware
+    {
+        public override bool ConfigureSettings()
+        {
+            Settings.RunFromXilinx = false;
+            return true;
+        }
+
+        public override bool GenerateStructure(TopLevelComponent top)
+        {
+            PipelineBuffer oBuffer = new PipelineBuffer(top, "buffer", top.MainClock, top.MainReset, 4, 2);
+            SystemInterface.AddSignalSource("data_i", oBuffer.InputBus.Data, 0);
+            SystemInterface.AddSignalSource("ready_i", oBuffer.InputBus.DataReady, 0);
+            SystemInterface.AddSignalSource("stall_i", oBuffer.OutputBus.Stall, 0);
+            SystemInterface.AddSignalView("data_o", oBuffer.OutputBus.Data);
+            SystemInterface.AddSignalView("ready_o", oBuffer.OutputBus.DataReady);
+            SystemInterface.AddSignalView("stall_o", oBuffer.InputBus.Stall);
+            return true;
+        }
+    }
+
+    public class PipelineTests
+    {
+        static RapidHardware Start(RapidHardware hw)
+        {
+            Assert.True(hw.StartRapidHardware(), hw.Transcript.GetTranscript());
+            hw.SystemInterface.SystemControl.Reset();
+            hw.SystemInterface.ApplySignalSourceDefaults();
+            return hw;
+        }
+
+        static int View(RapidHardware hw, string psName)
+        {
+            return hw.SystemInterface.GetSignalView(psName).ValueAsInt;
+        }
+
+        [Fact]
+        public void BufferStallsWhenFullAndKeepsOrder()
+        {
+            RapidHardware hw = Start(new BufferDesign());
+            SystemInterface si = hw.SystemInterface;
+            si.SetSignal("stall_i", 1);
+            si.SetSignal("ready_i", 1);
+            si.SetSignal("data_i", 1);
+            si.SystemControl.Go(1);
+            Assert.Equal(0, View(hw, "stall_o"));
+            si.SetSignal("data_i", 2);
+            si.SystemControl.Go(1);
+            Assert.Equal(1, View(hw, "stall_o"));
+            // Word 3 waits upstream while the buffer stalls.
+            si.SetSignal("data_i", 3);
+            si.SystemControl.Go(1);
+            si.SetSignal("ready_i", 0);
+            si.SetSignal("stall_i", 0);
+            Assert.Equal(1, View(hw, "data_o"));
+            si.SystemControl.Go(1);
+            Assert.Equal(2, View(hw, "data_o"));
+            Assert.Equal(1, View(hw, "ready_o"));
+            si.SystemControl.Go(1);
+            Assert.Equal(0, View(hw, "ready_o"));
+        }
+    }
+}
