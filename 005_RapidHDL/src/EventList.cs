@@ -132,7 +132,10 @@ namespace RapidHDL
 		public void DoClockEvents(double pEndTime)
 		{
 			if (firstNode == null)
+			{
+				timeNow = pEndTime;
 				return;
+			}
 
 			// Guards against scheduling an event earlier than the end time of the previous run.
 			if (firstNode.EventTime < lastTimeNow)
@@ -144,11 +147,10 @@ namespace RapidHDL
 				timeNow = firstNode.EventTime;
 
 				firstNode.DoClockEvent(timeNow);
-				// Unlinks the fired head before the loop tests the next one; an emptied list
-				// returns leaving timeNow at the last event time.
+				// Unlinks the fired head before the loop tests the next one.
 				firstNode = firstNode.BackEventNode;
 				if (firstNode == null)
-					return;
+					break;
 				firstNode.ForwardEventNode= null;
 			}
 			timeNow = pEndTime;

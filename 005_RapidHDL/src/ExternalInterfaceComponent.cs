@@ -144,9 +144,7 @@ namespace RapidHDL
                 Utility.SinkExtraBits(this, RamIn);
             }
 
-            // The FIFO pins are switched by the UseSDRAM setting, the same one that switches the
-            // RAM pins.
-            if (RapidHardware.Settings.UseSDRAM)
+            if (RapidHardware.Settings.UseFIFO)
             {
                 RapidHardware.Structure.TopLevelComponent.FIFOInterface.OutputFIFOData.Connection = FIFOOut;
                 RapidHardware.Structure.TopLevelComponent.FIFOInterface.OutputFIFORead.Connection = FIFORead;

@@ -103,7 +103,8 @@ namespace RapidHDL
 					sResult = this.RapidHardware.Structure.TestComponent(oComponentTest.TestName, oComponentTest.ComponentPath);
 				}
 	
-				sOutput += sResult + "\n";
+				if (sResult.Trim() != "")
+					sOutput += sResult + "\n";
 			}
 
 			return sOutput;

@@ -80,6 +80,7 @@ namespace RapidHDL
             // Each test gets its own RapidHardware with simulation tracing sent to the console,
             // separate from the instance that owns this structure.
             RapidHardware oRapidHardware = new RapidHardware();
+            oRapidHardware.Structure.ExternalInterface.IntitializeExternalSignalInterface(14, 13, 13, 16);
             oRapidHardware.InternalLog.EnableDisplayToConsole = true;
             oRapidHardware.InternalLog.DisplayLogs.Add(LogType.SimulationTrace);
 

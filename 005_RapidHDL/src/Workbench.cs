@@ -15,6 +15,7 @@ namespace RapidHDL
             this.Settings.RunFromXilinx = true;
             this.Settings.ClockFrequency = 1; //hertz
             this.Settings.UseSDRAM = true;
+            this.Settings.UseTestBus = true;
             this.Settings.BuildRemote = false;
             this.Settings.DisableCheckWellFormed = true;
             this.Settings.BuildServerPath = "buildserver.example:8080";

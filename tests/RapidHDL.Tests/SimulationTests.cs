@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using RapidHDL;
+using Xunit;
+
+namespace RapidHDL.Tests
+{
+    /// <summary>
+    /// ShiftDesign with a script that views, echoes and pauses, or one whose check is wrong.
+    /// </summary>
+    class ScriptDesign : ShiftDesign
+    {
+        public bool WrongCheck;
+
+        public override bool GenerateHardwareScripts()
+        {
+            HardwareScript oScript = HardwareScripts.NewScript("view");
+            oScript.SignalOut(1, "en", "1");
+            oScript.SignalOut(1, "d", "9", SignalFormat.Unsigned);
+            oScript.SignalView(1, "q1", SignalFormat.Unsigned);
+            oScript.SignalView(2, "q2", SignalFormat.Unsigned, "!9");
+            oScript.Echo(2, "first");
+            oScript.Pause(2);
+            oScript.Echo(3, "after pause");
+            oScript = HardwareScripts.NewScript("more");
+            oScript.NoReset = true;
+            oScript.SignalCheck(1, "q2", WrongCheck ? "8" : "9", SignalFormat.Unsigned);
+            oScript.Echo(1, "second");
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// A workbench of the user's own with two designs and no "default".
+    /// </summary>
+    class TwoDesignWorkbench : MasterWorkbench
+    {
+        public override bool BuildRapidHardwares()
+        {
+            RegisterRapidHardware("shift", new ShiftDesign());
+            RegisterRapidHardware("buffer", new BufferDesign());
+            return true;
+        }
+    }
+
+    public class SimulationTests
+    {
+        [Fact]
+        public void ScriptStopsAtPauseThenRunsOn()
+        {
+            ScriptDesign hw = new ScriptDesign();
+            Assert.True(hw.StartRapidHardware());
+            Assert.True(hw.HardwareScripts.DoScripts(true));
+            string sFirst = hw.HardwareScripts.Transcript;
+            Assert.Contains("1 : q1 = {9}", sFirst);
+            Assert.DoesNotContain("q2 =", sFirst);
+            Assert.Contains("2 : first", sFirst);
+            Assert.DoesNotContain("after pause", sFirst);
+            Assert.True(hw.HardwareScripts.DoScripts(true));
+            Assert.Contains("after pause", hw.HardwareScripts.Transcript);
+            Assert.True(hw.HardwareScripts.DoScripts(true));
+            Assert.Contains("with no reset", hw.HardwareScripts.Transcript);
+            Assert.Contains("1 : second", hw.HardwareScripts.Transcript);
+            Assert.True(hw.HardwareScripts.Completed);
+        }
+
+        [Fact]
+        public void FailingCheckStopsTheScriptWithAnError()
+        {
+            ScriptDesign hw = new ScriptDesign();
+            hw.WrongCheck = true;
+            Assert.True(hw.StartRapidHardware());
+            Assert.False(hw.HardwareScripts.DoScripts(true, true));
+            Assert.Contains("ERROR: expected q2 = {8} != {9}", hw.HardwareScripts.Transcript);
+            Assert.DoesNotContain("second", hw.HardwareScripts.Transcript);
+        }
+
+        [Fact]
+        public void QueuedComponentTestsRunAtStart()
+        {
+            ShiftDesign hw = new ShiftDesign();
+            hw.Simulation.AddComponentTest("self", "r1");
+            Assert.True(hw.StartRapidHardware(), hw.Transcript.GetTranscript());
+
+            hw = new ShiftDesign();
+            hw.Simulation.AddComponentTest("self", "ALL");
+            Assert.False(hw.StartRapidHardware());
+            Assert.Contains("failed test 'self'", hw.Transcript.GetTranscript());
+        }
+
+        [Fact]
+        public void UnknownDesignNameStartsNothing()
+        {
+            TwoDesignWorkbench oWorkbench = new TwoDesignWorkbench();
+            Assert.Equal(2, oWorkbench.RapidHardwares.Count);
+            Assert.Throws<KeyNotFoundException>(() => oWorkbench.ShowHardware("counter"));
+        }
+
+        [Fact]
+        public void TimeMovesOnWithNoEventsDue()
+        {
+            ShiftDesign hw = new ShiftDesign();
+            hw.Simulation.Clock.DoClock(2.0);
+            hw.Simulation.Clock.DoClock(3.0);
+            Assert.Equal(5.0, hw.Simulation.Clock.TimeNow, 6);
+        }
+    }
+}
