@@ -372,9 +372,8 @@ namespace RapidHDL
         public static bool UploadBitFile(string psOutputPath, string psTopComponent)
         {
             string lsExeLocation = "PicoCommand";
-            // The bit file name is lower-cased here, while the build writes it with the case of
-            // psTopComponent; a case-sensitive file system would see two different names.
-            string lsArgument = "/c " + psTopComponent.ToLower() + ".bit " + TextFile.BuildFileName(psOutputPath, psTopComponent.ToLower() + ".bit");
+            // The card's copy is named in lower case; the build's file keeps the case of psTopComponent.
+            string lsArgument = "/c " + psTopComponent.ToLower() + ".bit " + TextFile.BuildFileName(psOutputPath, psTopComponent + ".bit");
             // The tool is run from a fixed Windows folder, and both waits below poll on every
             // platform.
             ShellControl.StartExe("c:\\pico\\bin\\" + lsExeLocation, psOutputPath, lsArgument);
@@ -384,7 +383,7 @@ namespace RapidHDL
             }
             // The second call uses the /w switch with the same bit file after the first call has
             // ended.
-            lsArgument = "/w " + TextFile.BuildFileName(psOutputPath, psTopComponent.ToLower() + ".bit");
+            lsArgument = "/w " + TextFile.BuildFileName(psOutputPath, psTopComponent + ".bit");
             ShellControl.StartExe("c:\\pico\\bin\\" + lsExeLocation, psOutputPath, lsArgument);
             while (ShellControl.GetProcessCount(lsExeLocation) > 0)
             {
