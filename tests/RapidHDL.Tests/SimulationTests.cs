@@ -30,19 +30,6 @@ namespace RapidHDL.Tests
         }
     }
 
-    /// <summary>
-    /// A workbench of the user's own with two designs and no "default".
-    /// </summary>
-    class TwoDesignWorkbench : MasterWorkbench
-    {
-        public override bool BuildRapidHardwares()
-        {
-            RegisterRapidHardware("shift", new ShiftDesign());
-            RegisterRapidHardware("buffer", new BufferDesign());
-            return true;
-        }
-    }
-
     public class SimulationTests
     {
         [Fact]
@@ -91,7 +78,7 @@ namespace RapidHDL.Tests
         [Fact]
         public void UnknownDesignNameStartsNothing()
         {
-            TwoDesignWorkbench oWorkbench = new TwoDesignWorkbench();
+            TwoBench oWorkbench = new TwoBench();
             Assert.Equal(2, oWorkbench.RapidHardwares.Count);
             Assert.Throws<KeyNotFoundException>(() => oWorkbench.ShowHardware("counter"));
         }
