@@ -419,7 +419,10 @@ namespace RapidHDL
                         // Any result containing "ERROR:" stops the run with bCompleted left false,
                         // so the next call starts over.
                         if (sResult.Contains("ERROR:"))
+                        {
+                            dLastClock = 0;
                             return false;
+                        }
                         if (sResult == "PAUSE")
                         {
                             dLastClock = dkey;

@@ -60,6 +60,9 @@ namespace RapidHDL.Tests
             Assert.False(hw.HardwareScripts.DoScripts(true, true));
             Assert.Contains("ERROR: expected q2 = {8} != {9}", hw.HardwareScripts.Transcript);
             Assert.DoesNotContain("second", hw.HardwareScripts.Transcript);
+            // The next run starts that script over.
+            Assert.False(hw.HardwareScripts.DoScripts(true, true));
+            Assert.StartsWith("Starting Hardware Script: more", hw.HardwareScripts.Transcript);
         }
 
         [Fact]
