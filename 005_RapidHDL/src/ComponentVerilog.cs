@@ -284,14 +284,14 @@ namespace RapidHDL
         }
 
         /// <summary>
-        /// Compares the new file with earlier files named ComponentTypeId, ComponentTypeId1,
-        /// ComponentTypeId2... in turn. On a match, the new file is deleted and the existing name
+        /// Compares the new file with earlier files named ComponentTypeId, ComponentTypeId2,
+        /// ComponentTypeId3... in turn. On a match, the new file is deleted and the existing name
         /// is reused, so identical modules share one definition.
         /// </summary>
         public void CloseVerilogFile()
         {
             string sCompare;
-            int iSuffix = 0;
+            int iSuffix = 1;
 
             string sTempPath = oComponent.RapidHardware.Settings.OutputPath + "temp\\";
 

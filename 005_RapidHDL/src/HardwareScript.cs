@@ -128,6 +128,9 @@ namespace RapidHDL
             if (piIdx > 1)
                 sTestBenchName = sTestBenchName + "_" + piIdx.ToString();
             oScript.NewFile(sTestBenchName + ".v");
+            // The script delays are fractions of a half clock, so they need a precision finer
+            // than the default 1s/1s, which would round them onto the clock edges.
+            oScript.WriteLine("`timescale 1ns/1ps");
             oScript.WriteLine("module " + sTestBenchName + ";");
             oScript.BlankLine();
 

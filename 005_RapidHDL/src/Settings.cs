@@ -41,12 +41,14 @@ namespace RapidHDL
 
         /// <summary>
         /// These defaults apply until a design's ConfigureSettings or CopySettings replaces them.
+        /// Folders of the project are taken from the working folder (the checkout), made absolute.
         /// </summary>
         public Settings()
         {
+            string sHome = System.IO.Directory.GetCurrentDirectory() + "\\";
             ClockFrequency = 1;
-            OutputPath = "c:\\src\\rapidhdl\\rhdl_out";
-            InterfaceSourcePath = "c:\\src\\rapidhdl\\extras\\hdl\\pico";
+            OutputPath = sHome + "rhdl_out";
+            InterfaceSourcePath = sHome + "extras\\hdl\\pico";
             XilinxToolsPath = "c:\\Xilinx\\10.1\\ISE\\bin\\nt";
             XilinxChip = "xc4vlx25-sf363-12";
             UseClock = true;
@@ -72,8 +74,8 @@ namespace RapidHDL
             SkipVerilogGeneration = false;
             UseTestBus = false;
             SimulateVerilog = false;
-            IcarusPath = "c:\\src\\rapidhdl\\icarus\\bin";
-            LeonardoPath = "C:\\MGC\\LeoSpec\\LS2008b_3\\bin\\win32\\";
+            IcarusPath = "/usr/bin";
+            LeonardoPath = sHome + "stubs\\leonardo";
             ClockPeriodNs = 100;
             RemoteFPGAServer = "";
         }

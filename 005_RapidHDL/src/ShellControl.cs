@@ -129,10 +129,10 @@ namespace RapidHDL
 			}
 			else
 			{
-				oProc.StartInfo.FileName		=	pProcessExePath;
+				oProc.StartInfo.FileName		=	TextFile.OSPath(pProcessExePath);
 			}
 
-		    oProc.StartInfo.WorkingDirectory=	pStartupFolder;
+		    oProc.StartInfo.WorkingDirectory=	TextFile.OSPath(pStartupFolder);
 		    oProc.Start(); 
 
 		}
@@ -185,7 +185,7 @@ namespace RapidHDL
             else
             {
 
-                oProc.StartInfo.FileName = pProcessExePath;
+                oProc.StartInfo.FileName = TextFile.OSPath(pProcessExePath);
 
             }
 
@@ -201,10 +201,9 @@ namespace RapidHDL
             // after starting.
             if (Utility.IsUnix())
             {
-                oProc.StartInfo.WorkingDirectory = pStartupFolder;
+                oProc.StartInfo.WorkingDirectory = TextFile.OSPath(pStartupFolder);
                 oProc.StartInfo.Arguments = lineSwitch;
                 oProc.Start();
-                oProc.WaitForInputIdle();
                 oProc.WaitForExit();
             }
             else

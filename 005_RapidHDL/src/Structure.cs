@@ -151,16 +151,15 @@ namespace RapidHDL
         {
             string sTempFolder = this.RapidHardware.Settings.OutputPath+"temp\\";
             string sProjectFolder = this.RapidHardware.Settings.OutputPath;
-            string[] ssWrittenFiles = System.IO.Directory.GetFiles(sTempFolder);
+            string[] ssWrittenFiles = System.IO.Directory.GetFiles(TextFile.OSPath(sTempFolder));
             bool bFilesChanged = false;
             foreach(string sWrittenFilePath in ssWrittenFiles)
             {
-                // The path is split on the backslash, so this assumes Windows path separators.
-                string sWrittenFileName = Utility.StringTakeRightFromEnd(sWrittenFilePath, '\\');
+                string sWrittenFileName = System.IO.Path.GetFileName(sWrittenFilePath);
                 if (!TextFile.CheckFilesMatch(sTempFolder, sWrittenFileName, sProjectFolder, sWrittenFileName, 1))
                 {
                     bFilesChanged = true;
-                    System.IO.File.Copy(sTempFolder + sWrittenFileName, sProjectFolder + sWrittenFileName, true);
+                    System.IO.File.Copy(TextFile.BuildFileName(sTempFolder, sWrittenFileName), TextFile.BuildFileName(sProjectFolder, sWrittenFileName), true);
                 }
             }
             this.FileChanged = bFilesChanged;
@@ -205,11 +204,11 @@ namespace RapidHDL
         public bool BuildHardwareSource()
         {
             string sErrors = "";
-            if (!System.IO.Directory.Exists(this.RapidHardware.Settings.OutputPath))
+            if (!TextFile.FolderExists(this.RapidHardware.Settings.OutputPath))
             {
                 try
                 {
-                    System.IO.Directory.CreateDirectory(this.RapidHardware.Settings.OutputPath);
+                    System.IO.Directory.CreateDirectory(TextFile.OSPath(this.RapidHardware.Settings.OutputPath));
                 }
                 catch
                 {
@@ -217,11 +216,11 @@ namespace RapidHDL
                     return false;
                 }
             }
-            if (!System.IO.Directory.Exists(this.RapidHardware.Settings.OutputPath + "temp\\"))
+            if (!TextFile.FolderExists(this.RapidHardware.Settings.OutputPath + "temp\\"))
             {
                 try
                 {
-                    System.IO.Directory.CreateDirectory(this.RapidHardware.Settings.OutputPath + "temp\\");
+                    System.IO.Directory.CreateDirectory(TextFile.OSPath(this.RapidHardware.Settings.OutputPath + "temp\\"));
                 }
                 catch
                 {

@@ -16,12 +16,12 @@ namespace RapidHDL
         /// </summary>
         static public bool FolderExists(string psDirectory)
         {
-            if (!System.IO.Directory.Exists(psDirectory)) return false; else return true;
+            if (!System.IO.Directory.Exists(OSPath(psDirectory))) return false; else return true;
         }
 
         static public bool FileExists(string psFileName)
         {
-            return System.IO.File.Exists(psFileName);
+            return System.IO.File.Exists(OSPath(psFileName));
         }
 
 
@@ -30,7 +30,7 @@ namespace RapidHDL
         /// </summary>
         static public bool FileExists(string psDirectory, string psFileName)
         {
-            if (!System.IO.Directory.Exists(psDirectory)) return false; else
+            if (!FolderExists(psDirectory)) return false; else
                 return FileExists(BuildFileName(psDirectory, psFileName));
         }
 
@@ -96,6 +96,15 @@ namespace RapidHDL
         }
 
         /// <summary>
+        /// The one path rule: a path may be written with '\' or '/', and every path handed to the
+        /// system passes through here, which on Unix turns each '\' into '/'.
+        /// </summary>
+        static public string OSPath(string psPath)
+        {
+            return RapidHDL.Utility.IsUnix() ? psPath.Replace("\\", "/") : psPath;
+        }
+
+        /// <summary>
         /// Joins a directory and a file name with the platform's separator, adding one only when it
         /// is missing.
         /// </summary>
@@ -111,8 +120,7 @@ namespace RapidHDL
                 // On Unix an empty directory gives the bare file name, not a name starting with a
                 // slash.
                 if (sFilename == "") return psFileName;
-                // Backslashes are converted to slashes so that Windows-style paths still resolve.
-                sFilename = sFilename.Replace("\\", "/");
+                sFilename = OSPath(sFilename);
                 if (!sFilename.EndsWith("/")) sFilename = sFilename + "/";
             }
             sFilename = sFilename + psFileName;
@@ -125,7 +133,7 @@ namespace RapidHDL
         {
             // Throws when the file is missing instead of returning null.
             if (!FileExists(psFileName)) throw (new Exception("Read file " + psFileName + " does not exist."));
-            return System.IO.File.OpenText(psFileName);
+            return System.IO.File.OpenText(OSPath(psFileName));
 
         }
 
@@ -140,7 +148,7 @@ namespace RapidHDL
         static public StreamWriter OpenFileReWrite(string psFileName)
         {
             // Creates the file, or overwrites it if it already exists.
-            return System.IO.File.CreateText(psFileName);
+            return System.IO.File.CreateText(OSPath(psFileName));
         }
 
 
@@ -168,7 +176,7 @@ namespace RapidHDL
         {
             if (!FolderExists(psDirectory)) return;
 
-            DirectoryInfo d = new DirectoryInfo(psDirectory);
+            DirectoryInfo d = new DirectoryInfo(OSPath(psDirectory));
             foreach (FileInfo f in d.GetFiles(psSearchPattern))
             {
                 f.Delete();

@@ -43,7 +43,7 @@ namespace RapidHDL
         {
             try
             {
-                File.Copy(psSourcePath + psFileName, psDestinationPath + psFileName, true);
+                File.Copy(TextFile.BuildFileName(psSourcePath, psFileName), TextFile.BuildFileName(psDestinationPath, psFileName), true);
                 // Files marked include-only are copied next to the sources but kept out of
                 // xst.prj.
                 if (!pbIncludeOnly)

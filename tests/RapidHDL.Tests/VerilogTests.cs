@@ -1,0 +1,163 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using RapidHDL;
+using Xunit;
+
+namespace RapidHDL.Tests
+{
+    /// <summary>
+    /// A pin-framed register: source d through a resettable register to view View. With Job ""
+    /// it has no script, so SimulateVerilog only writes the Verilog; "sim" adds a script setting d
+    /// at clock 1 and expecting Expect at clock 2, run in Icarus; "asic" adds the Leonardo flow.
+    /// The paths point at this checkout's extras and stubs.
+    /// </summary>
+    class VerilogDesign : PadFrame
+    {
+        public string Out, Job = "", Expect = "0101", View = "q";
+
+        public static Settings Paths(string psOut)
+        {
+            string sRoot = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../");
+            Settings oSettings = new Settings();
+            oSettings.OutputPath = psOut;
+            oSettings.InterfaceSourcePath = sRoot + "extras/hdl/pico";
+            oSettings.LeonardoPath = sRoot + "stubs/leonardo";
+            oSettings.SimulateVerilog = true;
+            return oSettings;
+        }
+
+        public override bool ConfigureSettings()
+        {
+            Settings.CopySettings(Paths(Out));
+            Settings.SynthASIC = Job == "asic";
+            return true;
+        }
+
+        public override bool GenerateStructure(TopLevelComponent top)
+        {
+            ResetReg r = new ResetReg(top, "r", top.MainClock, 4, true, false, false);
+            r.ResetIn.Join(top.MainReset);
+            r.ResetTo.Join(0);
+            SystemInterface.AddSignalSource("d", r.InputNodes, 0);
+            SystemInterface.AddSignalView(View, r.OutputNodes);
+            AssignPinCLK(1);
+            AssignPinRESET(2);
+            AssignPinInput("d", 3);
+            AssignPinOutput(View, 7);
+            AssignPinGND(11);
+            AssignPinVDD(12);
+            return true;
+        }
+
+        public override bool GenerateHardwareScripts()
+        {
+            if (Job == "") return true;
+            HardwareScript oScript = HardwareScripts.NewScript("reg");
+            oScript.SignalOut(1, "d", "0101");
+            oScript.SignalCheck(2, View, Expect);
+            return true;
+        }
+
+        /// <summary>Runs one job (args: Job Expect View Out) for the isolated tests.</summary>
+        static int Main(string[] psArgs)
+        {
+            VerilogDesign hw = new VerilogDesign { Job = psArgs[0], Expect = psArgs[1], View = psArgs[2], Out = psArgs[3] };
+            bool bOK = hw.StartRapidHardware();
+            Console.Write(hw.Transcript.GetTranscript());
+            return bOK ? 0 : 1;
+        }
+    }
+
+    /// <summary>The shipped TestMicroCore without its script, so nothing is simulated.</summary>
+    class CoreOnly : TestMicroCore
+    {
+        public override bool GenerateHardwareScripts() { return true; }
+    }
+
+    public class VerilogTests
+    {
+        static string Fresh(string psName)
+        {
+            string sOut = Path.Combine(Path.GetTempPath(), "rhdl_test_" + psName);
+            if (Directory.Exists(sOut)) Directory.Delete(sOut, true);
+            return sOut;
+        }
+
+        static RapidHardware Start(RapidHardware hw)
+        {
+            Assert.True(hw.StartRapidHardware(), hw.Transcript.GetTranscript());
+            return hw;
+        }
+
+        /// <summary>
+        /// The Icarus and Leonardo runs kill every iverilog, vvp and spectrum process they see, so
+        /// they run in their own PID namespace, where they see only their own.
+        /// </summary>
+        static string RunIsolated(string psArgs, int piExit)
+        {
+            ProcessStartInfo oInfo = new ProcessStartInfo("unshare", "-Urpf --mount-proc mono " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RapidHDL.Tests.exe ") + psArgs);
+            oInfo.UseShellExecute = false;
+            oInfo.RedirectStandardOutput = true;
+            oInfo.RedirectStandardError = true;
+            Process oProc = Process.Start(oInfo);
+            string sOut = oProc.StandardOutput.ReadToEnd() + oProc.StandardError.ReadToEnd();
+            oProc.WaitForExit();
+            Assert.True(oProc.ExitCode == piExit, sOut);
+            return sOut;
+        }
+
+        [Fact]
+        public void VerilogOfAUserDesignAndOfTestMicroCoreLandsInOutputPath()
+        {
+            string sOut = Fresh("gen");
+            Assert.True(Start(new VerilogDesign { Out = sOut }).Structure.FileChanged);
+            foreach (string sFile in new[] { "rhdl_TopLevelComponent.v", "rhdl_ResetReg.v", "temp/rhdl_ResetReg.v", "TOP.v" })
+                Assert.True(File.Exists(Path.Combine(sOut, sFile)), sFile);
+            Assert.Contains("verilog work rhdl_ResetReg.v", File.ReadAllText(Path.Combine(sOut, "xst.prj")));
+
+            string sCore = Fresh("core");
+            CoreOnly hw = new CoreOnly();
+            hw.ReplaceSettings(VerilogDesign.Paths(sCore));
+            hw.Settings.UseTestBus = true;
+            Start(hw);
+            Assert.Contains("verilog work rhdl_MicroCoreComponent.v", File.ReadAllText(Path.Combine(sCore, "xst.prj")));
+            Assert.False(File.Exists(Path.Combine(sCore, "TOP.v")));
+        }
+
+        [Fact]
+        public void SecondGenerationWithNothingChangedReportsNoChange()
+        {
+            string sOut = Fresh("same");
+            Start(new VerilogDesign { Out = sOut });
+            Assert.False(Start(new VerilogDesign { Out = sOut }).Structure.FileChanged);
+        }
+
+        [Fact]
+        public void PadFrameDesignWritesPinsAtStart()
+        {
+            string sOut = Fresh("pins");
+            Start(new VerilogDesign { Out = sOut });
+            string sPins = File.ReadAllText(Path.Combine(sOut, "PINS.v"));
+            Assert.Contains("PadInC PIN3(", sPins);
+            Assert.Contains(".DataOut(w_q[3])", sPins);
+        }
+
+        [Theory]
+        [InlineData("0101", "q", 0, "Verilog Simulation Complete")]
+        [InlineData("0110", "q", 1, "ERROR:2,q = 0101, expecting 4'b0110")]
+        [InlineData("0101", "and", 1, "TOP.v:5: syntax error")]
+        public void TestBenchRunsInIcarusAndItsResultReachesTheTranscript(string psExpect, string psView, int piExit, string psText)
+        {
+            Assert.Contains(psText, RunIsolated("sim " + psExpect + " " + psView + " " + Fresh("sim"), piExit));
+        }
+
+        [Fact]
+        public void AsicFlowRunsThroughLeonardoIntoPostSynthesisSimulation()
+        {
+            string sOut = Fresh("asic");
+            Assert.Contains("Completed ASIC Synthesis\nVerilog Post-Synthesis Simulation Started\nVerilog Post-Synthesis Simulation Complete", RunIsolated("asic 0101 q " + sOut, 0));
+            Assert.Contains("module TOP(", File.ReadAllText(Path.Combine(sOut, "TOP_SYNTH.v")));
+        }
+    }
+}
