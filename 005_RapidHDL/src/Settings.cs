@@ -49,7 +49,7 @@ namespace RapidHDL
             ClockFrequency = 1;
             OutputPath = sHome + "rhdl_out";
             InterfaceSourcePath = sHome + "extras\\hdl\\pico";
-            XilinxToolsPath = "c:\\Xilinx\\10.1\\ISE\\bin\\nt";
+            XilinxToolsPath = sHome + "stubs\\xilinx";
             XilinxChip = "xc4vlx25-sf363-12";
             UseClock = true;
             UseReset = true;

@@ -197,7 +197,7 @@ namespace RapidHDL
             Console.WriteLine("Cleaned Up");
             // Writes the XST command file that the xst step reads through -ifn.
             TextWriter loResults = TextFile.OpenFileReWrite(psOutputPath, psTopComponent + ".xst");
-            loResults.WriteLine("run -ifn " + psOutputPath + "xst.prj");
+            loResults.WriteLine("run -ifn " + TextFile.BuildFileName(psOutputPath, "xst.prj"));
             loResults.WriteLine("-ifmt mixed");
             loResults.WriteLine("-top " + psTopComponent);
             loResults.WriteLine("-ofn " + psTopComponent + ".ngc ");

@@ -62,6 +62,7 @@ namespace RapidHDL.Tests
         /// <summary>Runs one job (args: Job Expect View Out) for the isolated tests.</summary>
         static int Main(string[] psArgs)
         {
+            if (psArgs[0] == "workbench") return FpgaTests.WorkbenchJob(psArgs[1], psArgs[2]);
             VerilogDesign hw = new VerilogDesign { Job = psArgs[0], Expect = psArgs[1], View = psArgs[2], Out = psArgs[3] };
             bool bOK = hw.StartRapidHardware();
             Console.Write(hw.Transcript.GetTranscript());
@@ -94,7 +95,7 @@ namespace RapidHDL.Tests
         /// The Icarus and Leonardo runs kill every iverilog, vvp and spectrum process they see, so
         /// they run in their own PID namespace, where they see only their own.
         /// </summary>
-        static string RunIsolated(string psArgs, int piExit)
+        internal static string RunIsolated(string psArgs, int piExit)
         {
             ProcessStartInfo oInfo = new ProcessStartInfo("unshare", "-Urpf --mount-proc mono " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RapidHDL.Tests.exe ") + psArgs);
             oInfo.UseShellExecute = false;
