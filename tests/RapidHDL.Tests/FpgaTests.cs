@@ -48,7 +48,7 @@ namespace RapidHDL.Tests
                 Directory.CreateDirectory("/pico/bin");
                 Process.Start("ln", "-sf " + sRoot + "stubs/pico/PicoCommand /pico/bin/PicoCommand").WaitForExit();
             }
-            string sOut = Path.Combine(Path.GetTempPath(), "rhdl_test_" + psName);
+            string sOut = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rhdl_test_" + psName);
             if (Directory.Exists(sOut)) Directory.Delete(sOut, true);
             return sOut;
         }
@@ -67,7 +67,7 @@ namespace RapidHDL.Tests
         public void FailingToolStopsTheBuild()
         {
             string sOut = Fresh("failing");
-            string sTools = Path.Combine(Path.GetTempPath(), "rhdl_test_tools/");
+            string sTools = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rhdl_test_tools/");
             Directory.CreateDirectory(sTools);
             foreach (string sTool in new string[] { "ise.exe", "ngdbuild", "map", "par", "bitgen" })
                 File.Copy(sRoot + "stubs/xilinx/" + sTool, sTools + sTool, true);

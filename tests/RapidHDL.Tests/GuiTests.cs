@@ -15,7 +15,7 @@ namespace RapidHDL.Tests
 
         public override bool ConfigureSettings()
         {
-            Settings.OutputPath = System.IO.Path.GetTempPath();
+            Settings.OutputPath = AppDomain.CurrentDomain.BaseDirectory;
             return base.ConfigureSettings();
         }
 

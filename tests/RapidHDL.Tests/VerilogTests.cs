@@ -80,7 +80,7 @@ namespace RapidHDL.Tests
     {
         static string Fresh(string psName)
         {
-            string sOut = Path.Combine(Path.GetTempPath(), "rhdl_test_" + psName);
+            string sOut = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rhdl_test_" + psName);
             if (Directory.Exists(sOut)) Directory.Delete(sOut, true);
             return sOut;
         }
