@@ -1,6 +1,8 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Windows.Forms;
 using RapidHDL;
 using Xunit;
 
@@ -22,12 +24,9 @@ namespace RapidHDL.Tests
         /// </summary>
         internal static int WorkbenchJob(string psTools, string psOut)
         {
-            Workbench oWorkbench = new Workbench();
+            Workbench oWorkbench = Bench(psTools, psOut);
             RapidHardware hw = oWorkbench["default"];
             hw.ReplaceSettings(oWorkbench.Settings);
-            hw.Settings.OutputPath = psOut + "\\";
-            hw.Settings.InterfaceSourcePath = sRoot + "extras\\hdl\\pico\\";
-            hw.Settings.XilinxToolsPath = psTools == "" ? sRoot + "stubs\\xilinx\\" : psTools;
             bool bOK = hw.StartRapidHardware();
             Console.Write(hw.Transcript.GetTranscript());
             if (!bOK) return 1;
@@ -38,6 +37,52 @@ namespace RapidHDL.Tests
                 oSource.ValueAsInt = iValue;
                 Console.Write("io " + oView.ValueAsInt + "\n");
             }
+            return 0;
+        }
+
+        static Workbench Bench(string psTools, string psOut)
+        {
+            Workbench oWorkbench = new Workbench();
+            oWorkbench.Settings.OutputPath = psOut + "\\";
+            oWorkbench.Settings.InterfaceSourcePath = sRoot + "extras\\hdl\\pico\\";
+            oWorkbench.Settings.XilinxToolsPath = psTools == "" ? sRoot + "stubs\\xilinx\\" : psTools;
+            return oWorkbench;
+        }
+
+        /// <summary>
+        /// Opens the Workbench's window on the stand-ins and clicks through it, printing what it
+        /// shows: Step 5, Clock on and off, core_IR set to 5 from the grid and the view read from
+        /// the card, Status (its message box), Build Hardware with psTools ("" the stand-ins), Reset.
+        /// </summary>
+        internal static int WindowJob(string psTools, string psOut)
+        {
+            GuiTests.RunWorkbench(Bench("", psOut), delegate (Form poForm)
+            {
+                FSignals oForm = (FSignals)poForm;
+                ChipClock oChip = GuiTests.Get<ChipClock>(oForm, "ctlChip");
+                Action<string> Show = delegate (string ps) { Console.Write(ps + " " + GuiTests.Get<Control>(oChip, ps).Text + "\n"); };
+                GuiTests.Get<NumericUpDown>(oChip, "txtCycles").Value = 5;
+                GuiTests.Click(oChip, "cmdStep");
+                Show("lblClock");
+                GuiTests.Click(oChip, "cmdClock");
+                Show("cmdClock");
+                GuiTests.Click(oChip, "cmdClock");
+                Show("cmdClock");
+                GuiTests.Get<TreeView>(oForm, "tvHardware").SelectedNode = GuiTests.Node(oForm, "Signal Sources", "core_IR");
+                object oSource = GuiTests.Get<PropertyGrid>(oForm, "pgView").SelectedObject;
+                TypeDescriptor.GetProperties(oSource)["ValueAsInt"].SetValue(oSource, 5);
+                GuiTests.Click(oChip, "cmdRefresh");
+                Console.Write(GuiTests.Node(oForm, "Signal Views", ".TEST_BUS_READ_I").Text + "\n");
+                GuiTests.Click(oChip, "cmdStatus");
+                Show("cmdStatus");
+                if (psTools != "") oChip.RapidHardware.Settings.XilinxToolsPath = psTools;
+                GuiTests.Click(oChip, "cmdBuildHardware");
+                Show("cmdBuildHardware");
+                Show("cmdStatus");
+                GuiTests.Click(oChip, "cmdReset");
+                Show("lblClock");
+                Console.Write(oChip.RapidHardware.Transcript.GetTranscript());
+            }, delegate (Form poBox) { Console.Write("box " + GuiTests.Get<string>(poBox, "msgbox_text")); });
             return 0;
         }
 
@@ -67,15 +112,39 @@ namespace RapidHDL.Tests
         public void FailingToolStopsTheBuild()
         {
             string sOut = Fresh("failing");
+            string sTranscript = VerilogTests.RunIsolated("workbench " + FailingTools() + " " + sOut, 1);
+            Assert.Contains("xst errors:\nERROR:Xst - top module CFBase not found", sTranscript);
+            Assert.False(File.Exists(Path.Combine(sOut, "CFBase.ngd")));
+        }
+
+        /// <summary>The stand-in tools with an xst that fails.</summary>
+        static string FailingTools()
+        {
             string sTools = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rhdl_test_tools/");
             Directory.CreateDirectory(sTools);
             foreach (string sTool in new string[] { "ise.exe", "ngdbuild", "map", "par", "bitgen" })
                 File.Copy(sRoot + "stubs/xilinx/" + sTool, sTools + sTool, true);
             File.WriteAllText(sTools + "xst", "#!/bin/sh\necho 'ERROR:Xst - top module CFBase not found' > CFBase.srp\n");
             Process.Start("chmod", "+x " + sTools + "xst").WaitForExit();
-            string sTranscript = VerilogTests.RunIsolated("workbench " + sTools + " " + sOut, 1);
-            Assert.Contains("xst errors:\nERROR:Xst - top module CFBase not found", sTranscript);
-            Assert.False(File.Exists(Path.Combine(sOut, "CFBase.ngd")));
+            return sTools;
+        }
+
+        [Fact]
+        public void WindowStepsClocksWritesAndReadsTheCardShowsStatusRebuildsAndResets()
+        {
+            string sOutput = VerilogTests.RunIsolated("window \"\" " + Fresh("window"), 0);
+            Assert.Contains("lblClock 5\ncmdClock Clock - On\ncmdClock Clock - Off\n.TEST_BUS_READ_I    |     0005\nbox Starting Rapid Hardware\n", sOutput);
+            Assert.Contains("STARTUP IO Test Complete\nSTARTUP IO Test Complete\ncmdStatus Status - OK\n", sOutput);
+            Assert.Contains("cmdBuildHardware Hardware Build Complete\ncmdStatus Status - OK\nlblClock 0\n", sOutput);
+            Assert.Contains("STARTUP IO Test Complete\nSynthesis Completed\nBitfile Loaded\nSTARTUP IO Test Complete\n", sOutput);
+        }
+
+        [Fact]
+        public void FailingBuildInTheWindowReportsHardwareError()
+        {
+            string sOutput = VerilogTests.RunIsolated("window " + FailingTools() + " " + Fresh("window_failing"), 0);
+            Assert.Contains("cmdBuildHardware Hardware Build Not Ready\ncmdStatus Hardware Error\n", sOutput);
+            Assert.Contains("Failed running Synthesis\nxst errors:\nERROR:Xst - top module CFBase not found\n", sOutput);
         }
     }
 }

@@ -49,12 +49,12 @@ namespace RapidHDL.Tests
 
     public class GuiTests
     {
-        static T Get<T>(object po, string ps)
+        internal static T Get<T>(object po, string ps)
         {
             return (T)po.GetType().GetField(ps, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(po);
         }
 
-        static void Click(object po, string ps)
+        internal static void Click(object po, string ps)
         {
             Get<Button>(po, ps).PerformClick();
         }
@@ -64,7 +64,7 @@ namespace RapidHDL.Tests
             return Get<TextViewer>(po, "ctlTextView").Text;
         }
 
-        static TreeNode Node(FSignals po, string psFolder, string psName)
+        internal static TreeNode Node(FSignals po, string psFolder, string psName)
         {
             foreach (TreeNode oFolder in Get<TreeView>(po, "tvHardware").Nodes[0].Nodes)
                 if (oFolder.Text == psFolder)
@@ -77,7 +77,7 @@ namespace RapidHDL.Tests
         /// Shows the workbench; once the message loop is idle, each form of type T that opens gets
         /// the next action and is closed. Returns the actions' first failure.
         /// </summary>
-        static void RunWorkbench(MasterWorkbench poBench, params Action<Form>[] paActs)
+        internal static void RunWorkbench(MasterWorkbench poBench, params Action<Form>[] paActs)
         {
             Exception oError = null;
             int iNext = 0;

@@ -63,6 +63,7 @@ namespace RapidHDL.Tests
         static int Main(string[] psArgs)
         {
             if (psArgs[0] == "workbench") return FpgaTests.WorkbenchJob(psArgs[1], psArgs[2]);
+            if (psArgs[0] == "window") return FpgaTests.WindowJob(psArgs[1], psArgs[2]);
             VerilogDesign hw = new VerilogDesign { Job = psArgs[0], Expect = psArgs[1], View = psArgs[2], Out = psArgs[3] };
             bool bOK = hw.StartRapidHardware();
             Console.Write(hw.Transcript.GetTranscript());
