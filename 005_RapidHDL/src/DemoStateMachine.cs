@@ -21,6 +21,7 @@ namespace RapidHDL
             this.Settings.ClockFrequency = 1;
             this.Settings.UseSDRAM = true;
             this.Settings.BuildRemote = true;
+            this.Settings.UseTestBus = true;
 
             return true;
         }

@@ -19,7 +19,7 @@ namespace RapidHDL
 		private IO ioStart;
 		private System.Windows.Forms.Button button1;
 		
-		MyHardware oHardware;
+		DemoStateMachine oHardware;
 		
 		private System.ComponentModel.Container components = null;
 
@@ -172,7 +172,7 @@ namespace RapidHDL
 		{
 			// The hardware is built on load so every IO control and the console can bind to it
 			// before the simulation starts.
-			oHardware = new MyHardware();
+			oHardware = new DemoStateMachine();
 			chipConsole1.AttachRapidHardware(oHardware);
 			
 			io1.AssignSignal(oHardware, "enable", true, false);

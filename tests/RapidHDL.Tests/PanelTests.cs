@@ -1,0 +1,136 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using RapidHDL;
+using Xunit;
+
+namespace RapidHDL.Tests
+{
+    /// <summary>
+    /// The panel program's Form1 on DemoStateMachine, which runs on the card (the stand-ins in stubs/).
+    /// </summary>
+    public class PanelTests
+    {
+        static T Get<T>(object po, string ps)
+        {
+            return (T)po.GetType().GetField(ps, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(po);
+        }
+
+        /// <summary>
+        /// Loads a bit file on the card as cfbase.bit, then shows Form1 from the checkout (the design's
+        /// own settings take their folders from the working folder) and runs the action once its
+        /// message loop is idle.
+        /// </summary>
+        static void RunPanel(Action<Form1> paAct)
+        {
+            string sOut = AppDomain.CurrentDomain.BaseDirectory, sCwd = Directory.GetCurrentDirectory();
+            string sRoot = Path.GetFullPath(Path.Combine(sOut, "../../../../../"));
+            if (!File.Exists("/pico/bin/PicoCommand"))
+            {
+                Directory.CreateDirectory("/pico/bin");
+                Process.Start("ln", "-sf " + sRoot + "stubs/pico/PicoCommand /pico/bin/PicoCommand").WaitForExit();
+            }
+            File.WriteAllText(Path.Combine(sOut, "CFBase.bit"), "panel");
+            XilinxTools.UploadBitFile(sOut, "CFBase");
+
+            Exception oError = null;
+            Form1 oForm = new Form1();
+            EventHandler oIdle = delegate
+            {
+                if (!oForm.Visible || oForm.Tag != null) return;
+                oForm.Tag = "done";
+                try { paAct(oForm); }
+                catch (Exception e) { oError = e; }
+                oForm.Close();
+            };
+            Application.Idle += oIdle;
+            Directory.SetCurrentDirectory(sRoot);
+            try { Application.Run(oForm); }
+            finally { Application.Idle -= oIdle; Directory.SetCurrentDirectory(sCwd); }
+            if (oError != null) throw new Exception("in the window", oError);
+            Assert.Equal("done", oForm.Tag);
+        }
+
+        static string Type(Form1 po, string psCommand)
+        {
+            ChipConsole oConsole = Get<ChipConsole>(po, "chipConsole1");
+            Get<TextBox>(oConsole, "txtInput").Text = psCommand;
+            typeof(ChipConsole).GetMethod("txtInput_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(oConsole, new object[] { null, new KeyEventArgs(Keys.Enter) });
+            return Get<TextBox>(oConsole, "txtConsole").Text;
+        }
+
+        static string Write(Form1 po, string psIO, string psValue)
+        {
+            IO oIO = Get<IO>(po, psIO);
+            Get<TextBox>(oIO, "txtInput").Text = psValue;
+            Get<Button>(oIO, "cmdWrite").PerformClick();
+            return Get<Label>(oIO, "lblValue").Text;
+        }
+
+        [Fact]
+        public void PanelStartsTheDesignOnTheCardAndBindsItsPanels()
+        {
+            RunPanel(delegate (Form1 poForm)
+            {
+                string sConsole = Get<TextBox>(Get<ChipConsole>(poForm, "chipConsole1"), "txtConsole").Text;
+                Assert.StartsWith("Starting Rapid Hardware\r\nHardware Generation Complete\r\nCFBase.bit\r\ncfbase.bit\r\n", sConsole);
+                Assert.EndsWith("STARTUP IO Test Complete", sConsole.Trim());
+                Assert.Equal("Go", Get<Label>(Get<IO>(poForm, "io3"), "lblSignalName").Text);
+                Assert.Equal("??", Write(poForm, "ioAddr", "7"));
+            });
+        }
+
+        [Fact]
+        public void ConsoleClocksResetsAndShowsTheInterfaceAndTranscript()
+        {
+            RunPanel(delegate (Form1 poForm)
+            {
+                RapidHardware oHardware = Get<DemoStateMachine>(poForm, "oHardware");
+                Assert.EndsWith("\r\n\r\nClock(5) - 5", Type(poForm, "g 5"));
+                Assert.EndsWith("Reset", Type(poForm, "r"));
+                Assert.Equal(0, oHardware.FPGAInterface.ClockCycles);
+                Assert.StartsWith("Inputs:\r\n  enable", Type(poForm, "d"));
+                Assert.Equal(oHardware.Transcript.GetTranscript().Replace("\n", "\r\n"), Type(poForm, "t"));
+            });
+        }
+
+        [Fact]
+        public void IOPanelWriteIsReadByAViewAfterAClock()
+        {
+            RunPanel(delegate (Form1 poForm)
+            {
+                string sCount = "count".PadRight(25) + "00000000000001";
+                Type(poForm, "r");
+                Assert.DoesNotContain(sCount, Type(poForm, "d"));
+                Assert.Equal("1", Write(poForm, "io3", "1"));
+                Assert.Contains(sCount, Type(poForm, "g 1"));
+            });
+        }
+
+        [Fact]
+        public void ButtonOpensTheSignalsWindowOnTheSameHardware()
+        {
+            RunPanel(delegate (Form1 poForm)
+            {
+                Get<Button>(poForm, "button1").PerformClick();
+                FSignals oSignals = (FSignals)Application.OpenForms[1];
+                Assert.Same(Get<DemoStateMachine>(poForm, "oHardware"), Get<ChipClock>(oSignals, "ctlChip").RapidHardware);
+                Assert.Equal("Status - OK", Get<Button>(Get<ChipClock>(oSignals, "ctlChip"), "cmdStatus").Text);
+                oSignals.Close();
+            });
+        }
+
+        [Fact]
+        public void UnknownCommandAndNonNumericInputAreReported()
+        {
+            RunPanel(delegate (Form1 poForm)
+            {
+                Assert.Equal("Error -> 'x 5'\r\nInvalid InputDetail -> Invalid Input", Type(poForm, "X  5"));
+                Assert.Equal("Non-Numeric Input", Write(poForm, "io3", "abc"));
+                Assert.Equal(1, Get<DemoStateMachine>(poForm, "oHardware").SystemInterface.GetSignalSource("Go").ValueAsInt);
+            });
+        }
+    }
+}
