@@ -87,7 +87,7 @@ namespace RapidHDL
             foreach (Process oProcess in Procs)
             {
 
-				if (oProcess.ProcessName.Trim().ToUpper() == pProcessName.Trim().ToUpper())
+				if (ProcessName(oProcess).Trim().ToUpper() == pProcessName.Trim().ToUpper())
 				{
 		            //
 		            //	Debug

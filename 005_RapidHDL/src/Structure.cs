@@ -315,10 +315,10 @@ namespace RapidHDL
                     if (!FileChanged && pbPrompt && !bDoBuild) if (MessageBox.Show("Load Remote Bitfile?", "Source Files Unchanged", MessageBoxButtons.YesNo) == DialogResult.No) bDoBuild = false; else { bDoBuild = true; };
                     if (bDoBuild)
                     {
-                        // The bitfile name is the lower-case top component name plus ".bit", for
-                        // example "Top" gives "top.bit".
+                        // The server's copy is named in lower case ("Top" gives "top.bit"); the
+                        // build's file keeps the case of the top component.
                         string sBitName = RapidHardware.Settings.TopComponentName.ToLower() + ".bit";
-                        string sBitPath = TextFile.BuildFileName(this.RapidHardware.Settings.OutputPath, sBitName);
+                        string sBitPath = TextFile.BuildFileName(this.RapidHardware.Settings.OutputPath, RapidHardware.Settings.TopComponentName + ".bit");
                         PicoSvc oPicoSvc = new PicoSvc(RapidHardware.Settings.RemoteFPGAServer);
                         // The remote server must be prepared first, then the file is posted, then
                         // the load is requested; any reply other than "OK" aborts.

@@ -14,6 +14,7 @@ namespace RapidHDL.Tests
     /// libPicoInvoke.so. The build kills every process named like its tools, so it runs in its own
     /// PID namespace.
     /// </summary>
+    [Collection("Pico card")]
     public class FpgaTests
     {
         static readonly string sRoot = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../"));

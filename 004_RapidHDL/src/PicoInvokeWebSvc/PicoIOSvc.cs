@@ -8,7 +8,7 @@ using System.Text;
 
 namespace PicoInvokeWebSvc
 {
-    [WebService(Namespace = "http://tempuri.org/")]
+    [WebService(Namespace = "http://fpga-server.example/")]
     [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
     [System.ComponentModel.ToolboxItem(false)]
     public class PicoIOSvc : System.Web.Services.WebService
@@ -127,23 +127,18 @@ namespace PicoInvokeWebSvc
 
         //--------------------------- ARRAY TRANSFERS -----------------------------
         [WebMethod]
-        public void WriteArray(ushort[] data, int length)
+        public void WriteArray(string sArrayString)
         {
-            CheckArrayLength(data, length);
-            PicoInvoke.WriteDeviceArray(IO_ADDR, data, length);
+            ushort[] data = Array.ConvertAll(sArrayString.Split(','), ushort.Parse);
+            PicoInvoke.WriteDeviceArray(IO_ADDR, data, data.Length);
         }
 
         [WebMethod]
-        public void ReadArray(ushort[] data, int length)
+        public string ReadArray(int length)
         {
-            CheckArrayLength(data, length);
+            ushort[] data = new ushort[length];
             PicoInvoke.ReadDeviceArray(IO_ADDR, data, length);
-        }
-
-        private static void CheckArrayLength(ushort[] data, int length)
-        {
-            if (data == null) throw new ArgumentNullException("data");
-            if (length < 0 || length > data.Length) throw new ArgumentOutOfRangeException("length");
+            return String.Join(",", data);
         }
 
     }

@@ -132,7 +132,6 @@ public static string ProcessName(Process oProcess)
 				p.StartInfo.WorkingDirectory=pStartupFolder;
 				p.StartInfo.Arguments=lineSwitch;
 				p.Start();
-				p.WaitForInputIdle();
 				p.WaitForExit();
 				}
 			else
