@@ -6,6 +6,17 @@ using RapidHDL;
 namespace SNNHardwareInterface
 {
     /// <summary>
+    /// Event types sent to the SNN (PostFPGA route, header bits 24-29, read into QT). Routes 1-3,
+    /// 60, 61 (FPGABlock, program load) and 25-27 (SNNTest queries) are taken.
+    /// </summary>
+    public enum FPGAIDIn { LOADPROGRAM = 4, QUERYSPIKES, CLOSESPIKES, CONNECTPOTENTIATED, CONNECTDEPRESSED, MAIN_RESET, IOTEST, SPIKE, BACKUPNEURONS, RESTORENEURONS }
+
+    /// <summary>
+    /// Reply tags (Route >> 2 = QT of an EQO_POST_WRITE); each is a LOAD_QT_C constant of SNN.rasm.
+    /// </summary>
+    public enum FPGAIDOut { SENDINPUT = 1, REPORTPOTENTIATED, REPORTDEPRESSED, REPORTFIRE, IORESPONSE, IOTEST }
+
+    /// <summary>
     /// Static helpers that post one command packet to the board and then drain the reply queue into
     /// shared lists. All state is static, so replies from every caller accumulate in the same lists
     /// until someone clears them.

@@ -5,6 +5,18 @@ using System.Windows.Forms;
 namespace SNNHardwareInterface
 {
     /// <summary>
+    /// Packet widths: a PC or SNN request is 64 bits (data 0-31, header 32-63); a reply is
+    /// DATALEN + 2 = 42 bits, its source bit at DATALEN.
+    /// </summary>
+    public enum PacketField { DATALEN = 40, TOTALLEN = 64 }
+
+    /// <summary>
+    /// Source bit (request bit 62 = header bit 30, reply bit 40): MemoryBlock sets it, PostFPGA and
+    /// the SNN's MEM_OUT clear it.
+    /// </summary>
+    public enum InputSource { FPGA = 0, PC = 1 }
+
+    /// <summary>
     /// Hardware description for the SNN design. It sets the build options, builds the packet
     /// pipeline between the PC FIFO, the SDRAM and the SNN module, and supplies the test dashboard.
     /// </summary>
@@ -18,13 +30,10 @@ namespace SNNHardwareInterface
 
         public override bool ConfigureSettings()
         {                                   
-            Settings.OutputPath                 = @"c:\net\hdl\rhdl_out";
-            Settings.InterfaceSourcePath        = @"c:\net\hdl\picobase";
-            Settings.XilinxToolsPath            = @"c:\Xilinx\10.1\ISE\bin\nt";
             Settings.XilinxChip                 = "xc4vlx25-sf363-12";
             Settings.OptimizeSpeed              = true;
             Settings.TopComponentName           = "CFBase";            
-            Settings.OutputFormat               = StructureTransformType.VERILOG;
+            Settings.OutputFormat               = StructureTransformType.Verilog;
 
             Settings.SDRAMDataBits              = 32;
             Settings.SDRAMAddressBits           = 24;

@@ -30,10 +30,11 @@ namespace SNNHardwareInterface
 
         public override void DefineFabric()
         {
-            // Both program paths are fixed absolute paths, so the program block needs these files
-            // at these locations on the machine running the simulator.
-            const string LROMFile = "c:\\net\\hdl\\asm\\ROM.rasm";
-            const string LRAMFile = "c:\\net\\hdl\\asm\\SNN.rasm";
+            // The program files ship in 002_SNNHardwareInterface/asm/ and, like the settings'
+            // folders, are found from the working folder (the checkout). SNN.rasm is the program
+            // ROM (0-699), ROM.rasm the 10 words of program RAM that LoadRAM writes.
+            const string LROMFile = "002_SNNHardwareInterface/asm/SNN.rasm";
+            const string LRAMFile = "002_SNNHardwareInterface/asm/ROM.rasm";
             // -------------------------------------------------------------------------
             // Existence
             // -------------------------------------------------------------------------
@@ -56,7 +57,7 @@ namespace SNNHardwareInterface
             // The PC, CONST and IR widths are read back from this block instead of being fixed
             // here. Registers and ALUs that size themselves from them must therefore be created
             // after it.
-            oProgram = ContainerBlock.CreateProgramROMRAM("PROG", oTable, LRAMFile, LROMFile, 700, 10, 32);
+            oProgram = ContainerBlock.CreateProgramROMRAM("PROG", oTable, LROMFile, LRAMFile, 700, 10, 32);
             
             iPCWidth = oProgram.Inputs["PC"].Width;
             iConstWidth = oProgram.Outputs["CONST"].Width;
@@ -114,15 +115,15 @@ namespace SNNHardwareInterface
             // -------------------------------------------------------------------------
             // ALUs
             // -------------------------------------------------------------------------
-            ContainerBlock.CreateALU("PC_INC",    ALUType.Increment,         iPCWidth);
-            ContainerBlock.CreateALU("SP_INC",    ALUType.Increment,         6);
-            ContainerBlock.CreateALU("SP_DEC",    ALUType.Decrement,         6);
-            ContainerBlock.CreateALU("RR_INC",    ALUType.Increment,         6);
+            ContainerBlock.CreateALU("PC_INC",    ALUType.Inc,         iPCWidth);
+            ContainerBlock.CreateALU("SP_INC",    ALUType.Inc,         6);
+            ContainerBlock.CreateALU("SP_DEC",    ALUType.Dec,         6);
+            ContainerBlock.CreateALU("RR_INC",    ALUType.Inc,         6);
 
             ContainerBlock.CreateALU("ADD",       ALUType.Add,               32);
             ContainerBlock.CreateALU("SUB",       ALUType.Subtract,          32);
-            ContainerBlock.CreateALU("AND",       ALUType.And,               32);
-            ContainerBlock.CreateALU("OR",        ALUType.Or,                32);
+            ContainerBlock.CreateALU("AND",       ALUType.AndMask,               32);
+            ContainerBlock.CreateALU("OR",        ALUType.OrMask,                32);
 
             // -------------------------------------------------------------------------
             // Miscellaneous blocks
@@ -144,13 +145,13 @@ namespace SNNHardwareInterface
             // REQ compares 6-bit values: the current RR tag and the tag field of the memory reply.
             ContainerBlock.CreateLogicBlock("REQ", "IN1<6> = IN2<6>");
 
-            ContainerBlock.CreateALU("LSR8", ALUType.ShiftRight, 32, 8);    // a,b
-            ContainerBlock.CreateALU("LSR17", ALUType.ShiftRight, 32, 17);  // a
-            ContainerBlock.CreateALU("LSL8", ALUType.ShiftLeft, 32, 8);     // b
+            ContainerBlock.CreateALU("LSR8", ALUType.ShiftRightLogical, 32, 8);    // a,b
+            ContainerBlock.CreateALU("LSR17", ALUType.ShiftRightLogical, 32, 17);  // a
+            ContainerBlock.CreateALU("LSL8", ALUType.ShiftLeftLogical, 32, 8);     // b
 
-            ContainerBlock.CreateALU("LSL14",  ALUType.ShiftLeft, 32, 14);  // b
+            ContainerBlock.CreateALU("LSL14",  ALUType.ShiftLeftLogical, 32, 14);  // b
 
-            ContainerBlock.CreateALU("LSR20", ALUType.ShiftRight, 32, 20);    // a
+            ContainerBlock.CreateALU("LSR20", ALUType.ShiftRightLogical, 32, 20);    // a
 
             // -------------------------------------------------------------------------
             // Status register circuit
@@ -249,11 +250,11 @@ namespace SNNHardwareInterface
             ContainerBlock.Join("SP", "OUT", "SP_INC", "IN1");
             ContainerBlock.Join("SP", "OUT", "SP_DEC", "IN1");
 
-            ContainerBlock.CreateALU("MC_INC",  ALUType.Increment,         7);
-            ContainerBlock.CreateALU("MC_TIMEOUT_GT",  ALUType.GreaterThan,  7);
-            ContainerBlock.CreateALU("MC_RETRY_GT",  ALUType.GreaterThan,    7);
-            // MEM_TIMEOUT is true once MC is above 120, and MEM_RETRY once MC is above 60. The
-            // checks are strict, so with MC = 60 only the retry check is still false.
+            ContainerBlock.CreateALU("MC_INC",  ALUType.Inc,         7);
+            ContainerBlock.CreateALU("MC_TIMEOUT_GT",  ALUType.CompareGreater,  7);
+            ContainerBlock.CreateALU("MC_RETRY_GT",  ALUType.CompareGreater,    7);
+            // MEM_TIMEOUT is true once MC reaches 120, and MEM_RETRY once MC reaches 60
+            // (CompareGreater builds >=).
             ContainerBlock.CreateConstant("MC_TIMEOUT", 120, 7);
             ContainerBlock.CreateConstant("MC_RETRY", 60, 7);
             ContainerBlock.CreateConstant("MC_ZERO", 0, 7);
@@ -731,37 +732,37 @@ namespace SNNHardwareInterface
         /// </summary>
         public void AddSignalViews()
         {
-            base.ContainerBlock.AddSignalView("A", "OUT", SignalFormat.Hexadecimal);
-            base.ContainerBlock.AddSignalView("B", "OUT", SignalFormat.Hexadecimal);
-            base.ContainerBlock.AddSignalView("DR", "OUT", SignalFormat.Hexadecimal);
+            base.ContainerBlock.AddSignalView("A", "OUT", SignalFormat.Hex);
+            base.ContainerBlock.AddSignalView("B", "OUT", SignalFormat.Hex);
+            base.ContainerBlock.AddSignalView("DR", "OUT", SignalFormat.Hex);
             base.ContainerBlock.AddSignalView("SR", "OUT");
-            base.ContainerBlock.AddSignalView("C", "OUT", SignalFormat.Hexadecimal);
-            base.ContainerBlock.AddSignalView("PROG", "IR", SignalFormat.Hexadecimal);
-            base.ContainerBlock.AddSignalView("PC", "OUT", SignalFormat.Hexadecimal);
-            base.ContainerBlock.AddSignalView("QT", "OUT", SignalFormat.Hexadecimal);
-            base.ContainerBlock.AddSignalView("QI", "OUT", SignalFormat.Hexadecimal);
-            base.ContainerBlock.AddSignalView("QO", "OUT", SignalFormat.Hexadecimal);
-            base.ContainerBlock.AddSignalView("QA", "OUT", SignalFormat.Hexadecimal);
+            base.ContainerBlock.AddSignalView("C", "OUT", SignalFormat.Hex);
+            base.ContainerBlock.AddSignalView("PROG", "IR", SignalFormat.Hex);
+            base.ContainerBlock.AddSignalView("PC", "OUT", SignalFormat.Hex);
+            base.ContainerBlock.AddSignalView("QT", "OUT", SignalFormat.Hex);
+            base.ContainerBlock.AddSignalView("QI", "OUT", SignalFormat.Hex);
+            base.ContainerBlock.AddSignalView("QO", "OUT", SignalFormat.Hex);
+            base.ContainerBlock.AddSignalView("QA", "OUT", SignalFormat.Hex);
             base.ContainerBlock.AddSignalView("QS", "OUT").Hidden = true;
-            base.ContainerBlock.AddSignalView("SP", "OUT", SignalFormat.Hexadecimal);
-            base.ContainerBlock.AddSignalView("RR", "OUT", SignalFormat.Hexadecimal);
+            base.ContainerBlock.AddSignalView("SP", "OUT", SignalFormat.Hex);
+            base.ContainerBlock.AddSignalView("RR", "OUT", SignalFormat.Hex);
             var sv = base.ContainerBlock.AddSignalView("MEMQI", "OUT");
-            sv.SignalFormat = SignalFormat.Hexadecimal;
+            sv.SignalFormat = SignalFormat.Hex;
             sv.Hidden = true;
             base.ContainerBlock.AddSignalView("MEMQI", "READY").Hidden = true;
             base.ContainerBlock.AddSignalView("EQI", "OUT").Hidden = true;
             sv = base.ContainerBlock.AddSignalView("EQI", "READY");
-            sv.SignalFormat = SignalFormat.Hexadecimal;
+            sv.SignalFormat = SignalFormat.Hex;
             sv.Hidden = true;
             base.ContainerBlock.AddSignalView("MEMQO", "STALL").Hidden = true;
             base.ContainerBlock.AddSignalView("EQO", "STALL").Hidden = true;
             base.ContainerBlock.AddSignalView("MC", "OUT").Hidden = true;
             base.ContainerBlock.AddSignalView("ME", "OUT").Hidden = false;
-            base.ContainerBlock.AddSignalView("NA", "OUT", SignalFormat.Hexadecimal);
-            base.ContainerBlock.AddSignalView("NC", "OUT", SignalFormat.Hexadecimal);
-            base.ContainerBlock.AddSignalView("NT", "OUT", SignalFormat.Hexadecimal);
-            base.ContainerBlock.AddSignalView("NL", "OUT", SignalFormat.Hexadecimal);
-            sv = base.ContainerBlock.AddSignalView("NEURONS", "DATA_OUT", SignalFormat.Hexadecimal);
+            base.ContainerBlock.AddSignalView("NA", "OUT", SignalFormat.Hex);
+            base.ContainerBlock.AddSignalView("NC", "OUT", SignalFormat.Hex);
+            base.ContainerBlock.AddSignalView("NT", "OUT", SignalFormat.Hex);
+            base.ContainerBlock.AddSignalView("NL", "OUT", SignalFormat.Hex);
+            sv = base.ContainerBlock.AddSignalView("NEURONS", "DATA_OUT", SignalFormat.Hex);
             sv.Hidden = true;
 
             this.oMicroCore.AddSignalViews();

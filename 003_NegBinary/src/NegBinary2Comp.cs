@@ -27,9 +27,9 @@ namespace NegBinary
          // either range.
          GetTruthTable("NegaBinary2Comp", iInputWidth + 1, iInputWidth + 2);
 
-         I_INPUT = CreateNodeVector("I_INPUT", iInputWidth, NodeFlowType.Input);
-         I_TO_NEGA = CreateNodeVector("I_TO_NEGA", 1, NodeFlowType.Input);
-         O_RESULT = CreateNodeVector("O_RESULT", iInputWidth + 2, NodeFlowType.Output);
+         I_INPUT = CreateNodeVector("I_INPUT", iInputWidth, NodeFlowType.Sink);
+         I_TO_NEGA = CreateNodeVector("I_TO_NEGA", 1, NodeFlowType.Sink);
+         O_RESULT = CreateNodeVector("O_RESULT", iInputWidth + 2, NodeFlowType.Source);
       }
 
       protected override void GenerateTruthTable()

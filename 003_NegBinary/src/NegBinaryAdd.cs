@@ -22,11 +22,11 @@ namespace NegBinary
             // bits.
             GetTruthTable("NegabinaryAdd", iInputWidth * 2, iInputWidth * 2 + 1);
 
-            InputANodes = CreateNodeVector("InA", iInputWidth, NodeFlowType.Input);
-            InputBNodes = CreateNodeVector("InB", iInputWidth, NodeFlowType.Input);
+            InputANodes = CreateNodeVector("InA", iInputWidth, NodeFlowType.Sink);
+            InputBNodes = CreateNodeVector("InB", iInputWidth, NodeFlowType.Sink);
             // The output vector width here is iInputWidth + 5, while the table and default entry
             // use 2*width+1.
-            OutputNodes = CreateNodeVector("Out", iInputWidth + 4 + 1, NodeFlowType.Output);
+            OutputNodes = CreateNodeVector("Out", iInputWidth + 4 + 1, NodeFlowType.Source);
         }
 
         public long LowRange

@@ -22,9 +22,9 @@ namespace NegBinary
             // 2*width+1 negabinary bits.
             GetTruthTable("NegabinaryMultiply", iInputWidth * 2, iInputWidth * 2 + 1);
 
-            InputANodes = CreateNodeVector("InA", iInputWidth, NodeFlowType.Input);
-            InputBNodes = CreateNodeVector("InB", iInputWidth, NodeFlowType.Input);
-            OutputNodes = CreateNodeVector("Out", iInputWidth * 2 + 1, NodeFlowType.Output);
+            InputANodes = CreateNodeVector("InA", iInputWidth, NodeFlowType.Sink);
+            InputBNodes = CreateNodeVector("InB", iInputWidth, NodeFlowType.Sink);
+            OutputNodes = CreateNodeVector("Out", iInputWidth * 2 + 1, NodeFlowType.Source);
         }
 
          public long LowRange

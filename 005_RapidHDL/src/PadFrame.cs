@@ -145,7 +145,6 @@ namespace RapidHDL
             SignalSource loSignalSource = null;
             SignalView lSignalView = null;
             int liMSB;
-            NodeVector lnNodeVector;
             foreach (object loObject in this.SystemInterface.SignalSources.Values)
             {
                 loSignalSource = (SignalSource)loObject;
@@ -236,8 +235,6 @@ namespace RapidHDL
                 lSignalView = (SignalView)loObject;
                 if (lSignalView.IsIOTest == false)
                 {
-                    // The returned vector is not used when building the connection line.
-                    lnNodeVector = lSignalView.GetTopLevelComponentOutput();
                     lsLine = loScript.BuildString(lsLine, "." + lSignalView.NameHDL + "(w_" + lSignalView.NameHDL.ToLower() + "),", 1);
                 }
             }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 
 
@@ -71,6 +73,15 @@ namespace RapidHDL
             get { return oTruthTable; }
         }
 
+        /// <summary>
+        /// The sink vectors in name order, as the truth table keys join them (a Hashtable's own
+        /// order differs between runtimes).
+        /// </summary>
+        private ICollection SortedSinkNodeVectors
+        {
+            get { return new SortedList(SinkNodeVectors, StringComparer.Ordinal).Values; }
+        }
+
         // Public Methods (1) 
 
         /// <summary>
@@ -112,9 +123,9 @@ namespace RapidHDL
             ComponentVerilog.WriteVerilogText(sLine);
             ComponentVerilog.WriteVerilogText("begin");
             // The concatenation order of sink vectors must match the bit order of the truth table
-            // keys that CalculateOutput builds with NodeVectorsToString.
+            // keys that CalculateOutput builds.
             sLine = "case ({";
-            foreach (NodeVector oNodeVector in SinkNodeVectors.Values)
+            foreach (NodeVector oNodeVector in SortedSinkNodeVectors)
             {
                 sLine = sLine + oNodeVector.Name + ",";
             }
@@ -157,7 +168,9 @@ namespace RapidHDL
         {
             // Inputs are flattened to a bit string, looked up in the table, and the result is
             // split back across the source vectors.
-            string sInput = Conversion.NodeVectorsToString(SinkNodeVectors);
+            string sInput = "";
+            foreach (NodeVector oNodeVector in SortedSinkNodeVectors)
+                sInput += oNodeVector.NodeVectorAsString;
             string sOutput = oTruthTable.Decode(sInput);
             Conversion.AssignNodeVectorsFromString(SourceNodeVectors, sOutput);
         }

@@ -87,7 +87,7 @@ namespace RapidHDL.Tests
             return 0;
         }
 
-        static string Fresh(string psName)
+        internal static string Fresh(string psName)
         {
             if (!File.Exists("/pico/bin/PicoCommand"))
             {
