@@ -63,7 +63,7 @@ namespace RapidHDL
             TextFile.WipeDirectory(psFolderPath, "*.gz");
 
             string lsProgram = "tar";
-            string lsParams = " -cvf " + psFilterExtention + ".o.tar" + " *." + psFilterExtention;
+            string lsParams = " -cvf " + psFilterExtention + ".o.tar " + String.Join(" ", Array.ConvertAll(Directory.GetFiles(TextFile.OSPath(psFolderPath), "*." + psFilterExtention), Path.GetFileName));
             if (psFilterExtention == "*") lsParams = " -cvf " + "all.o.tar" + " *." + psFilterExtention;
 
             // Each tool runs as an external process; completion is detected by waiting until no
@@ -107,7 +107,7 @@ namespace RapidHDL
         public bool PostFile(string psFullFilePath, string psShortFileName, string psURL)
         {
             Synth oSynth = new Synth(psURL);
-            BinaryReader oReader = new BinaryReader(File.Open(psFullFilePath, FileMode.Open, FileAccess.Read));
+            BinaryReader oReader = new BinaryReader(File.Open(TextFile.OSPath(psFullFilePath), FileMode.Open, FileAccess.Read));
             oSynth.Credentials = System.Net.CredentialCache.DefaultCredentials;
             oReader.BaseStream.Position = 0;
             // The whole file is read into memory; files over Int32.MaxValue bytes cannot be sent.
@@ -125,7 +125,7 @@ namespace RapidHDL
             {
                 byte[] lbBytes = oSynth.GetFile(psShortFileName);
 
-                BinaryWriter oWriter = new BinaryWriter(File.Open(psFullFilePath, FileMode.Create, FileAccess.Write));
+                BinaryWriter oWriter = new BinaryWriter(File.Open(TextFile.OSPath(psFullFilePath), FileMode.Create, FileAccess.Write));
                 oWriter.Write(lbBytes, 0, Convert.ToInt32(lbBytes.Length));
                 oWriter.Close();
             }
@@ -138,22 +138,14 @@ namespace RapidHDL
 
         public string ReadHandshake()
         {
-            // On Unix the handshake file is read directly from the local path instead of being
-            // fetched from the server.
-            if (!Utility.IsUnix())
-            {
-                if (!GetFile("c:\\temp\\handshake.txt", "handshake.txt", oSettings.BuildServerPath)) return "ERROR";
-            }
+            if (!GetFile("c:\\temp\\handshake.txt", "handshake.txt", oSettings.BuildServerPath)) return "ERROR";
             return ReadStatusFile("c:\\temp\\handshake.txt");
         }
 
         public bool WriteHandshake(string psStatus)
         {
             WriteStatusFile("c:\\temp\\handshake.txt", psStatus);
-            if (!Utility.IsUnix())
-            {
-                if (!PostFile("c:\\temp\\handshake.txt", "handshake.txt", oSettings.BuildServerPath)) return false;
-            }
+            if (!PostFile("c:\\temp\\handshake.txt", "handshake.txt", oSettings.BuildServerPath)) return false;
             return true;
         }
 

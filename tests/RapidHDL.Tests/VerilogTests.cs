@@ -62,6 +62,7 @@ namespace RapidHDL.Tests
         /// <summary>Runs one job (args: Job Expect View Out) for the isolated tests.</summary>
         static int Main(string[] psArgs)
         {
+            if (psArgs[0] == "buildserver") return RemoteBuildTests.Job(psArgs[1], psArgs[2], psArgs[3]);
             if (psArgs[0] == "remote") return ServerTests.RemoteJob(psArgs[1], psArgs[2], psArgs[3], psArgs[4] == "start");
             if (psArgs[0] == "workbench") return FpgaTests.WorkbenchJob(psArgs[1], psArgs[2]);
             if (psArgs[0] == "window") return FpgaTests.WindowJob(psArgs[1], psArgs[2]);

@@ -1,0 +1,125 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Windows.Forms;
+using Xunit;
+
+namespace RapidHDL.Tests
+{
+    /// <summary>
+    /// The remote build: the worker 006 RHDLSynthOnly and the build server's stand-in
+    /// (stubs/buildserver under stubs/asmxhost). They kill every tar, gzip and tool process they
+    /// see, so each job runs in its own PID namespace, with its folder mounted on the worker's
+    /// fixed /home/synthuser/rhdl_out/.
+    /// </summary>
+    public class RemoteBuildTests
+    {
+        static readonly string sRoot = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../"));
+        const string sDir = "/home/synthuser/rhdl_out/", sTop = "module CFBase(input CLK_I);\nendmodule\n";
+
+        /// <summary>
+        /// Sets up the worker's folder as the README does, with psTools before the stand-in tools
+        /// on PATH. "worker": runs RHDLSynthOnly on an uploaded archive and prints the handshake;
+        /// "client": starts the build server and builds a design there, printing the transcript
+        /// and the title of the message box it answers No.
+        /// </summary>
+        internal static int Job(string psJob, string psTools, string psFolder)
+        {
+            Directory.CreateDirectory(sDir);
+            Process.Start("mount", "--bind " + psFolder + "server " + sDir).WaitForExit();
+            File.Copy(sRoot + "stubs/xilinx/ise.exe", sDir + "ise.exe");
+            File.WriteAllText(sDir + "CFBase-noppc.ucf", "");
+            File.WriteAllText(sDir + "handshake.txt", "ready");
+            Environment.SetEnvironmentVariable("PATH", psTools + ":" + sRoot + "stubs/xilinx:" + Environment.GetEnvironmentVariable("PATH"));
+            if (psJob == "worker")
+            {
+                File.WriteAllText(sDir + "top.v", sTop);
+                File.WriteAllText(sDir + "xst.prj", "verilog work top.v\n");
+                Process.Start("tar", "-czf " + sDir + "v.o.tar.gz -C " + sDir + " top.v").WaitForExit();
+                File.Delete(sDir + "top.v");
+                Process.Start(new ProcessStartInfo("mono", sRoot + "006_RHDLSynthOnly/bin/Debug/net48/RHDLSynthOnly.exe") { WorkingDirectory = sDir, UseShellExecute = false }).WaitForExit();
+                Console.Write("handshake " + File.ReadAllText(sDir + "handshake.txt") + "\n");
+                return 0;
+            }
+            int iPort = FPGAServer.FreePort();
+            string sServer = "127.0.0.1:" + iPort, sOut = psFolder + "client/";
+            Process.Start(new ProcessStartInfo("mono", sRoot + "stubs/asmxhost/bin/Debug/net48/asmxhost.exe " + iPort + " " + sRoot + "stubs/buildserver/web") { UseShellExecute = false });
+            for (int i = 0; ; i++)
+                try { new Synth(sServer).GetFile("handshake.txt"); break; }
+                catch (WebException) { if (i == 60) throw; System.Threading.Thread.Sleep(500); }
+            if (!File.Exists("/pico/bin/PicoCommand"))
+            {
+                Directory.CreateDirectory("/pico/bin");
+                Process.Start("ln", "-sf " + sRoot + "stubs/pico/PicoCommand /pico/bin/PicoCommand").WaitForExit();
+            }
+            // the client's copy of the handshake, c:\temp\handshake.txt, is c:/temp/ in its working folder
+            Directory.CreateDirectory(sOut + "c:/temp");
+            Directory.SetCurrentDirectory(sOut);
+            File.WriteAllText(sOut + "top.v", sTop);
+            File.WriteAllText(sOut + "xst.prj", "verilog work top.v\n");
+            RapidHardware oHardware = new RapidHardware();
+            Settings oSettings = new Settings();
+            oSettings.OutputPath = sOut;
+            oSettings.BuildRemote = true;
+            oSettings.BuildServerPath = sServer;
+            oHardware.ReplaceSettings(oSettings);
+            Application.Idle += delegate
+            {
+                foreach (Form oForm in Application.OpenForms)
+                    if (oForm.DialogResult != DialogResult.No)
+                    {
+                        Console.Write("box " + oForm.Text + "\n");
+                        oForm.DialogResult = DialogResult.No;
+                        return;
+                    }
+            };
+            bool bOK = oHardware.Structure.BuildHardware(false);
+            Console.Write(oHardware.Transcript.GetTranscript());
+            return bOK ? 0 : 1;
+        }
+
+        static string Folder(string psName)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rhdl_test_remote_" + psName) + "/";
+        }
+
+        static string Run(string psName, string psJob, string psTools, int piExit)
+        {
+            string sFolder = Folder(psName);
+            if (Directory.Exists(sFolder)) Directory.Delete(sFolder, true);
+            Directory.CreateDirectory(sFolder + "server");
+            return VerilogTests.RunIsolated("buildserver " + psJob + " " + psTools + " " + sFolder, piExit);
+        }
+
+        [Fact]
+        public void WorkerBuildsTheUploadedArchiveAndWritesSuccess()
+        {
+            Assert.Contains("handshake success\n", Run("worker", "worker", sRoot + "stubs/xilinx", 0));
+            Assert.Equal(sTop, File.ReadAllText(Folder("worker") + "server/CFBase.bit"));
+        }
+
+        [Fact]
+        public void DesignBuiltOnTheBuildServerFetchesItsLogsAndBitFile()
+        {
+            string sFolder = Folder("client");
+            Assert.Contains("Building Remotely\nSynthesis Completed\nBitfile Loaded\n", Run("client", "client", sRoot + "stubs/xilinx", 0));
+            Assert.Equal(sTop, File.ReadAllText(sFolder + "client/CFBase.bit"));
+            Assert.Contains("Synthesized CFBase", File.ReadAllText(sFolder + "client/CFBase.srp"));
+            Assert.Equal("ready", File.ReadAllText(sFolder + "server/handshake.txt"));
+        }
+
+        [Fact]
+        public void FailingToolOnTheBuildServerIsReportedByTheClient()
+        {
+            string sTools = Folder("tools");
+            Directory.CreateDirectory(sTools);
+            File.WriteAllText(sTools + "xst", "#!/bin/sh\necho 'ERROR:Xst - top module CFBase not found' > CFBase.srp\n");
+            Process.Start("chmod", "+x " + sTools + "xst").WaitForExit();
+            string sOutput = Run("failing", "client", sTools, 1);
+            Assert.Contains("box Remote Build Hardware\n", sOutput);
+            Assert.Contains("Building Remotely\nFailed running Remote Synthesis\nxst errors:\nERROR:Xst - top module CFBase not found\n", sOutput);
+            Assert.DoesNotContain("Runtime Error", sOutput);
+        }
+    }
+}
