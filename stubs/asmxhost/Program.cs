@@ -1,6 +1,7 @@
 // Stands in for the web server (IIS, or xsp4, which does not start on Debian's Mono 6.8) that
 // hosts the FPGA server's ASMX services: an HttpListener on 127.0.0.1 hands each request to
-// System.Web's own runtime. Usage: mono asmxhost.exe <port> <web app folder>
+// System.Web's own runtime. Usage: mono asmxhost.exe <port> <web app folder> [host name that
+// resolves to 127.0.0.1, for a design that names its server so]
 using System;
 using System.IO;
 using System.Linq;
@@ -15,7 +16,7 @@ class Host : MarshalByRefObject
         string sDir = Path.GetFullPath(args[1]);
         // the runtime loads this type in the app's domain, which looks in the app's bin/
         File.Copy(typeof(Host).Assembly.Location, Path.Combine(sDir, "bin", "asmxhost.exe"), true);
-        ((Host)ApplicationHost.CreateApplicationHost(typeof(Host), "/", sDir)).Run("http://127.0.0.1:" + args[0] + "/");
+        ((Host)ApplicationHost.CreateApplicationHost(typeof(Host), "/", sDir)).Run("http://" + (args.Length > 2 ? args[2] : "127.0.0.1") + ":" + args[0] + "/");
     }
 
     public void Run(string sPrefix)
