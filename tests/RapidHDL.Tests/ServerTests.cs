@@ -126,6 +126,8 @@ namespace RapidHDL.Tests
                 oSource.ValueAsInt = iValue;
                 Console.Write("io " + oView.ValueAsInt + "\n");
             }
+            // What the window's Reset and Step buttons call (the design has no reset line).
+            Console.Write("reset " + oHardware.FPGAInterface.Reset() + " go " + oHardware.SystemInterface.SystemControl.Go(5) + "\n");
             return 0;
         }
 
@@ -142,7 +144,7 @@ namespace RapidHDL.Tests
             string sTranscript = Remote(oServer.Server, "start", 0);
             Assert.Equal(sTop, File.ReadAllText("/pico/bin/cfbase.bit"));
             Assert.Contains("Bitfile Loaded\n", sTranscript);
-            Assert.Contains("io 55\nio 0\nio 10\n", sTranscript);
+            Assert.Contains("io 55\nio 0\nio 10\nreset True go True\n", sTranscript);
         }
 
         [Fact]
