@@ -16,7 +16,7 @@ class Host : MarshalByRefObject
         string sDir = Path.GetFullPath(args[1]);
         // the runtime loads this type in the app's domain, which looks in the app's bin/
         File.Copy(typeof(Host).Assembly.Location, Path.Combine(sDir, "bin", "asmxhost.exe"), true);
-        ((Host)ApplicationHost.CreateApplicationHost(typeof(Host), "/", sDir)).Run("http://" + (args.Length > 2 ? args[2] : "127.0.0.1") + ":" + args[0] + "/");
+        ((Host)ApplicationHost.CreateApplicationHost(typeof(Host), "/", sDir)).Run("http://" + (args.Length > 2 ? args[2].ToLower() : "127.0.0.1") + ":" + args[0] + "/");
     }
 
     public void Run(string sPrefix)

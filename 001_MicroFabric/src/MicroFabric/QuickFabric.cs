@@ -38,8 +38,8 @@ namespace MicroFabric
             
             ContainerBlock.CreateRegister("A",32,true);
             ContainerBlock.CreateRegister("B",32,true);
-            ContainerBlock.CreateALU("ADD",ALUType.ADD,32);
-            ContainerBlock.CreateALU("AND",ALUType.AND,32);
+            ContainerBlock.CreateALU("ADD",ALUType.Add,32);
+            ContainerBlock.CreateALU("AND",ALUType.AndMask,32);
             ContainerBlock.CreateRegister("SR",1,true);
             // Equality test of two 32-bit inputs. Its result is latched into SR, which is exposed
             // as the EQ status for the core's BEQ branch.
@@ -50,14 +50,14 @@ namespace MicroFabric
             // width, so overflow and underflow are not detected.
             ContainerBlock.CreateRAM("STACK",32,12,true);
             ContainerBlock.CreateRegister("SP",6,true);
-            ContainerBlock.CreateALU("SP_INC",ALUType.INC,6);
-            ContainerBlock.CreateALU("SP_DEC",ALUType.DEC,6);
+            ContainerBlock.CreateALU("SP_INC",ALUType.Inc,6);
+            ContainerBlock.CreateALU("SP_DEC",ALUType.Dec,6);
             ContainerBlock.Join("SP","OUT","STACK","ADDRESS");
             ContainerBlock.Join("SP","OUT","SP_INC","IN1");
             ContainerBlock.Join("SP","OUT","SP_DEC","IN1");
 
-            string sROMProgramFile = @"c:\src\rapidhdl\extras\quick_rom.rasm";
-            string sRAMProgramFile = @"c:\src\rapidhdl\extras\quick_ram.rasm";
+            string sROMProgramFile = "001_MicroFabric/extras/quick_rom.rasm";
+            string sRAMProgramFile = "001_MicroFabric/extras/quick_ram.rasm";
   
             oCoreTable = new QuickFabricTable();
             oMicroCore = ContainerBlock.CreateMicroCore("CORE", oCoreTable);
@@ -72,7 +72,7 @@ namespace MicroFabric
 
             ContainerBlock.CreateRegister("C", 32, true);
             ContainerBlock.CreateRegister("PC",iPCWidth, true);
-            ContainerBlock.CreateALU("PC_INC",ALUType.INC, iPCWidth);
+            ContainerBlock.CreateALU("PC_INC",ALUType.Inc, iPCWidth);
 
             ContainerBlock.Join("PROG","CONST","C","IN");
             

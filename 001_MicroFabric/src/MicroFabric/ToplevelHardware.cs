@@ -10,32 +10,31 @@ namespace MicroFabric
     /// </summary>
     public class ToplevelHardware : RapidHardware
     {
-        XMLCore oFabric;
+        QuickFabric oFabric;
 
         public override bool ConfigureSettings()
         {
-            RapidHDL.Settings.XilinxToolsPath = @"D:\Xilinx\11.1\ISE\bin\nt64\";
-            RapidHDL.Settings.XilinxChip = "xc4vlx25-sf363-12";
-            RapidHDL.Settings.OptimizeSpeed = true;
-            RapidHDL.Settings.TopComponentName = "CFBase";
-            RapidHDL.Settings.OutputFormat = StructureTransformType.EDIF;
-            RapidHDL.Settings.SDRAMDataBits = 32;
-            RapidHDL.Settings.SDRAMAddressBits = 24;
-            RapidHDL.Settings.SDRAMBankBits = 4;
-            RapidHDL.Settings.SDRAMMaskBits = 2;
-            RapidHDL.Settings.SkipVerilogGeneration = false;
-            RapidHDL.Settings.UseStart = false;
-            RapidHDL.Settings.BuildHardware = true;
-            RapidHDL.Settings.ForceBuildHardware = true;
-            RapidHDL.Settings.RunFromXilinx = true;
-            RapidHDL.Settings.ClockFrequency = 1;
-            RapidHDL.Settings.UseSDRAM = true;
-            RapidHDL.Settings.BuildRemote = true;
-            RapidHDL.Settings.DisableCheckWellFormed = true;
-            RapidHDL.Settings.UseFIFO = true;
-            RapidHDL.Settings.BuildServerPath = "build-host.example:8080";
+            Settings.XilinxChip = "xc4vlx25-sf363-12";
+            Settings.OptimizeSpeed = true;
+            Settings.TopComponentName = "CFBase";
+            Settings.OutputFormat = StructureTransformType.EDIF;
+            Settings.SDRAMDataBits = 32;
+            Settings.SDRAMAddressBits = 24;
+            Settings.SDRAMBankBits = 4;
+            Settings.SDRAMMaskBits = 2;
+            Settings.SkipVerilogGeneration = false;
+            Settings.UseStart = false;
+            Settings.BuildHardware = true;
+            Settings.ForceBuildHardware = true;
+            Settings.RunFromXilinx = true;
+            Settings.ClockFrequency = 1;
+            Settings.UseSDRAM = true;
+            Settings.BuildRemote = true;
+            Settings.DisableCheckWellFormed = true;
+            Settings.UseFIFO = true;
+            Settings.BuildServerPath = "build-host.example:8080";
             
-            RapidHDL.Settings.RemoteFPGAServer = "PC:3030";
+            Settings.RemoteFPGAServer = "PC:3030";
             return true;
         }
 
@@ -106,10 +105,9 @@ namespace MicroFabric
 
             outputSerializer.OffsetAddress = true;
 
-            // The fabric is loaded from an XML description, and the bus names EQI and EQO used
-            // below must exist in that file.
-            oFabric = new XMLCore(TopLevelComponent, "quick_fabric",
-                            TopLevelComponent.MainClock, TopLevelComponent.MainReset, @"c:\src\rapidhdl\extras\fabric.xml");
+            // The bus names EQI and EQO used below are created in QuickFabric.DefineFabric.
+            oFabric = new QuickFabric(TopLevelComponent, "quick_fabric",
+                            TopLevelComponent.MainClock, TopLevelComponent.MainReset);
 
             oFabric.InputBuses["EQI"].Join(pcToFpgaBuffer.OutputBus);
             oFabric.OutputBuses["EQO"].Join(fpgaToPcBuffer.InputBus);
