@@ -31,13 +31,7 @@ namespace RapidHDL.Tests
             bool bOK = hw.StartRapidHardware();
             Console.Write(hw.Transcript.GetTranscript());
             if (!bOK) return 1;
-            SignalSource oSource = hw.SystemInterface.GetSignalSource("io_test_source");
-            SignalView oView = hw.SystemInterface.GetSignalView(".io_test");
-            foreach (int iValue in new int[] { 55, 0, 10 })
-            {
-                oSource.ValueAsInt = iValue;
-                Console.Write("io " + oView.ValueAsInt + "\n");
-            }
+            PrintIOTest(hw);
             return 0;
         }
 
@@ -87,13 +81,35 @@ namespace RapidHDL.Tests
             return 0;
         }
 
-        internal static string Fresh(string psName)
+        /// <summary>
+        /// Makes PicoCommand reachable where Mono looks for c:\pico\bin\PicoCommand.
+        /// </summary>
+        internal static void LinkPicoCommand()
         {
             if (!File.Exists("/pico/bin/PicoCommand"))
             {
                 Directory.CreateDirectory("/pico/bin");
                 Process.Start("ln", "-sf " + sRoot + "stubs/pico/PicoCommand /pico/bin/PicoCommand").WaitForExit();
             }
+        }
+
+        /// <summary>
+        /// The start-up IO test: writes 55, 0 and 10 to io_test_source and prints what .io_test reads.
+        /// </summary>
+        internal static void PrintIOTest(RapidHardware hw)
+        {
+            SignalSource oSource = hw.SystemInterface.GetSignalSource("io_test_source");
+            SignalView oView = hw.SystemInterface.GetSignalView(".io_test");
+            foreach (int iValue in new int[] { 55, 0, 10 })
+            {
+                oSource.ValueAsInt = iValue;
+                Console.Write("io " + oView.ValueAsInt + "\n");
+            }
+        }
+
+        internal static string Fresh(string psName)
+        {
+            LinkPicoCommand();
             string sOut = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rhdl_test_" + psName);
             if (Directory.Exists(sOut)) Directory.Delete(sOut, true);
             return sOut;

@@ -27,11 +27,7 @@ namespace RapidHDL.Tests
         {
             string sOut = AppDomain.CurrentDomain.BaseDirectory, sCwd = Directory.GetCurrentDirectory();
             string sRoot = Path.GetFullPath(Path.Combine(sOut, "../../../../../"));
-            if (!File.Exists("/pico/bin/PicoCommand"))
-            {
-                Directory.CreateDirectory("/pico/bin");
-                Process.Start("ln", "-sf " + sRoot + "stubs/pico/PicoCommand /pico/bin/PicoCommand").WaitForExit();
-            }
+            FpgaTests.LinkPicoCommand();
             File.WriteAllText(Path.Combine(sOut, "CFBase.bit"), "panel");
             XilinxTools.UploadBitFile(sOut, "CFBase");
 

@@ -48,11 +48,7 @@ namespace RapidHDL.Tests
             for (int i = 0; ; i++)
                 try { new Synth(sServer).GetFile("handshake.txt"); break; }
                 catch (WebException) { if (i == 60) throw; System.Threading.Thread.Sleep(500); }
-            if (!File.Exists("/pico/bin/PicoCommand"))
-            {
-                Directory.CreateDirectory("/pico/bin");
-                Process.Start("ln", "-sf " + sRoot + "stubs/pico/PicoCommand /pico/bin/PicoCommand").WaitForExit();
-            }
+            FpgaTests.LinkPicoCommand();
             // the client's copy of the handshake, c:\temp\handshake.txt, is c:/temp/ in its working folder
             Directory.CreateDirectory(sOut + "c:/temp");
             Directory.SetCurrentDirectory(sOut);

@@ -21,11 +21,7 @@ namespace RapidHDL.Tests
         {
             Root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Root + "RapidHDL.sln")) Root = Path.GetDirectoryName(Root.TrimEnd('/')) + "/";
-            if (!File.Exists("/pico/bin/PicoCommand"))
-            {
-                Directory.CreateDirectory("/pico/bin");
-                Process.Start("ln", "-sf " + Root + "stubs/pico/PicoCommand /pico/bin/PicoCommand").WaitForExit();
-            }
+            FpgaTests.LinkPicoCommand();
             string sWeb = Root + "004_RapidHDL/web";
             AppFolder = Path.Combine(Path.GetTempPath(), "fpgaserver" + Guid.NewGuid().ToString("N"));
             foreach (string s in Directory.GetFiles(sWeb, "*", SearchOption.AllDirectories))
@@ -119,13 +115,7 @@ namespace RapidHDL.Tests
             bool bOK = (!pbStart || oHardware.StartRapidHardware()) && oHardware.Structure.BuildHardware(false);
             Console.Write(oHardware.Transcript.GetTranscript());
             if (!bOK) return 1;
-            SignalSource oSource = oHardware.SystemInterface.GetSignalSource("io_test_source");
-            SignalView oView = oHardware.SystemInterface.GetSignalView(".io_test");
-            foreach (int iValue in new int[] { 55, 0, 10 })
-            {
-                oSource.ValueAsInt = iValue;
-                Console.Write("io " + oView.ValueAsInt + "\n");
-            }
+            FpgaTests.PrintIOTest(oHardware);
             // What the window's Reset and Step buttons call (the design has no reset line).
             Console.Write("reset " + oHardware.FPGAInterface.Reset() + " go " + oHardware.SystemInterface.SystemControl.Go(5) + "\n");
             return 0;
