@@ -59,7 +59,7 @@ namespace RapidHDL
             oCmp.InputNodes[0].NodeState = NodeState.High;
             oCmp.InputNodes[1].NodeState = NodeState.Low;
             oCmp.InputNodes[2].NodeState = NodeState.Low;
-            poClock.DoClock(1);
+            poClock.DoClock(1.0);
             if (oCmp.OutputNodes[0].NodeState != NodeState.Low)
                 return sTestName;
 
@@ -72,8 +72,7 @@ namespace RapidHDL
             //| 111 = 1
             sTestName = "111 = 1";
             oCmp.InputNodes[1].NodeState = NodeState.High;
-            // This case clocks the component's own simulation clock, not the clock passed in.
-            this.RapidHardware.Simulation.Clock.DoClock(1);
+            poClock.DoClock(1);
             if (oCmp.OutputNodes[0].NodeState != NodeState.High)
                 return sTestName;
             //| x11 = x
@@ -92,20 +91,20 @@ namespace RapidHDL
             if (oCmp.OutputNodes[0].NodeState != NodeState.Low)
                 return sTestName;
 
-            // With a delay of 2, three cycles let the output settle to 1; after one more cycle
-            // with a low input the output must still read 1 because the change has not propagated.
+            // With a delay of 2 seconds, three seconds let the output settle to 1; after one more
+            // second with a low input the output must still read 1 because the change has not propagated.
             sTestName = "111 combinational delay 2 sec, run 3 sec";				//delay test
             oCmp.CombinationalDelay = 2;
             oCmp.InputNodes[0].NodeState = NodeState.High;
             oCmp.InputNodes[1].NodeState = NodeState.High;
             oCmp.InputNodes[2].NodeState = NodeState.High;
-            poClock.DoClock(3);
+            poClock.DoClock(3.0);
             if (oCmp.OutputNodes[0].NodeState != NodeState.High)
                 return sTestName;
 
             sTestName = "110 combinational delay 2 sec, run 1 sec";				//delay test
             oCmp.InputNodes[2].NodeState = NodeState.Low;
-            poClock.DoClock(1);
+            poClock.DoClock(1.0);
 
             if (oCmp.OutputNodes[0].NodeState != NodeState.High)
                 return sTestName;

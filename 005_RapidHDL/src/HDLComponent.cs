@@ -56,7 +56,12 @@ namespace RapidHDL
                     case NodeFlowType.Sink:
                     case NodeFlowType.Passthrough:
                         {
+                            // Like a simulated write, a stable net is destabilized and stabilized
+                            // again so the parts it drives are recalculated.
+                            bool bStable = Net.SimulationStateOutput == SimulationState.Stable;
+                            if (bStable) Net.SimulationDestabilizeNet();
                             Net.NodeState = value;
+                            if (bStable) Net.SimulationStabilizeNet();
                             break;
                         }
                     case NodeFlowType.Source:

@@ -101,7 +101,7 @@ namespace RapidHDL
             oNorGate.InputNodes[0].NodeState = NodeState.Low;
             oNorGate.InputNodes[1].NodeState = NodeState.Low;
             oNorGate.InputNodes[2].NodeState = NodeState.Low;
-            RapidHardware.Simulation.Clock.DoClock(1);
+            poClock.DoClock(1);
             if (oNorGate.OutputNodes[0].NodeState != NodeState.High) return sStatus;
 
             sStatus = "x11 = 0";
@@ -117,7 +117,7 @@ namespace RapidHDL
             oNorGate.InputNodes[1].NodeState = NodeState.Low;
             oNorGate.InputNodes[2].NodeState = NodeState.Low;
             poClock.DoClock(1);
-            if (oNorGate.OutputNodes[0].NodeState != NodeState.Low) return sStatus;
+            if (oNorGate.OutputNodes[0].NodeState != NodeState.Undefined) return sStatus;
 
             return "";
         }

@@ -56,8 +56,7 @@ namespace RapidHDL
 			if (oTestComponent.OutputNodes.NodeVectorAsString != "110")
 				return sErrorMessage;
 
-			// The label reads "000 = 111", but the case drives 111 and expects 000.
-			sErrorMessage = "000 = 111";
+			sErrorMessage = "111 = 000";
 			oTestComponent.InputNodes.NodeVectorAsString = "111";
 			poClock.DoClock(1);
 

@@ -67,13 +67,10 @@ namespace RapidHDL
             oOr.InputNodes[0].NodeState = NodeState.Low;
             oOr.InputNodes[1].NodeState = NodeState.Low;
             oOr.InputNodes[2].NodeState = NodeState.Low;
-            // This step clocks the simulation clock, not poClock.
-            this.RapidHardware.Simulation.Clock.DoClock(1.0);
+            poClock.DoClock(1.0);
             if (oOr.OutputNodes[0].NodeState != NodeState.Low) return s;
 
-            // The label says x11, but the inputs at this point are 0,0,X, so the expected output
-            // is Undefined.
-            s = "x11 = x";
+            s = "x00 = x";
             oOr.InputNodes[2].NodeState = NodeState.Undefined;
             poClock.DoClock(1.0);
             if (oOr.OutputNodes[0].NodeState != NodeState.Undefined) return s;

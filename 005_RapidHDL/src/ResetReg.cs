@@ -79,19 +79,19 @@ namespace RapidHDL
             NodeVector nvInputs = poTestComponent.ParentComponent.GetNodeVector(".data_i");
             NodeVector nvReset = poTestComponent.ParentComponent.GetNodeVector(".reset");
 
-            nvReset.NodeVectorAsString = "1";
-            nvInputs.NodeVectorAsString = "111";
+            nvReset.SimulatedNodeVectorAsString = "1";
+            nvInputs.SimulatedNodeVectorAsString = "111";
             // Each step runs 4.0 time units, enough for at least one clock edge so the register
             // captures its input.
             poClock.DoClock(4.0);
             if (oResetReg.OutputNodes.ToString() != "101") return "fail reset test";
 
-            nvReset.NodeVectorAsString = "0";
-            nvInputs.NodeVectorAsString = "111";
+            nvReset.SimulatedNodeVectorAsString = "0";
+            nvInputs.SimulatedNodeVectorAsString = "111";
             poClock.DoClock(4.0);
             if (oResetReg.OutputNodes.ToString() != "111") return "fail 111";
-            nvReset.NodeVectorAsString = "0";
-            nvInputs.NodeVectorAsString = "100";
+            nvReset.SimulatedNodeVectorAsString = "0";
+            nvInputs.SimulatedNodeVectorAsString = "100";
             poClock.DoClock(4.0);
             if (oResetReg.OutputNodes.ToString() != "100") return "fail 100";
 

@@ -185,7 +185,7 @@ namespace RapidHDL
             return sm; // required to get GenerateStructure called
         }
         /// <summary>
-        /// Each DoClock(2) step after reset is expected to advance exactly one state.
+        /// Each DoClock(1) step (one clock cycle) after reset is expected to advance exactly one state.
         /// </summary>
         protected override String TestComponent(Clock poClock, Component poTestComponent, String psTestName)
         {
@@ -232,7 +232,7 @@ namespace RapidHDL
             stm.DebugDump(0);
             nvSelA.SimulatedNodeVectorAsString = "1";
             stm.DebugDump(0);
-            poClock.DoClock(2);
+            poClock.DoClock(1);
             s = amCurrentState.OutputNodes.ToString();
             System.Console.WriteLine("CurrentState " + s);
 
@@ -240,7 +240,7 @@ namespace RapidHDL
                 return "failed move B - " + s;
 
             stm.DebugDump(0);
-            poClock.DoClock(2);
+            poClock.DoClock(1);
             s = amCurrentState.OutputNodes.ToString();
             System.Console.WriteLine("CurrentState " + s);
 
@@ -248,14 +248,14 @@ namespace RapidHDL
                 return "failed move C - " + s;
 
             stm.DebugDump(0);
-            poClock.DoClock(2);
+            poClock.DoClock(1);
             s = amCurrentState.OutputNodes.ToString();
             System.Console.WriteLine("CurrentState " + s);
 
             if(sD.StateCurrentNodes.ToString()!="1")
                 return "failed move D - " + s;
 
-            poClock.DoClock(2);
+            poClock.DoClock(1);
             s = amCurrentState.OutputNodes.ToString();
             System.Console.WriteLine("CurrentState " + s);
 
@@ -264,7 +264,7 @@ namespace RapidHDL
 
             // sel_a is still 1, so the machine leaves state_a for state_b.
             nvSelB.SimulatedNodeVectorAsString = "0";
-            poClock.DoClock(2);
+            poClock.DoClock(1);
             s = amCurrentState.OutputNodes.ToString();
             System.Console.WriteLine("CurrentState " + s);
 
@@ -272,7 +272,7 @@ namespace RapidHDL
                 return "failed move B - " + s;
 
             nvSelA.SimulatedNodeVectorAsString = "0";
-            poClock.DoClock(2);
+            poClock.DoClock(1);
             s = amCurrentState.OutputNodes.ToString();
             System.Console.WriteLine("CurrentState " + s);
 
@@ -281,14 +281,14 @@ namespace RapidHDL
 
             // sel_b is now 0, so state_c goes to state_e.
             nvSelA.SimulatedNodeVectorAsString = "0";
-            poClock.DoClock(2);
+            poClock.DoClock(1);
             s = amCurrentState.OutputNodes.ToString();
             System.Console.WriteLine("CurrentState " + s);
 
             if (sE.StateCurrentNodes.ToString() != "1")
                 return "failed move E - " + s;
 
-            poClock.DoClock(2);
+            poClock.DoClock(1);
             s = amCurrentState.OutputNodes.ToString();
             System.Console.WriteLine("CurrentState " + s);
 

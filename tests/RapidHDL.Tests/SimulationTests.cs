@@ -30,6 +30,39 @@ namespace RapidHDL.Tests
         }
     }
 
+    /// <summary>
+    /// A NOT whose self-test expects its input back: a test with a wrong expectation.
+    /// </summary>
+    class WrongNot : Not
+    {
+        public WrongNot(Component poParent, string psName) : base(poParent, psName) { }
+
+        protected override string TestComponent(Clock poClock, Component poTestComponent, string psTestName)
+        {
+            Not oNot = (Not)poTestComponent;
+            oNot.InputNodes[0].NodeState = NodeState.Low;
+            poClock.DoClock(1);
+            return oNot.OutputNodes[0].NodeState == NodeState.Low ? "" : "0 = 0";
+        }
+    }
+
+    /// <summary>
+    /// ShiftDesign with an OR and a NOT gate, and optionally a WrongNot.
+    /// </summary>
+    class GateDesign : ShiftDesign
+    {
+        public bool WrongTest;
+
+        public override bool GenerateStructure(TopLevelComponent top)
+        {
+            base.GenerateStructure(top);
+            SystemInterface.AddSignalView("or", top.MainReset | !top.MainReset);
+            if (WrongTest)
+                new WrongNot(top, "wrong").InputNodes.Join(top.MainReset);
+            return true;
+        }
+    }
+
     public class SimulationTests
     {
         [Fact]
@@ -66,16 +99,18 @@ namespace RapidHDL.Tests
         }
 
         [Fact]
-        public void QueuedComponentTestsRunAtStart()
+        public void QueuedComponentTestsPassOnCorrectPartsAndAWrongExpectationStopsTheStart()
         {
-            ShiftDesign hw = new ShiftDesign();
-            hw.Simulation.AddComponentTest("self", "r1");
+            GateDesign hw = new GateDesign();
+            hw.Simulation.AddComponentTest("reg", "r2");
+            hw.Simulation.AddComponentTest("all", "ALL");
             Assert.True(hw.StartRapidHardware(), hw.Transcript.GetTranscript());
 
-            hw = new ShiftDesign();
-            hw.Simulation.AddComponentTest("self", "ALL");
+            hw = new GateDesign();
+            hw.WrongTest = true;
+            hw.Simulation.AddComponentTest("all", "ALL");
             Assert.False(hw.StartRapidHardware());
-            Assert.Contains("failed test 'self'", hw.Transcript.GetTranscript());
+            Assert.Contains("failed test 'all' and returned '0 = 0'", hw.Transcript.GetTranscript());
         }
 
         [Fact]
