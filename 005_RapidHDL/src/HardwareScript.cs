@@ -107,7 +107,7 @@ namespace RapidHDL
             dicScript.Add(ddLoop, poCommand);
         }
         /// <summary>
-        /// Writes TEST_BENCH.v plus a .scr file list and a msim.do command file; piIdx above 1 adds
+        /// Writes TEST_BENCH.v plus a .scr file list and a msim.do command file; piIdx above 0 adds
         /// a suffix so several scripts do not overwrite each other.
         /// </summary>
         public void WriteVerilogTestBench(int piIdx)
@@ -123,9 +123,9 @@ namespace RapidHDL
             if (oRapidHardware.Settings.UseFIFO || (oRapidHardware.Settings.UseSDRAM) || (oRapidHardware.Settings.UseTestBus))
                 return; // can't simulate so don't bother
 
-            // Index 1 or below keeps the bare name; index 3 gives TEST_BENCH_3.
+            // Index 0 keeps the bare name; index 3 gives TEST_BENCH_3.
             String sTestBenchName = "TEST_BENCH";
-            if (piIdx > 1)
+            if (piIdx > 0)
                 sTestBenchName = sTestBenchName + "_" + piIdx.ToString();
             oScript.NewFile(sTestBenchName + ".v");
             // The script delays are fractions of a half clock, so they need a precision finer
@@ -272,13 +272,15 @@ namespace RapidHDL
                     double dTest = dClockDelta * 2;
                     sTimer = "#" + dTest.ToString() + " ";
                 }
-                dPriorClock = kvp.Key;
                 HWScriptCommand oScriptCommand = (HWScriptCommand)kvp.Value;
                 String sResult = oScriptCommand.ToVerilog();
                 // Commands with no Verilog form return an empty string and are left out of the
-                // bench.
+                // bench; their delay goes to the next line written.
                 if (sResult != "")
+                {
                     oScript.WriteLine(sTimer + sResult + ";", 1);
+                    dPriorClock = kvp.Key;
+                }
             }
 
 
@@ -319,20 +321,20 @@ namespace RapidHDL
             oScript.CloseFile();
         }
         /// <summary>
-        /// Only writes the file list for a synthesized netlist; the list names TEST_BENCH.v
-        /// unsuffixed whatever piIdx is.
+        /// Only writes the file list for a synthesized netlist; the list names this script's own
+        /// bench (TEST_BENCH.v, or TEST_BENCH_2.v for piIdx 2).
         /// </summary>
         public void WriteSynthesisVerilogTestBench(int piIdx)
         {
             String sTestBenchName = "TEST_BENCH_SYNTH";
-            if (piIdx > 1)
+            if (piIdx > 0)
                 sTestBenchName = sTestBenchName + "_" + piIdx.ToString();
 
             ScriptHelper oScript = new ScriptHelper(oRapidHardware);
             oScript.NewFile(sTestBenchName + ".scr");
             oScript.WriteLine("adk.v");
             oScript.WriteLine("TOP_SYNTH.v");
-            oScript.WriteLine("TEST_BENCH.v");
+            oScript.WriteLine(sTestBenchName.Replace("_SYNTH", "") + ".v");
             oScript.CloseFile();
         }
         /// <summary>
@@ -342,7 +344,7 @@ namespace RapidHDL
         public String SimulateVerilogTestBench(int piIdx)
         {
             String sTestBenchName = "TEST_BENCH";
-            if (piIdx > 1)
+            if (piIdx > 0)
                 sTestBenchName = sTestBenchName + "_" +piIdx.ToString();
             String sResult = XilinxTools.LaunchIcarusSim(oRapidHardware.Settings.IcarusPath, oRapidHardware.Settings.OutputPath, sTestBenchName);
             if (sResult != "")
@@ -352,7 +354,7 @@ namespace RapidHDL
         public String SimulateSynthesisVerilogTestBench(int piIdx)
         {
             String sTestBenchName = "TEST_BENCH_SYNTH";
-            if (piIdx > 1)
+            if (piIdx > 0)
                 sTestBenchName = sTestBenchName + "_" + piIdx.ToString();
             String sResult = XilinxTools.LaunchIcarusSim(oRapidHardware.Settings.IcarusPath, oRapidHardware.Settings.OutputPath, sTestBenchName);
             if (sResult != "")
@@ -458,7 +460,7 @@ namespace RapidHDL
                 return; // can't simulate so don't bother
 
             String sTestBenchName = "mta";
-            if (piIdx > 1)
+            if (piIdx > 0)
                 sTestBenchName = sTestBenchName + "_" + piIdx.ToString();
 
             oScript.NewFile(sTestBenchName + ".do");
@@ -503,7 +505,7 @@ namespace RapidHDL
             }
 
             sTestBenchName = "mta_rom";
-            if (piIdx > 1)
+            if (piIdx > 0)
                 sTestBenchName = sTestBenchName + "_" + piIdx.ToString();
             oScript.WriteLine("run -tvend -dc " + sTestBenchName + ".tv");
             oScript.CloseFile();
@@ -623,7 +625,7 @@ namespace RapidHDL
             TextFile.ConvertToUnix(oRapidHardware.Settings.OutputPath + sTestBenchName + ".tv");
 
             sTestBenchName = "mta";
-            if (piIdx > 1)
+            if (piIdx > 0)
                 sTestBenchName = sTestBenchName + "_" + piIdx.ToString();
 
             TextFile.ConvertToUnix(oRapidHardware.Settings.OutputPath + sTestBenchName + ".do");

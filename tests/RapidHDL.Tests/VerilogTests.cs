@@ -9,7 +9,8 @@ namespace RapidHDL.Tests
     /// <summary>
     /// A pin-framed register: source d through a resettable register to view View. With Job ""
     /// it has no script, so SimulateVerilog only writes the Verilog; "sim" adds a script setting d
-    /// at clock 1 and expecting Expect at clock 2, run in Icarus; "asic" adds the Leonardo flow.
+    /// at clock 1 and expecting Expect at clock 2, and a second script that pauses before it sets
+    /// and checks d, run in Icarus; "asic" adds the Leonardo flow.
     /// The paths point at this checkout's extras and stubs.
     /// </summary>
     class VerilogDesign : PadFrame
@@ -56,6 +57,10 @@ namespace RapidHDL.Tests
             HardwareScript oScript = HardwareScripts.NewScript("reg");
             oScript.SignalOut(1, "d", "0101");
             oScript.SignalCheck(2, View, Expect);
+            oScript = HardwareScripts.NewScript("pause");
+            oScript.Pause(3);
+            oScript.SignalOut(5, "d", "0011");
+            oScript.SignalCheck(5, View, "0011");
             return true;
         }
 
@@ -150,7 +155,7 @@ namespace RapidHDL.Tests
 
         [Theory]
         [InlineData("0101", "q", 0, "Verilog Simulation Complete")]
-        [InlineData("0110", "q", 1, "ERROR:2,q = 0101, expecting 4'b0110")]
+        [InlineData("0110", "q", 1, "Simulation Failed for TEST_BENCH\nVCD info: dumpfile TEST_BENCH.vcd opened for output.\nERROR:2,q = 0101, expecting 4'b0110")]
         [InlineData("0101", "and", 1, "TOP.v:5: syntax error")]
         public void TestBenchRunsInIcarusAndItsResultReachesTheTranscript(string psExpect, string psView, int piExit, string psText)
         {
@@ -163,6 +168,7 @@ namespace RapidHDL.Tests
             string sOut = Fresh("asic");
             Assert.Contains("Completed ASIC Synthesis\nVerilog Post-Synthesis Simulation Started\nVerilog Post-Synthesis Simulation Complete", RunIsolated("asic 0101 q " + sOut, 0));
             Assert.Contains("module TOP(", File.ReadAllText(Path.Combine(sOut, "TOP_SYNTH.v")));
+            Assert.Contains("TEST_BENCH_1.v", File.ReadAllText(Path.Combine(sOut, "TEST_BENCH_SYNTH_1.scr")));
         }
     }
 }
