@@ -30,11 +30,10 @@ namespace SNNHardwareInterface
 
         public override void DefineFabric()
         {
-            // The program files ship in 002_SNNHardwareInterface/asm/ and, like the settings'
-            // folders, are found from the working folder (the checkout). SNN.rasm is the program
-            // ROM (0-699), ROM.rasm the 10 words of program RAM that LoadRAM writes.
-            const string LROMFile = "002_SNNHardwareInterface/asm/SNN.rasm";
-            const string LRAMFile = "002_SNNHardwareInterface/asm/ROM.rasm";
+            // Both program files ship in 002_SNNHardwareInterface/asm/ and, like the settings'
+            // folders, are found from the working folder (the checkout).
+            const string LROMFile = "002_SNNHardwareInterface/asm/ROM.rasm";
+            const string LRAMFile = "002_SNNHardwareInterface/asm/SNN.rasm";
             // -------------------------------------------------------------------------
             // Existence
             // -------------------------------------------------------------------------
@@ -57,7 +56,7 @@ namespace SNNHardwareInterface
             // The PC, CONST and IR widths are read back from this block instead of being fixed
             // here. Registers and ALUs that size themselves from them must therefore be created
             // after it.
-            oProgram = ContainerBlock.CreateProgramROMRAM("PROG", oTable, LROMFile, LRAMFile, 700, 10, 32);
+            oProgram = ContainerBlock.CreateProgramROMRAM("PROG", oTable, LRAMFile, LROMFile, 700, 10, 32);
             
             iPCWidth = oProgram.Inputs["PC"].Width;
             iConstWidth = oProgram.Outputs["CONST"].Width;

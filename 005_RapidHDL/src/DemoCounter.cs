@@ -5,7 +5,7 @@ namespace RapidHDL
 {
     /// <summary>
     /// Demo application: one counter driven by the main clock, exposed to the host for control and
-    /// viewing, with an optional SDRAM interface and a scripted count check.
+    /// viewing, with a scripted count check.
     /// </summary>
     public class DemoCounter : RapidHardware
     {

@@ -82,8 +82,8 @@ namespace RapidHDL
 			ComponentTests.Add(oComponentTest);
 		} 
 		/// <summary>
-		/// Runs the queued tests in the order they were added and returns one result line per test;
-		/// with no tests it returns an empty string.
+		/// Runs the queued tests in the order they were added and returns one result line per
+		/// failing test; when all pass, or with no tests, it returns an empty string.
 		/// </summary>
 		public string TestComponents()
 		{

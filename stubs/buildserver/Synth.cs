@@ -7,7 +7,6 @@ using System.IO;
 using System.Text;
 using System.Web;
 using System.Web.Services;
-using RapidHDL;
 
 namespace BuildServer
 {
@@ -31,15 +30,6 @@ namespace BuildServer
                 Process.Start(new ProcessStartInfo("mono", "\"" + HttpRuntime.BinDirectory + "RHDLSynthOnly.exe\"") { WorkingDirectory = sFolder, UseShellExecute = false });
             if (sStatus == "done")
                 File.WriteAllText(sFolder + filename, "ready");
-        }
-
-        /// <summary>Unpacks v.o.tar.gz and builds it in the folder at once, as the worker does.</summary>
-        [WebMethod]
-        public string SynthXilinx(string psTopComponentName, string psXilinxChip, bool pbOptimizeSpeed, string psUCF)
-        {
-            Directory.SetCurrentDirectory(sFolder);
-            XilinxTools.UnpackUploadedDirectory(sFolder, "v");
-            return XilinxTools.LaunchXilinxBuild("", sFolder, psTopComponentName, psXilinxChip, pbOptimizeSpeed, psUCF);
         }
     }
 }

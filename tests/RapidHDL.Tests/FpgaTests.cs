@@ -20,38 +20,18 @@ namespace RapidHDL.Tests
         static readonly string sRoot = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../"));
 
         /// <summary>
-        /// Starts the Workbench's default design with the Workbench's settings, the stand-in tools
-        /// ("" or a folder whose xst fails) and output to psOut; then runs the start-up IO test.
+        /// Opens the Workbench's window on the stand-ins and clicks through it, printing what it
+        /// shows: Step 5, Clock on and off, core_IR set to 5 from the grid and the view read from
+        /// the card, Status (its message box), Build Hardware (psDrop: "" or a Verilog file of the
+        /// design deleted first, so the stand-in xst can't read it), Reset.
         /// </summary>
-        internal static int WorkbenchJob(string psTools, string psOut)
-        {
-            Workbench oWorkbench = Bench(psTools, psOut);
-            RapidHardware hw = oWorkbench["default"];
-            hw.ReplaceSettings(oWorkbench.Settings);
-            bool bOK = hw.StartRapidHardware();
-            Console.Write(hw.Transcript.GetTranscript());
-            if (!bOK) return 1;
-            PrintIOTest(hw);
-            return 0;
-        }
-
-        static Workbench Bench(string psTools, string psOut)
+        internal static int WindowJob(string psDrop, string psOut)
         {
             Workbench oWorkbench = new Workbench();
             oWorkbench.Settings.OutputPath = psOut + "\\";
             oWorkbench.Settings.InterfaceSourcePath = sRoot + "extras\\hdl\\pico\\";
-            oWorkbench.Settings.XilinxToolsPath = psTools == "" ? sRoot + "stubs\\xilinx\\" : psTools;
-            return oWorkbench;
-        }
-
-        /// <summary>
-        /// Opens the Workbench's window on the stand-ins and clicks through it, printing what it
-        /// shows: Step 5, Clock on and off, core_IR set to 5 from the grid and the view read from
-        /// the card, Status (its message box), Build Hardware with psTools ("" the stand-ins), Reset.
-        /// </summary>
-        internal static int WindowJob(string psTools, string psOut)
-        {
-            GuiTests.RunWorkbench(Bench("", psOut), delegate (Form poForm)
+            oWorkbench.Settings.XilinxToolsPath = sRoot + "stubs\\xilinx\\";
+            GuiTests.RunWorkbench(oWorkbench, delegate (Form poForm)
             {
                 FSignals oForm = (FSignals)poForm;
                 ChipClock oChip = GuiTests.Get<ChipClock>(oForm, "ctlChip");
@@ -70,7 +50,7 @@ namespace RapidHDL.Tests
                 Console.Write(GuiTests.Node(oForm, "Signal Views", ".TEST_BUS_READ_I").Text + "\n");
                 GuiTests.Click(oChip, "cmdStatus");
                 Show("cmdStatus");
-                if (psTools != "") oChip.RapidHardware.Settings.XilinxToolsPath = psTools;
+                if (psDrop != "") File.Delete(Path.Combine(psOut, psDrop));
                 GuiTests.Click(oChip, "cmdBuildHardware");
                 Show("cmdBuildHardware");
                 Show("cmdStatus");
@@ -116,52 +96,24 @@ namespace RapidHDL.Tests
         }
 
         [Fact]
-        public void WorkbenchBuildsLoadsAndRunsOnTheCard()
-        {
-            string sOut = Fresh("workbench");
-            string sTranscript = VerilogTests.RunIsolated("workbench \"\" " + sOut, 0);
-            Assert.Contains("Hardware Generation Complete\nSynthesis Completed\nBitfile Loaded\n", sTranscript);
-            Assert.Contains("io 55\nio 0\nio 10\n", sTranscript);
-            Assert.True(File.Exists("/pico/bin/cfbase.bit"));
-        }
-
-        [Fact]
-        public void FailingToolStopsTheBuild()
-        {
-            string sOut = Fresh("failing");
-            string sTranscript = VerilogTests.RunIsolated("workbench " + FailingTools() + " " + sOut, 1);
-            Assert.Contains("xst errors:\nERROR:Xst - top module CFBase not found", sTranscript);
-            Assert.False(File.Exists(Path.Combine(sOut, "CFBase.ngd")));
-        }
-
-        /// <summary>The stand-in tools with an xst that fails.</summary>
-        static string FailingTools()
-        {
-            string sTools = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rhdl_test_tools/");
-            Directory.CreateDirectory(sTools);
-            foreach (string sTool in new string[] { "ise.exe", "ngdbuild", "map", "par", "bitgen" })
-                File.Copy(sRoot + "stubs/xilinx/" + sTool, sTools + sTool, true);
-            File.WriteAllText(sTools + "xst", "#!/bin/sh\necho 'ERROR:Xst - top module CFBase not found' > CFBase.srp\n");
-            Process.Start("chmod", "+x " + sTools + "xst").WaitForExit();
-            return sTools;
-        }
-
-        [Fact]
         public void WindowStepsClocksWritesAndReadsTheCardShowsStatusRebuildsAndResets()
         {
             string sOutput = VerilogTests.RunIsolated("window \"\" " + Fresh("window"), 0);
-            Assert.Contains("lblClock 5\ncmdClock Clock - On\ncmdClock Clock - Off\n.TEST_BUS_READ_I    |     0005\nbox Starting Rapid Hardware\n", sOutput);
+            Assert.Contains("lblClock 5\ncmdClock Clock - On\ncmdClock Clock - Off\n.TEST_BUS_READ_I    |     0005\nbox Starting Rapid Hardware\nHardware Generation Complete\nSynthesis Completed\nBitfile Loaded\n", sOutput);
             Assert.Contains("STARTUP IO Test Complete\nSTARTUP IO Test Complete\ncmdStatus Status - OK\n", sOutput);
             Assert.Contains("cmdBuildHardware Hardware Build Complete\ncmdStatus Status - OK\nlblClock 0\n", sOutput);
             Assert.Contains("STARTUP IO Test Complete\nSynthesis Completed\nBitfile Loaded\nSTARTUP IO Test Complete\n", sOutput);
+            Assert.True(File.Exists("/pico/bin/cfbase.bit"));
         }
 
         [Fact]
         public void FailingBuildInTheWindowReportsHardwareError()
         {
-            string sOutput = VerilogTests.RunIsolated("window " + FailingTools() + " " + Fresh("window_failing"), 0);
+            string sOut = Fresh("window_failing");
+            string sOutput = VerilogTests.RunIsolated("window rhdl_AndGate.v " + sOut, 0);
             Assert.Contains("cmdBuildHardware Hardware Build Not Ready\ncmdStatus Hardware Error\n", sOutput);
-            Assert.Contains("Failed running Synthesis\nxst errors:\nERROR:Xst - top module CFBase not found\n", sOutput);
+            Assert.Contains("Failed running Synthesis\nxst errors:\nERROR:Xst - cannot read " + sOut + "/xst.prj rhdl_AndGate.v\n", sOutput);
+            Assert.False(File.Exists(Path.Combine(sOut, "CFBase.ngd")));
         }
     }
 }

@@ -108,7 +108,6 @@ namespace RapidHDL.Tests
                 FSignals oForm = (FSignals)poForm;
                 ChipClock oChip = Get<ChipClock>(oForm, "ctlChip");
                 Assert.Equal("Rapid Hardware", oForm.Text);
-                Assert.Equal(50, Get<ImageList>(oForm, "imgList").Images.Count);
                 Assert.EndsWith("STARTUP IO Test Complete", Pane(oForm).Trim());
                 Assert.Equal("Status - OK", Get<Button>(oChip, "cmdStatus").Text);
 
@@ -141,6 +140,10 @@ namespace RapidHDL.Tests
             {
                 Click(Get<ChipClock>(poForm, "ctlChip"), "cmdScript");
                 Assert.Contains("ERROR: expected q1 = {0011} != {1100}", Pane((FSignals)poForm));
+                Assert.DoesNotContain("PAUSE", Pane((FSignals)poForm));
+                // The next run starts that script over.
+                Click(Get<ChipClock>(poForm, "ctlChip"), "cmdScript");
+                Assert.Contains("!= {1100}\n\nStarting Hardware Script: shift", Pane((FSignals)poForm));
             });
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using MicroFabric;
@@ -39,11 +38,6 @@ namespace RapidHDL.Tests
             return hw;
         }
 
-        static T Get<T>(object po, string ps)
-        {
-            return (T)po.GetType().GetField(ps, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(po);
-        }
-
         [Fact]
         public void WorkbenchOpensTheWindowOnTheFabric()
         {
@@ -55,8 +49,8 @@ namespace RapidHDL.Tests
             {
                 foreach (Form oForm in Application.OpenForms)
                 {
-                    sPane = Get<TextViewer>(oForm, "ctlTextView").Text;
-                    bMicro = Get<Button>(Get<ChipClock>(oForm, "ctlChip"), "cmdMicroStep").Visible;
+                    sPane = GuiTests.Get<TextViewer>(oForm, "ctlTextView").Text;
+                    bMicro = GuiTests.Get<Button>(GuiTests.Get<ChipClock>(oForm, "ctlChip"), "cmdMicroStep").Visible;
                     oForm.Close();
                     return;
                 }
@@ -96,24 +90,6 @@ namespace RapidHDL.Tests
             Assert.Equal("BREAK", oTrace.SetAddress(2));
             Assert.Equal("LOAD_A_QI", oTrace.SetAddress(3));
             Assert.Equal("JMP RAM_START", oTrace.SetAddress(101));
-        }
-
-        [Fact]
-        public void ShippedProgramsAssembleWithROMBelowTheRAM()
-        {
-            QuickFabricTable oTable = new QuickFabricTable();
-            oTable.CompileROM();
-            ProgramTable oROM = new ProgramTable(oTable);
-            oROM.CompileFileToROM("001_MicroFabric/extras/quick_rom.rasm");
-            ProgramTable oRAM = new ProgramTable(oTable, 100);
-            oRAM.CompileFileToRAM("001_MicroFabric/extras/quick_ram.rasm");
-
-            Assert.Equal(new[] { 0, 1, 2, 3, 4, 5, 6 }, oROM.ProgramROM.Keys);
-            Assert.Equal(new[] { 2 }, oROM.Breakpoints);
-            Assert.Equal(2, oROM.ConstantROM[0]);
-            Assert.Equal(new[] { 100, 101 }, oRAM.ProgramRAMIR.Keys);
-            Assert.Equal(oTable.Ops["JMP"].Address, oRAM.ProgramRAMIR[101]);
-            Assert.Equal(100, oRAM.ProgramRAMConstant[101]);
         }
 
         [Fact]

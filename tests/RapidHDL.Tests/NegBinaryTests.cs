@@ -28,7 +28,7 @@ namespace RapidHDL.Tests
                 oHardware.ReplaceSettings(oSettings);
 
                 Assert.True(oHardware.StartRapidHardware(), oHardware.Transcript.GetTranscript());
-                Assert.True(File.Exists(sPins));
+                Assert.Contains("PadOut PIN21(", File.ReadAllText(sPins));
                 Assert.True(oHardware.HardwareScripts.DoScripts(true, true), oHardware.HardwareScripts.Transcript);
 
                 oHardware.HardwareScripts["test"].SignalCheck(40, oHardware is NegBinaryPadFrame ? "O_MUL" : "O_RESULT", "1");

@@ -13,11 +13,6 @@ namespace RapidHDL.Tests
     /// </summary>
     public class PanelTests
     {
-        static T Get<T>(object po, string ps)
-        {
-            return (T)po.GetType().GetField(ps, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(po);
-        }
-
         /// <summary>
         /// Loads a bit file on the card as cfbase.bit, then shows Form1 from the checkout (the design's
         /// own settings take their folders from the working folder) and runs the action once its
@@ -51,18 +46,18 @@ namespace RapidHDL.Tests
 
         static string Type(Form1 po, string psCommand)
         {
-            ChipConsole oConsole = Get<ChipConsole>(po, "chipConsole1");
-            Get<TextBox>(oConsole, "txtInput").Text = psCommand;
+            ChipConsole oConsole = GuiTests.Get<ChipConsole>(po, "chipConsole1");
+            GuiTests.Get<TextBox>(oConsole, "txtInput").Text = psCommand;
             typeof(ChipConsole).GetMethod("txtInput_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(oConsole, new object[] { null, new KeyEventArgs(Keys.Enter) });
-            return Get<TextBox>(oConsole, "txtConsole").Text;
+            return GuiTests.Get<TextBox>(oConsole, "txtConsole").Text;
         }
 
         static string Write(Form1 po, string psIO, string psValue)
         {
-            IO oIO = Get<IO>(po, psIO);
-            Get<TextBox>(oIO, "txtInput").Text = psValue;
-            Get<Button>(oIO, "cmdWrite").PerformClick();
-            return Get<Label>(oIO, "lblValue").Text;
+            IO oIO = GuiTests.Get<IO>(po, psIO);
+            GuiTests.Get<TextBox>(oIO, "txtInput").Text = psValue;
+            GuiTests.Get<Button>(oIO, "cmdWrite").PerformClick();
+            return GuiTests.Get<Label>(oIO, "lblValue").Text;
         }
 
         [Fact]
@@ -70,10 +65,10 @@ namespace RapidHDL.Tests
         {
             RunPanel(delegate (Form1 poForm)
             {
-                string sConsole = Get<TextBox>(Get<ChipConsole>(poForm, "chipConsole1"), "txtConsole").Text;
+                string sConsole = GuiTests.Get<TextBox>(GuiTests.Get<ChipConsole>(poForm, "chipConsole1"), "txtConsole").Text;
                 Assert.StartsWith("Starting Rapid Hardware\r\nHardware Generation Complete\r\nCFBase.bit\r\ncfbase.bit\r\n", sConsole);
                 Assert.EndsWith("STARTUP IO Test Complete", sConsole.Trim());
-                Assert.Equal("Go", Get<Label>(Get<IO>(poForm, "io3"), "lblSignalName").Text);
+                Assert.Equal("Go", GuiTests.Get<Label>(GuiTests.Get<IO>(poForm, "io3"), "lblSignalName").Text);
                 Assert.Equal("??", Write(poForm, "ioAddr", "7"));
             });
         }
@@ -83,7 +78,7 @@ namespace RapidHDL.Tests
         {
             RunPanel(delegate (Form1 poForm)
             {
-                RapidHardware oHardware = Get<DemoStateMachine>(poForm, "oHardware");
+                RapidHardware oHardware = GuiTests.Get<DemoStateMachine>(poForm, "oHardware");
                 Assert.EndsWith("\r\n\r\nClock(5) - 5", Type(poForm, "g 5"));
                 Assert.EndsWith("Reset", Type(poForm, "r"));
                 Assert.Equal(0, oHardware.FPGAInterface.ClockCycles);
@@ -110,10 +105,10 @@ namespace RapidHDL.Tests
         {
             RunPanel(delegate (Form1 poForm)
             {
-                Get<Button>(poForm, "button1").PerformClick();
+                GuiTests.Get<Button>(poForm, "button1").PerformClick();
                 FSignals oSignals = (FSignals)Application.OpenForms[1];
-                Assert.Same(Get<DemoStateMachine>(poForm, "oHardware"), Get<ChipClock>(oSignals, "ctlChip").RapidHardware);
-                Assert.Equal("Status - OK", Get<Button>(Get<ChipClock>(oSignals, "ctlChip"), "cmdStatus").Text);
+                Assert.Same(GuiTests.Get<DemoStateMachine>(poForm, "oHardware"), GuiTests.Get<ChipClock>(oSignals, "ctlChip").RapidHardware);
+                Assert.Equal("Status - OK", GuiTests.Get<Button>(GuiTests.Get<ChipClock>(oSignals, "ctlChip"), "cmdStatus").Text);
                 oSignals.Close();
             });
         }
@@ -125,7 +120,7 @@ namespace RapidHDL.Tests
             {
                 Assert.Equal("Error -> 'x 5'\r\nInvalid InputDetail -> Invalid Input", Type(poForm, "X  5"));
                 Assert.Equal("Non-Numeric Input", Write(poForm, "io3", "abc"));
-                Assert.Equal(1, Get<DemoStateMachine>(poForm, "oHardware").SystemInterface.GetSignalSource("Go").ValueAsInt);
+                Assert.Equal(1, GuiTests.Get<DemoStateMachine>(poForm, "oHardware").SystemInterface.GetSignalSource("Go").ValueAsInt);
             });
         }
     }

@@ -19,23 +19,23 @@ namespace RapidHDL.Tests
         const string sDir = "/home/synthuser/rhdl_out/", sTop = "module CFBase(input CLK_I);\nendmodule\n";
 
         /// <summary>
-        /// Sets up the worker's folder as the README does, with psTools before the stand-in tools
-        /// on PATH. "worker": runs RHDLSynthOnly on an uploaded archive and prints the handshake;
-        /// "client": starts the build server and builds a design there, printing the transcript
-        /// and the title of the message box it answers No.
+        /// Sets up the worker's folder as the README does, with the stand-in tools on PATH; the
+        /// design is top.v with an xst.prj naming psVerilog. "worker": runs RHDLSynthOnly on an
+        /// uploaded archive and prints the handshake; "client": starts the build server and builds
+        /// the design there, printing the transcript and the title of the message box it answers No.
         /// </summary>
-        internal static int Job(string psJob, string psTools, string psFolder)
+        internal static int Job(string psJob, string psVerilog, string psFolder)
         {
             Directory.CreateDirectory(sDir);
             Process.Start("mount", "--bind " + psFolder + "server " + sDir).WaitForExit();
             File.Copy(sRoot + "stubs/xilinx/ise.exe", sDir + "ise.exe");
             File.WriteAllText(sDir + "CFBase-noppc.ucf", "");
             File.WriteAllText(sDir + "handshake.txt", "ready");
-            Environment.SetEnvironmentVariable("PATH", psTools + ":" + sRoot + "stubs/xilinx:" + Environment.GetEnvironmentVariable("PATH"));
+            Environment.SetEnvironmentVariable("PATH", sRoot + "stubs/xilinx:" + Environment.GetEnvironmentVariable("PATH"));
             if (psJob == "worker")
             {
                 File.WriteAllText(sDir + "top.v", sTop);
-                File.WriteAllText(sDir + "xst.prj", "verilog work top.v\n");
+                File.WriteAllText(sDir + "xst.prj", "verilog work " + psVerilog + "\n");
                 Process.Start("tar", "-czf " + sDir + "v.o.tar.gz -C " + sDir + " top.v").WaitForExit();
                 File.Delete(sDir + "top.v");
                 Process.Start(new ProcessStartInfo("mono", sRoot + "006_RHDLSynthOnly/bin/Debug/net48/RHDLSynthOnly.exe") { WorkingDirectory = sDir, UseShellExecute = false }).WaitForExit();
@@ -53,7 +53,7 @@ namespace RapidHDL.Tests
             Directory.CreateDirectory(sOut + "c:/temp");
             Directory.SetCurrentDirectory(sOut);
             File.WriteAllText(sOut + "top.v", sTop);
-            File.WriteAllText(sOut + "xst.prj", "verilog work top.v\n");
+            File.WriteAllText(sOut + "xst.prj", "verilog work " + psVerilog + "\n");
             RapidHardware oHardware = new RapidHardware();
             Settings oSettings = new Settings();
             oSettings.OutputPath = sOut;
@@ -80,18 +80,18 @@ namespace RapidHDL.Tests
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rhdl_test_remote_" + psName) + "/";
         }
 
-        static string Run(string psName, string psJob, string psTools, int piExit)
+        static string Run(string psName, string psJob, string psVerilog, int piExit)
         {
             string sFolder = Folder(psName);
             if (Directory.Exists(sFolder)) Directory.Delete(sFolder, true);
             Directory.CreateDirectory(sFolder + "server");
-            return VerilogTests.RunIsolated("buildserver " + psJob + " " + psTools + " " + sFolder, piExit);
+            return VerilogTests.RunIsolated("buildserver " + psJob + " " + psVerilog + " " + sFolder, piExit);
         }
 
         [Fact]
         public void WorkerBuildsTheUploadedArchiveAndWritesSuccess()
         {
-            Assert.Contains("handshake success\n", Run("worker", "worker", sRoot + "stubs/xilinx", 0));
+            Assert.Contains("handshake success\n", Run("worker", "worker", "top.v", 0));
             Assert.Equal(sTop, File.ReadAllText(Folder("worker") + "server/CFBase.bit"));
         }
 
@@ -99,7 +99,7 @@ namespace RapidHDL.Tests
         public void DesignBuiltOnTheBuildServerFetchesItsLogsAndBitFile()
         {
             string sFolder = Folder("client");
-            Assert.Contains("Building Remotely\nSynthesis Completed\nBitfile Loaded\n", Run("client", "client", sRoot + "stubs/xilinx", 0));
+            Assert.Contains("Building Remotely\nSynthesis Completed\nBitfile Loaded\n", Run("client", "client", "top.v", 0));
             Assert.Equal(sTop, File.ReadAllText(sFolder + "client/CFBase.bit"));
             Assert.Contains("Synthesized CFBase", File.ReadAllText(sFolder + "client/CFBase.srp"));
             Assert.Equal("ready", File.ReadAllText(sFolder + "server/handshake.txt"));
@@ -108,13 +108,9 @@ namespace RapidHDL.Tests
         [Fact]
         public void FailingToolOnTheBuildServerIsReportedByTheClient()
         {
-            string sTools = Folder("tools");
-            Directory.CreateDirectory(sTools);
-            File.WriteAllText(sTools + "xst", "#!/bin/sh\necho 'ERROR:Xst - top module CFBase not found' > CFBase.srp\n");
-            Process.Start("chmod", "+x " + sTools + "xst").WaitForExit();
-            string sOutput = Run("failing", "client", sTools, 1);
+            string sOutput = Run("failing", "client", "gone.v", 1);
             Assert.Contains("box Remote Build Hardware\n", sOutput);
-            Assert.Contains("Building Remotely\nFailed running Remote Synthesis\nxst errors:\nERROR:Xst - top module CFBase not found\n", sOutput);
+            Assert.Contains("Building Remotely\nFailed running Remote Synthesis\nxst errors:\nERROR:Xst - cannot read " + sDir + "xst.prj gone.v\n", sOutput);
             Assert.DoesNotContain("Runtime Error", sOutput);
         }
     }

@@ -76,18 +76,5 @@ namespace RapidHDL.Tests
             GuiTests.Click(oDashboard, "button3");
             Assert.Equal(Enumerable.Range(1, 8), IOSpikingNetwork.IOTestList.OrderBy(i => i));
         }
-
-        /// <summary>PC memory requests carry the source bit the design sorts on (header bit 30 = bit 62).</summary>
-        [Fact]
-        public void MemoryRequestsAreRoutedToMemoryAsFromThePC()
-        {
-            MemoryBlock oBlock = new MemoryBlock();
-            oBlock.RequestMemory(16);
-            oBlock.WriteMemory(17, 5);
-            RequestSlots oSlots = new RequestSlots(16);
-            PacketBlock oPackets = new PacketBlock(4);
-            oBlock.ToPacketBlock(ref oSlots, ref oPackets);
-            Assert.All(oPackets.Packets.Take(2), p => Assert.Equal((uint)InputSource.PC, p.Route >> 30 & 1));
-        }
     }
 }

@@ -6,12 +6,10 @@ using Xunit;
 namespace RapidHDL.Tests
 {
     /// <summary>
-    /// ShiftDesign with a script that views, echoes and pauses, or one whose check is wrong.
+    /// ShiftDesign with a script that views, echoes and pauses.
     /// </summary>
     class ScriptDesign : ShiftDesign
     {
-        public bool WrongCheck;
-
         public override bool GenerateHardwareScripts()
         {
             HardwareScript oScript = HardwareScripts.NewScript("view");
@@ -24,7 +22,7 @@ namespace RapidHDL.Tests
             oScript.Echo(3, "after pause");
             oScript = HardwareScripts.NewScript("more");
             oScript.NoReset = true;
-            oScript.SignalCheck(1, "q2", WrongCheck ? "8" : "9", SignalFormat.Unsigned);
+            oScript.SignalCheck(1, "q2", "9", SignalFormat.Unsigned);
             oScript.Echo(1, "second");
             return true;
         }
@@ -82,20 +80,6 @@ namespace RapidHDL.Tests
             Assert.Contains("with no reset", hw.HardwareScripts.Transcript);
             Assert.Contains("1 : second", hw.HardwareScripts.Transcript);
             Assert.True(hw.HardwareScripts.Completed);
-        }
-
-        [Fact]
-        public void FailingCheckStopsTheScriptWithAnError()
-        {
-            ScriptDesign hw = new ScriptDesign();
-            hw.WrongCheck = true;
-            Assert.True(hw.StartRapidHardware());
-            Assert.False(hw.HardwareScripts.DoScripts(true, true));
-            Assert.Contains("ERROR: expected q2 = {8} != {9}", hw.HardwareScripts.Transcript);
-            Assert.DoesNotContain("second", hw.HardwareScripts.Transcript);
-            // The next run starts that script over.
-            Assert.False(hw.HardwareScripts.DoScripts(true, true));
-            Assert.StartsWith("Starting Hardware Script: more", hw.HardwareScripts.Transcript);
         }
 
         [Fact]

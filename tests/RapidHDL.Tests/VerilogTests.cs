@@ -69,7 +69,6 @@ namespace RapidHDL.Tests
         {
             if (psArgs[0] == "buildserver") return RemoteBuildTests.Job(psArgs[1], psArgs[2], psArgs[3]);
             if (psArgs[0] == "remote") return ServerTests.RemoteJob(psArgs[1], psArgs[2], psArgs[3], psArgs[4] == "start");
-            if (psArgs[0] == "workbench") return FpgaTests.WorkbenchJob(psArgs[1], psArgs[2]);
             if (psArgs[0] == "window") return FpgaTests.WindowJob(psArgs[1], psArgs[2]);
             if (psArgs[0] == "snn") return SNNTests.StartJob(psArgs[1]);
             VerilogDesign hw = new VerilogDesign { Job = psArgs[0], Expect = psArgs[1], View = psArgs[2], Out = psArgs[3] };
@@ -87,13 +86,6 @@ namespace RapidHDL.Tests
 
     public class VerilogTests
     {
-        static string Fresh(string psName)
-        {
-            string sOut = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rhdl_test_" + psName);
-            if (Directory.Exists(sOut)) Directory.Delete(sOut, true);
-            return sOut;
-        }
-
         static RapidHardware Start(RapidHardware hw)
         {
             Assert.True(hw.StartRapidHardware(), hw.Transcript.GetTranscript());
@@ -120,13 +112,13 @@ namespace RapidHDL.Tests
         [Fact]
         public void VerilogOfAUserDesignAndOfTestMicroCoreLandsInOutputPath()
         {
-            string sOut = Fresh("gen");
+            string sOut = FpgaTests.Fresh("gen");
             Assert.True(Start(new VerilogDesign { Out = sOut }).Structure.FileChanged);
             foreach (string sFile in new[] { "rhdl_TopLevelComponent.v", "rhdl_ResetReg.v", "temp/rhdl_ResetReg.v", "TOP.v" })
                 Assert.True(File.Exists(Path.Combine(sOut, sFile)), sFile);
             Assert.Contains("verilog work rhdl_ResetReg.v", File.ReadAllText(Path.Combine(sOut, "xst.prj")));
 
-            string sCore = Fresh("core");
+            string sCore = FpgaTests.Fresh("core");
             CoreOnly hw = new CoreOnly();
             hw.ReplaceSettings(VerilogDesign.Paths(sCore));
             hw.Settings.UseTestBus = true;
@@ -138,19 +130,9 @@ namespace RapidHDL.Tests
         [Fact]
         public void SecondGenerationWithNothingChangedReportsNoChange()
         {
-            string sOut = Fresh("same");
+            string sOut = FpgaTests.Fresh("same");
             Start(new VerilogDesign { Out = sOut });
             Assert.False(Start(new VerilogDesign { Out = sOut }).Structure.FileChanged);
-        }
-
-        [Fact]
-        public void PadFrameDesignWritesPinsAtStart()
-        {
-            string sOut = Fresh("pins");
-            Start(new VerilogDesign { Out = sOut });
-            string sPins = File.ReadAllText(Path.Combine(sOut, "PINS.v"));
-            Assert.Contains("PadInC PIN3(", sPins);
-            Assert.Contains(".DataOut(w_q[3])", sPins);
         }
 
         [Theory]
@@ -159,13 +141,13 @@ namespace RapidHDL.Tests
         [InlineData("0101", "and", 1, "TOP.v:5: syntax error")]
         public void TestBenchRunsInIcarusAndItsResultReachesTheTranscript(string psExpect, string psView, int piExit, string psText)
         {
-            Assert.Contains(psText, RunIsolated("sim " + psExpect + " " + psView + " " + Fresh("sim"), piExit));
+            Assert.Contains(psText, RunIsolated("sim " + psExpect + " " + psView + " " + FpgaTests.Fresh("sim"), piExit));
         }
 
         [Fact]
         public void AsicFlowRunsThroughLeonardoIntoPostSynthesisSimulation()
         {
-            string sOut = Fresh("asic");
+            string sOut = FpgaTests.Fresh("asic");
             Assert.Contains("Completed ASIC Synthesis\nVerilog Post-Synthesis Simulation Started\nVerilog Post-Synthesis Simulation Complete", RunIsolated("asic 0101 q " + sOut, 0));
             Assert.Contains("module TOP(", File.ReadAllText(Path.Combine(sOut, "TOP_SYNTH.v")));
             Assert.Contains("TEST_BENCH_1.v", File.ReadAllText(Path.Combine(sOut, "TEST_BENCH_SYNTH_1.scr")));

@@ -14,6 +14,7 @@ namespace MicroFabric
 
         public override bool ConfigureSettings()
         {
+            Settings.XilinxToolsPath = @"D:\Xilinx\11.1\ISE\bin\nt64\";
             Settings.XilinxChip = "xc4vlx25-sf363-12";
             Settings.OptimizeSpeed = true;
             Settings.TopComponentName = "CFBase";
