@@ -59,7 +59,7 @@ namespace RapidHDL
             oCmp.InputNodes[0].NodeState = NodeState.High;
             oCmp.InputNodes[1].NodeState = NodeState.Low;
             oCmp.InputNodes[2].NodeState = NodeState.Low;
-            poClock.DoClock(1.0);
+            poClock.DoClock(1);
             if (oCmp.OutputNodes[0].NodeState != NodeState.Low)
                 return sTestName;
 
