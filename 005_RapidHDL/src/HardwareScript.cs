@@ -207,9 +207,7 @@ namespace RapidHDL
             /////////////////////////////////
             // View Bus's
             oScript.WriteLine("initial begin");
-            // The dump file name stays TEST_BENCH.vcd even for suffixed benches, so runs of
-            // several benches write to the same file.
-            oScript.WriteLine("$dumpfile(\"TEST_BENCH.vcd\");", 1);
+            oScript.WriteLine("$dumpfile(\"" + sTestBenchName + ".vcd\");", 1);
             oScript.WriteLine("$dumpvars(0,CLK_I);", 1);
 
             if (oRapidHardware.Settings.UseReset)
@@ -313,7 +311,7 @@ namespace RapidHDL
             oScript.WriteLine("vlog -reportprogress 300 -work work {" + sTestBenchName + ".v}");
             oScript.WriteLine("vsim -c " + sTestBenchName + " -novopt");
             oScript.WriteLine("view wave");
-            oScript.WriteLine("add wave /TEST_BENCH/top/*");
+            oScript.WriteLine("add wave /" + sTestBenchName + "/top/*");
             // Run length covers the last command in simulation units plus one extra clock and the
             // reset lead-in; e.g. last clock 20 with reset gives 20*2+2+10 = 52.
             double dFinishTime = ((dPriorClock * 2) + 2 + dStartingTime);

@@ -151,6 +151,7 @@ namespace RapidHDL.Tests
             Assert.Contains("Completed ASIC Synthesis\nVerilog Post-Synthesis Simulation Started\nVerilog Post-Synthesis Simulation Complete", RunIsolated("asic 0101 q " + sOut, 0));
             Assert.Contains("module TOP(", File.ReadAllText(Path.Combine(sOut, "TOP_SYNTH.v")));
             Assert.Contains("TEST_BENCH_1.v", File.ReadAllText(Path.Combine(sOut, "TEST_BENCH_SYNTH_1.scr")));
+            Assert.True(File.Exists(Path.Combine(sOut, "TEST_BENCH_1.vcd")));
         }
     }
 }
