@@ -24,9 +24,8 @@ namespace NegBinary
 
             InputANodes = CreateNodeVector("InA", iInputWidth, NodeFlowType.Sink);
             InputBNodes = CreateNodeVector("InB", iInputWidth, NodeFlowType.Sink);
-            // The output vector width here is iInputWidth + 5, while the table and default entry
-            // use 2*width+1.
-            OutputNodes = CreateNodeVector("Out", iInputWidth + 4 + 1, NodeFlowType.Source);
+            // The output vector has the table's width, 2*width+1.
+            OutputNodes = CreateNodeVector("Out", iInputWidth * 2 + 1, NodeFlowType.Source);
         }
 
         public long LowRange
@@ -94,8 +93,8 @@ namespace NegBinary
             {
                 for (long k2 = lLowRange; k2 <= lHighRange; k2++)
                 {
-                    // The stored result is the product k1 * k2.
-                    c = k1 * k2;
+                    // The stored result is the sum k1 + k2.
+                    c = k1 + k2;
 
                     // First operand in the leading digits, second in the trailing digits.
                     string sInput = Convert.LongToNegBinary(k1, iInputWidth) + Convert.LongToNegBinary(k2, iInputWidth);

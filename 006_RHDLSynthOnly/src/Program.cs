@@ -85,12 +85,12 @@ namespace RHDLSynthOnly
 		}
 		
 		/// <summary>
-		/// Always returns true: any error text from WriteStatusFile is discarded, so the "Error
-		/// writing to file." branch in Main never runs.
+		/// Returns false when WriteStatusFile reports an error, so Main stops with "Error writing
+		/// to file.".
 		/// </summary>
 		public static bool WriteHandshake(string psStatus)
 		{
-			WriteStatusFile("handshake.txt", psStatus);
+			if (WriteStatusFile("handshake.txt", psStatus) != "") return false;
 			return true;
 		}
 

@@ -5,6 +5,38 @@ using Xunit;
 
 namespace RapidHDL.Tests
 {
+    /// <summary>
+    /// A three-digit negabinary adder between two sources and a view, with a script that adds 5
+    /// and -2.
+    /// </summary>
+    class NegBinaryAddDesign : RapidHardware
+    {
+        public override bool ConfigureSettings()
+        {
+            Settings.RunFromXilinx = false;
+            Settings.UseReset = false;
+            return true;
+        }
+
+        public override bool GenerateStructure(TopLevelComponent top)
+        {
+            NegBinaryAdd oAdder = new NegBinaryAdd(top, "add", 3);
+            SystemInterface.AddSignalSource("a", oAdder.InputANodes, "000");
+            SystemInterface.AddSignalSource("b", oAdder.InputBNodes, "000");
+            SystemInterface.AddSignalView("sum", oAdder.OutputNodes);
+            return true;
+        }
+
+        public override bool GenerateHardwareScripts()
+        {
+            HardwareScript oScript = HardwareScripts.NewScript("add");
+            oScript.SignalOut(1, "a", Convert.LongToNegBinary(5, 3));
+            oScript.SignalOut(1, "b", Convert.LongToNegBinary(-2, 3));
+            oScript.SignalCheck(2, "sum", Convert.LongToNegBinary(3, 7));
+            return true;
+        }
+    }
+
     public class NegBinaryTests
     {
         /// <summary>
@@ -35,6 +67,15 @@ namespace RapidHDL.Tests
                 Assert.False(oHardware.HardwareScripts.DoScripts(true, true));
                 Assert.Contains("40 : ERROR: expected", oHardware.HardwareScripts.Transcript);
             }
+        }
+
+        [Fact]
+        public void AdderOfThreeDigitsGivesTheSum()
+        {
+            NegBinaryAddDesign hw = new NegBinaryAddDesign();
+            Assert.True(hw.StartRapidHardware(), hw.Transcript.GetTranscript());
+            Assert.True(hw.HardwareScripts.DoScripts(true, true), hw.HardwareScripts.Transcript);
+            Assert.DoesNotContain("ERROR", hw.HardwareScripts.Transcript);
         }
     }
 }

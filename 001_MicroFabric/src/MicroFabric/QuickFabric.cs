@@ -236,10 +236,10 @@ namespace MicroFabric
 
             //A_AND_B
             csState = ContainerBlock.CreateControlState("A_AND_B");
-            // Reads A and B into AND and latches A, but this state does not join AND's output to
-            // A's input.
+            // Reads A and B into AND and latches AND's output into A.
             csState.Join("A", "OUT", "AND", "IN1");
             csState.Join("B", "OUT", "AND", "IN2");
+            csState.Join("AND", "OUT", "A", "IN");
             csState.Activate("A", "LATCH");
 
             //PROGRAM
