@@ -347,7 +347,7 @@ namespace RapidHDL
         // convert a hex char to a 4 bit string
         public static string StringHexNibbleToBinary(string psHex)
         {
-            switch (Right(psHex, 1))
+            switch (Right(psHex, 1).ToUpper())
             {
                 case "0":
                     return "0000";
@@ -544,7 +544,7 @@ namespace RapidHDL
             long iSum = 0;
             long i;
 
-            for (i = 0; i < iLength; i++)
+            for (i = 0; i < iLength && i < piLength; i++)
             {
                 if (psBinary.Substring((int)(iLength - i - 1), 1) == "1")
                     iSum += (long)System.Math.Pow(2, i);
@@ -737,7 +737,7 @@ namespace RapidHDL
             string sUpperValue = psValue.Trim().ToUpper();
 
             if (IsNumeric(psValue))
-                return StringToInt(psValue);
+                return Convert.ToInt32(psValue.Trim());
             else if (sUpperValue.Length >= 3)
             {
                 string sTest = sUpperValue.Substring(0, 2);

@@ -27,7 +27,7 @@ namespace RapidHDL
         /// uRequestSlotsUpdated entries of that pass mean anything.
         /// </summary>
         private static int[] iaUpdateSlots = new int[REQUEST_SLOT_SIZE];
-        private static UInt16[] uaInputBuffer = new UInt16[INPUT_BUFFER_LEN];
+        private static UInt16[] uaInputBuffer = new UInt16[INPUT_BUFFER_LEN + 2]; // room for the two words of an incomplete packet kept from the previous read
         /// <summary>
         /// Each raw read lands here first and is then copied into uaInputBuffer, which FromArray
         /// consumes.
@@ -220,8 +220,8 @@ namespace RapidHDL
             // fill input buffer to see if we have a packet ouput that needs processing. (PacketBlock.FromArray only takes multiples of packet's words at a time (6 currently))
             for (int i = 0; i < INPUT_BUFFER_LEN; i++)
             {
-                // iInputBufferIdx is 0 on every entry, because it is reset before each return that
-                // follows a read.
+                // iInputBufferIdx starts past the words of an incomplete packet kept from the
+                // previous read, so the new words complete it.
                 uaInputBuffer[iInputBufferIdx] = uaTempInputBuffer[i];
                 iInputBufferIdx++;
             }
@@ -229,24 +229,26 @@ namespace RapidHDL
             // chop up input buffer into packets (removed from front of buffer), returns 0 if all packets are processed, otherwise incomplete packet at start of buffer is left for next time (need another 16-bit word of data to compleat the packet)
             int iPacketsRemainingInBuffer = oInputPackets.FromArray(ref uaInputBuffer, iInputBufferIdx);
 
-            if (iPacketsRemainingInBuffer > 0)
+            if (iPacketsRemainingInBuffer >= 0)
             {
                 // make remainder of input buffer into next buffer with enough space to flood fill to sturcture to contain a full packet next time (in fpga order, oldest words are at the start of the buffer)
+                int iBufferLength = iInputBufferIdx;
                 iInputBufferIdx = 0; // reset buffer filling to start
                 
                 // fill from some index to the end of buffer with remaining values in buffer to the front of the input buffer
-                for (int i = iPacketsRemainingInBuffer; i < INPUT_BUFFER_LEN; i++)
+                for (int i = iPacketsRemainingInBuffer; i < iBufferLength; i++)
                 {
-                    if (iInputBufferIdx <= i)
-                        uaInputBuffer[iInputBufferIdx] = 0; // default to zero when a copy from the back to the front will overwrite data.
+                    if ((uaInputBuffer[i] & 0xC000) == 0)
+                        continue; // words tagged 0 hold nothing, so only the incomplete packet's own words (at most two) are kept
                     else
-                        uaInputBuffer[i] = uaInputBuffer[iInputBufferIdx];
+                        uaInputBuffer[iInputBufferIdx] = uaInputBuffer[i];
 
                     iInputBufferIdx++;
                 }
             }
-            // The next read fills uaInputBuffer from its start.
-            iInputBufferIdx = 0;
+            // Otherwise the next read fills uaInputBuffer from its start.
+            else
+                iInputBufferIdx = 0;
 
             // >>> update output memory statuses where needed >>> 
             // - must happen before output transaction occurs since output transaction may have to be re-invoked (and some out packets could get lost in the second buffer write)

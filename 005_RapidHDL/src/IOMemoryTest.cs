@@ -85,7 +85,7 @@ namespace RapidHDL
             }
             if (bError)
             {
-                int iMax2 = piMax;
+                int iMax2 = piMax - 1;
                 sError = "BAD MEM: " + iStart.ToString() + " to " + iMax2.ToString();
                 Console.WriteLine(sError);
                 bError = false;

@@ -81,7 +81,7 @@ namespace RapidHDL
                 iID = (UInt32)((poSlots.RequestSlot(oEntry.Address) << 24) & 0x3F000000);
                 iAddress = (UInt32)(oEntry.Address & 0xFFFFFF);
 
-                // * Determine The Command For The Memory Manager, 1 is a read, 2 is a write
+                // * Determine The Command For The Memory Manager, 1 is a read, 3 is a write (bit 30 sends the request to memory, bit 31 makes it a write)
 
                 if( oEntry.WriteRequest )
                 {

@@ -117,7 +117,8 @@ namespace RapidHDL
                 // Words tagged 0 are skipped and do not reset the partial packet.
                 if (lPacketID_Data == MODE_NONE) continue;
 
-                if (lPacketID_Data != (liOffset + 1))
+                // A data-low word out of turn starts a new packet instead of being dropped.
+                if (lPacketID_Data != (liOffset + 1) && lPacketID_Data != (int)Conversion.PacketIdTypes.DataLow)
                 {
                     liOffset = MODE_NONE;
                     continue;

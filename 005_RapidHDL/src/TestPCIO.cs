@@ -211,7 +211,7 @@ namespace RapidHDL
             // The value is divided only by the duration, so the label calls it Mbits, but no
             // per-million scaling is applied.
             double MbitsPerSecond = (double)BitsSent / (double)timer.Duration;
-            double SecondsMillionIOs = (1 / MbitsPerSecond) * 1000000;
+            double SecondsMillionIOs = (1 / IOsPerSecond) * 1000000;
 
             // The error rate is errors per post, for example 39 errors gives about 0.001.
             double ErrorsPerTest = (double)iErrorCount / 39060;

@@ -21,12 +21,15 @@ namespace RapidHDL.PipeLine
         private int iOutputWidth;
 
         /// <summary>
-        /// Keeps the register whose values this logic reads. No node vectors are created here.
+        /// Keeps the register whose values this logic reads and the widths that size a Stage's data
+        /// ports. No node vectors are created here.
         /// </summary>
-        public StageLogic(Component poParentComponent, String psName, StageRegister poSourceRegister)
+        public StageLogic(Component poParentComponent, String psName, StageRegister poSourceRegister, int piInputWidth, int piOutputWidth)
             : base(poParentComponent, psName)
         {
             oSourceReg = poSourceRegister;
+            iInputWidth = piInputWidth;
+            iOutputWidth = piOutputWidth;
         }
 
         /// <summary>

@@ -52,9 +52,9 @@ namespace RapidHDL.PipeLine
 			// Connect data register
 			Data.InputNodes.Join(InputData);		
 			Data.OutputNodes.Join(OutputData);
-			// The register's enable comes from the sync's stall output, so it loads only when that
-			// signal allows it.
-			Data.EnableNodes.Join(PipeSync.OutputStall);
+			// The register's enable comes from the sync's enable output, so it loads with the sync's
+			// data-ready bit and holds while the stage stalls.
+			Data.EnableNodes.Join(PipeSync.OutputEnable);
 			Data.ResetIn.Join(nvReset);
 			Data.ResetTo.Join(0);
 			
@@ -80,7 +80,7 @@ namespace RapidHDL.PipeLine
 				int iCount = 0;
 				foreach (StageRegister oNextStage in DownstreamStages)
 				{
-					oOrStall.InputNodes[iCount] = oNextStage.PipeSync.InputStall[0];
+					oOrStall.InputNodes[iCount] = oNextStage.PipeSync.OutputStall[0];
 					iCount++;
 					PipeSync.OutputDataReady.Join(oNextStage.PipeSync.InputDataReady);
 				}
