@@ -96,7 +96,7 @@ namespace RapidHDL
 		{
 			get 
 			{
-				return (eventList.TimeNow) / Frequency;
+				return (eventList.TimeNow);
 			}
 		}
 

@@ -86,12 +86,12 @@ namespace RapidHDL
                 // The node state is set before the handlers run, so a handler that reads CLK_O
                 // sees the new level.
                 clockOutNode.NodeState = NodeState.Low;
-                this.RisingEdge();
+                this.FallingEdge();
             }
             else
             {
                 clockOutNode.NodeState = NodeState.High;
-                this.FallingEdge();
+                this.RisingEdge();
             }
         }
 

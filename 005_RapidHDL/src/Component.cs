@@ -486,7 +486,7 @@ namespace RapidHDL
             if (poComponent.HirarchyLevel > HirarchyLevel)
             {
                 //  we are a parent
-                eComponentRelationship = poComponent.GetComponentRelationship(ParentComponent);
+                eComponentRelationship = GetComponentRelationship(poComponent.ParentComponent);
                 if (eComponentRelationship == ComponentRelationship.ThisComponent)
                     return ComponentRelationship.ChildComponent;
 
@@ -495,7 +495,7 @@ namespace RapidHDL
             else
             {
                 //  we are a child
-                eComponentRelationship = GetComponentRelationship(poComponent.ParentComponent);
+                eComponentRelationship = poComponent.GetComponentRelationship(ParentComponent);
                 if (eComponentRelationship == ComponentRelationship.ThisComponent)
                     return ComponentRelationship.ParentComponent;
                 return ComponentRelationship.CousinComponent;

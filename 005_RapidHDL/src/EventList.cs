@@ -89,7 +89,7 @@ namespace RapidHDL
 				return enTemp;
 			}
 			else
-				if (firstNode.EventTime == pEventTime)
+				if (firstNode.EventTime == pEventTime && firstNode.BackEventNode.EventTime > pEventTime)
 			{
 				enTemp.ForwardEventNode = firstNode;
 				enTemp.BackEventNode = firstNode.BackEventNode;

@@ -17,8 +17,7 @@ namespace RapidHDL
 
 		public object GetSharedData(string psName)
 		{
-			// The lookup upper-cases the name but CacheSharedData stores it as given, so only
-			// names cached in upper case can be found.
+			// Names are kept upper-cased, so the lookup ignores case.
 			if (oSharedData.ContainsKey(psName.ToUpper())) 
 			{
 				// The cast throws if the cached object is not a ComponentSharedData.
@@ -31,7 +30,7 @@ namespace RapidHDL
 		public void CacheSharedData(string psName, object poSharedData)
 		{
 			// Hashtable.Add throws on a duplicate name.
-			oSharedData.Add(psName, poSharedData);
+			oSharedData.Add(psName.ToUpper(), poSharedData);
 		}
 	}
 }

@@ -67,9 +67,9 @@ namespace RapidHDL
 
 		public void ResetSimulationEvent(double timeNow)
 		{
-            // The initialise call sits inside Debug.Assert, so it only runs when DEBUG is defined;
-            // in a release build this event does nothing.
-            System.Diagnostics.Debug.Assert(this.RapidHardware.Structure.TopLevelComponent.BaseInitializeSimulation() == true);
+            // The initialise call runs outside Debug.Assert, so release builds initialise too.
+            bool bInitialized = this.RapidHardware.Structure.TopLevelComponent.BaseInitializeSimulation();
+            System.Diagnostics.Debug.Assert(bInitialized == true);
 		}
 
 		public void AddComponentTest(string psTestName, string psComponentPath)

@@ -112,6 +112,54 @@ namespace RapidHDL.Tests
             hw.Simulation.Clock.DoClock(2.0);
             hw.Simulation.Clock.DoClock(3.0);
             Assert.Equal(5.0, hw.Simulation.Clock.TimeNow, 6);
+            Assert.Equal(5.0, hw.Simulation.Clock.SecondsNow, 6);
+        }
+
+        [Fact]
+        public void EventsDueAtOneTimeRunInTheOrderTheyWereScheduled()
+        {
+            Clock oClock = new Clock(null);
+            string sOrder = "";
+            oClock.ScheduleClockEvent(1.0, t => sOrder += "a");
+            oClock.ScheduleClockEvent(2.0, t => sOrder += "d");
+            oClock.ScheduleClockEvent(1.0, t => sOrder += "b");
+            oClock.ScheduleClockEvent(1.0, t => sOrder += "c");
+            oClock.DoClock(3.0);
+            Assert.Equal("abcd", sOrder);
+        }
+
+        [Fact]
+        public void RisingEdgeRegisterTakesItsInputAsItsClockGoesHigh()
+        {
+            ShiftDesign hw = new ShiftDesign();
+            Assert.True(hw.StartRapidHardware());
+            hw.SystemInterface.ApplySignalSourceDefaults();
+            MainClock oClock = hw.Structure.TopLevelComponent.MainClock;
+            while (oClock.ClockOut[0].NodeState != NodeState.Low)
+                oClock.ToggleClock();
+            hw.SystemInterface.GetSignalSource("d").ValueAsInt = 5;
+            oClock.ToggleClock();
+            Assert.Equal(5, hw.SystemInterface.GetSignalView("q1").ValueAsInt);
+        }
+
+        [Fact]
+        public void ComponentKnowsItsDirectChildAndParent()
+        {
+            ShiftDesign hw = new ShiftDesign();
+            Assert.True(hw.StartRapidHardware());
+            Component oTop = hw.Structure.TopLevelComponent;
+            Component oReg = hw.Structure.GetComponent("r1");
+            Assert.Equal(ComponentRelationship.ChildComponent, oTop.GetComponentRelationship(oReg));
+            Assert.Equal(ComponentRelationship.ParentComponent, oReg.GetComponentRelationship(oTop));
+        }
+
+        [Fact]
+        public void SharedDataIsFoundByTheNameItWasCachedUnder()
+        {
+            SharedDataCoordinator oCoordinator = new SharedDataCoordinator();
+            ComponentSharedData oData = new ComponentSharedData();
+            oCoordinator.CacheSharedData("Adder", oData);
+            Assert.Same(oData, oCoordinator.GetSharedData("Adder"));
         }
     }
 }
