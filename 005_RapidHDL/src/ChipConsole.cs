@@ -178,7 +178,7 @@ namespace RapidHDL
 
         private string CommandFail(string psError, string psInput)
         {
-            string sOutput = "Error -> '" + psInput + "'\n" + psError;
+            string sOutput = "Error -> '" + psInput + "'\n";
             sOutput += "Detail -> "  +  psError;
             
             RapidHardware.Transcript.AddTranscript( sOutput );

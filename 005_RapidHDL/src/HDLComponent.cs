@@ -408,8 +408,7 @@ namespace RapidHDL
         public NodeVector BitByName(Component poParentComponent, string psName)
         {
             string sName;
-            // EncodeMap entries are looked up under the doubled name "name_name".
-            Node oNodeByName = NodeByName(psName + "_" + psName);
+            Node oNodeByName = NodeByName(psName);
 
             sName = poParentComponent.NewNodeVectorName((oNodeByName.Name));
 

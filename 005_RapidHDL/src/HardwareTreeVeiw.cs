@@ -110,9 +110,14 @@ namespace RapidHDL
                 }
             }
 
+            // the component tree of an earlier load is replaced, not added to
+            for (int i = Root.Nodes.Count - 1; i >= 0; i--)
+                if (Root.Nodes[i].Tag is Component)
+                    Root.Nodes.RemoveAt(i);
             RecurseComponentTree(oRapidHardware.Structure.TopLevelComponent, Root);
 
 
+            this.Logs.Nodes.Clear();
             String[] sLogs = XilinxTools.LogFileNames(oRapidHardware.Settings.TopComponentName);
             String sFile;
             foreach(String sLog in sLogs)
@@ -120,8 +125,6 @@ namespace RapidHDL
                 sFile = TextFile.BuildFileName(oRapidHardware.Settings.OutputPath,sLog);
                 oNode = new TreeNode(sLog,iImgLog,iImgLog);
                 oNode.Tag = sFile;
-                // Log nodes are added without clearing, so each reload appends to the existing log
-                // entries.
                 this.Logs.Nodes.Add(oNode);
             }
 

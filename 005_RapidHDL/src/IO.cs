@@ -36,6 +36,8 @@ namespace RapidHDL
             {
                 components.Dispose();
             }
+            if (disposing && (RapidHardware != null))
+                RapidHardware.RapidHardwareEvent -= new RapidHardware.RapidHardwareEventDelegate(RapidHardwareEvent);
             base.Dispose(disposing);
         }
 
@@ -119,6 +121,8 @@ namespace RapidHDL
 
         public void AssignSignal(RapidHardware poRapidHardware, string psSignalName, bool pbSource, bool pbView)
         {
+            if (this.RapidHardware != null)
+                this.RapidHardware.RapidHardwareEvent -= new RapidHardware.RapidHardwareEventDelegate(RapidHardwareEvent);
             this.RapidHardware = poRapidHardware;
             this.sSignalName = psSignalName;
             this.bSource = pbSource;
@@ -126,8 +130,8 @@ namespace RapidHDL
 
             ArrangeDisplay();
 
-            // Each call adds another handler. The source and view are looked up only on AfterTest,
-            // so Read and Write do nothing before that event.
+            // The handler moves to this hardware. The source and view are looked up only on
+            // AfterTest, so Read and Write do nothing before that event.
             this.RapidHardware.RapidHardwareEvent += new RapidHardware.RapidHardwareEventDelegate(RapidHardwareEvent);
         }
 

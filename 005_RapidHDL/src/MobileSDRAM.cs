@@ -88,6 +88,7 @@ namespace RapidHDL
             CommandMap.AddCode("LOAD_MR");
             CommandMap.AddCode("READ");
             CommandMap.AddCode("WRITE");
+            CommandMap.AddCode("WAKE_UP");
         }
 
 
@@ -135,6 +136,9 @@ namespace RapidHDL
             cStateMachine.StateTransition("IDLE", cRequestCode.BitByName(this, "LOAD_MR"), "LOAD_MR_ST");
             cStateMachine.StateTransition("LOAD_MR_ST", "IDLE");
 
+            cStateMachine.StateTransition("IDLE", cRequestCode.BitByName(this, "AUTO_RFS"), "AUTO_RFS_ST");
+            cStateMachine.StateTransition("AUTO_RFS_ST", "IDLE");
+
             // deep power down stays until a wake up is requested
             cStateMachine.StateTransition("IDLE", cRequestCode.BitByName(this, "DEEP_PD"), "DPD_ST");
             // Only WAKE_UP leaves DPD_ST; otherwise the next transition holds the state there.
@@ -150,6 +154,7 @@ namespace RapidHDL
             cStateMachine.StateTransition("ACTIVE_ST", cRequestCode.BitByName(this, "READ"), "WAIT_READ_ST");
             cStateMachine.StateTransition("WAIT_READ_ST", "READ_ST");
             cStateMachine.StateTransition("READ_ST", "CAS_DELAY_ST");
+            cStateMachine.StateTransition("CAS_DELAY_ST", "READ_DATA_ST");
             cStateMachine.StateTransition("READ_DATA_ST", "IDLE");
 
             cStateMachine.StateTransition("ACTIVE_ST", cRequestCode.BitByName(this, "WRITE"), "WAIT_WRITE_ST");
@@ -182,7 +187,7 @@ namespace RapidHDL
 
             //ram_ras == 1 'b0 for PRECHARGE, RFSH, LOAD MODE REGISTER or ACTIVE
             AssignmentMux RamRASMux = new AssignmentMux(this, "assign_ram_ras", 1, BitOne);
-            RamRASMux.AddAssignment(Operators.OR(this, cStateMachine.StateCurrent("PRECHRG_ST"), cStateMachine.StateCurrent("RFSH_ST"),
+            RamRASMux.AddAssignment(Operators.OR(this, cStateMachine.StateCurrent("PRECHRG_ST"), cStateMachine.StateCurrent("AUTO_RFS_ST"),
                 cStateMachine.StateCurrent("LOAD_MR_ST"), cStateMachine.StateCurrent("ACTIVE_ST")), BitZero);
 
             RamRASMux.RegisterOutput(cClock, false);
@@ -190,7 +195,7 @@ namespace RapidHDL
 
             //ram_cas == 1 'b0 for RFSH, LOAD MODE REGISTER or READ, WRITE
             AssignmentMux RamCASMux = new AssignmentMux(this, "assign_ram_cas", 1, BitOne);
-            RamCASMux.AddAssignment(Operators.OR(this, cStateMachine.StateCurrent("RFSH_ST"),
+            RamCASMux.AddAssignment(Operators.OR(this, cStateMachine.StateCurrent("AUTO_RFS_ST"),
                                         cStateMachine.StateCurrent("LOAD_MR_ST"),
                                         cStateMachine.StateCurrent("READ_ST"), cStateMachine.StateCurrent("WRITE_ST")), BitZero);
 
@@ -224,6 +229,7 @@ namespace RapidHDL
             SysDataIn.Nodes.Count, true, false, false);
             cSysDataOutReg.ResetIn.Connection = SysReset;
             cSysDataOutReg.ResetTo.Connection = Operators.CONST(this, 0, (int)SysDataIn.Nodes.Count);
+            cSysDataOutReg.InputNodes.Connection = SysDataOut;
 
             ResetReg cSysCmdReg = new ResetReg(this, "sys_cmd_reg", cClock,
             SysCmd.Nodes.Count, true, false, false);
@@ -234,8 +240,8 @@ namespace RapidHDL
             NodeVector nvNotReset = Operators.NOT(this, SysReset);
             NodeVector nvZeroAddr = Operators.CONST(this, 0, (int)RamAddr.Nodes.Count);
 
-            // SysAddr.Subset(this, 0, RamAddr.Width) defines a NodeVector that is size of the input to RamAddr
-            NodeVector nvSysAddrLow = SysAddr.Subset(this, 0, RamAddr.Width);
+            // SysAddr.Subset(this, 0, RamAddr.Width - 1) defines a NodeVector that is size of the input to RamAddr
+            NodeVector nvSysAddrLow = SysAddr.Subset(this, 0, RamAddr.Width - 1);
             // Bank address is the top two bits of the system address.
             NodeVector nvBankAddr = SysAddr.Subset(this, SysAddr.Width - 2, SysAddr.Width - 1);
 
@@ -259,18 +265,18 @@ namespace RapidHDL
             NodeVector nvPrecharge = CreateNodeVector("precharge", RamAddr.Width);
             // The top four address bits take the constant 2, and the remaining low bits come from
             // the upper part of the registered system address.
-            nvPrecharge.ConnectSubset(nvPrecharge.Width, nvPrecharge.Width - 4, Operators.CONST(this, 2, 4), 3, 0);
+            nvPrecharge.ConnectSubset(nvPrecharge.Width - 1, nvPrecharge.Width - 4, Operators.CONST(this, 2, 4), 3, 0);
             nvPrecharge.ConnectSubset(nvPrecharge.Width - 5, 0,
-                cSysAddrReg.OutputNodes.Subset(this, nvPrecharge.Width, cSysAddrReg.OutputNodes.Width - 1), 0, 1);
+                cSysAddrReg.OutputNodes.Subset(this, nvPrecharge.Width, cSysAddrReg.OutputNodes.Width - 1), 0, nvPrecharge.Width - 5);
 
             // nvPrecharge is the default RAM address whenever no assignment is active.
             AssignmentMux cRamAddrReg = new AssignmentMux(this, "ram_addr_reg", RamAddr.Nodes.Count,nvPrecharge);
             cRamAddrReg.RegisterOutput(cClock, false);
             cRamAddrReg.OutputNodes.Connection = RamAddr;
 
-            cModeRegMux.AddAssignment(SysReset, nvZeroAddr);
+            cRamAddrReg.AddAssignment(SysReset, nvZeroAddr);
 
-            cModeRegMux.AddAssignment(Operators.AND(this,
+            cRamAddrReg.AddAssignment(Operators.AND(this,
                 nvNotReset,
                 Operators.OR(this, cStateMachine.StateCurrent("LOAD_MR_ST"), cStateMachine.StateCurrent("ACTIVE_ST"))),
             nvSysAddrLow);
@@ -304,7 +310,7 @@ namespace RapidHDL
             ba_reg.OutputNodes.Connection = RamBA;
 
             NodeVector data_out_enable = CreateNodeVector("data_out_enable",1);
-            for (int i = 0; i > RamDT.Nodes.Count; i++)
+            for (int i = 0; i < RamDT.Nodes.Count; i++)
             {
                 data_out_enable.ConnectSubset(RamDT, i, i);
             }

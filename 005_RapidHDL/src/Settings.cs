@@ -100,6 +100,7 @@ namespace RapidHDL
         public void CopySettings(Settings poSettings)
         {
             // poSettings must not be null, because the first read would throw.
+            this.ClockFrequency = poSettings.ClockFrequency;
             this.OutputPath = poSettings.OutputPath;
             this.InterfaceSourcePath = poSettings.InterfaceSourcePath;
             this.XilinxToolsPath = poSettings.XilinxToolsPath;

@@ -186,6 +186,18 @@ namespace RapidHDL.Tests
         }
 
         [Fact]
+        public void ReloadingTheTreeKeepsOneComponentTree()
+        {
+            RunWorkbench(new OneBench(), delegate (Form poForm)
+            {
+                TreeNode oRoot = Get<TreeView>(poForm, "tvHardware").Nodes[0];
+                int iRootNodes = oRoot.Nodes.Count;
+                Get<HardwareTreeVeiw>(poForm, "oHardwareTreeView").ReloadTree();
+                Assert.Equal(iRootNodes, oRoot.Nodes.Count);
+            });
+        }
+
+        [Fact]
         public void SelectHardwareListsBothDesignsAndStartsTheChosenOne()
         {
             TwoBench oBench = new TwoBench();

@@ -118,7 +118,7 @@ namespace RapidHDL.Tests
         {
             RunPanel(delegate (Form1 poForm)
             {
-                Assert.Equal("Error -> 'x 5'\r\nInvalid InputDetail -> Invalid Input", Type(poForm, "X  5"));
+                Assert.Equal("Error -> 'x 5'\r\nDetail -> Invalid Input", Type(poForm, "X  5"));
                 Assert.Equal("Non-Numeric Input", Write(poForm, "io3", "abc"));
                 Assert.Equal(1, GuiTests.Get<DemoStateMachine>(poForm, "oHardware").SystemInterface.GetSignalSource("Go").ValueAsInt);
             });
