@@ -197,14 +197,14 @@ namespace RapidHDL
                 oProc.StartInfo.UseShellExecute = false;
             }
 
-            // Only on Unix does this wait for the process to finish. On Windows it returns right
-            // after starting.
+            // Only on Unix does this wait for the process to finish (with redirected output, by
+            // reading its output to the end below). On Windows it returns right after starting.
             if (Utility.IsUnix())
             {
                 oProc.StartInfo.WorkingDirectory = TextFile.OSPath(pStartupFolder);
                 oProc.StartInfo.Arguments = lineSwitch;
                 oProc.Start();
-                oProc.WaitForExit();
+                if (!pbRedirectOutput) oProc.WaitForExit();
             }
             else
             {
@@ -215,8 +215,10 @@ namespace RapidHDL
 
             if (pbRedirectOutput)
             {
-                // Returns standard output followed by standard error.
-                return oProc.StandardOutput.ReadToEnd() + oProc.StandardError.ReadToEnd();
+                // Returns standard output followed by standard error, read together so that
+                // neither pipe fills while the other is read.
+                System.Threading.Tasks.Task<string> oError = oProc.StandardError.ReadToEndAsync();
+                return oProc.StandardOutput.ReadToEnd() + oError.Result;
             }
             else
             {

@@ -2,6 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using RapidHDL;
 using Xunit;
@@ -93,6 +96,24 @@ namespace RapidHDL.Tests
             string sOut = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rhdl_test_" + psName);
             if (Directory.Exists(sOut)) Directory.Delete(sOut, true);
             return sOut;
+        }
+
+        /// <summary>
+        /// Runs a shell through poShell's StartExe with redirected output, writing more than a pipe
+        /// holds to standard error and then to standard output: all of it comes back, no hang.
+        /// </summary>
+        internal static void AssertWholeOutputOfALongRun(Type poShell)
+        {
+            MethodInfo oStartExe = poShell.GetMethod("StartExe", new[] { typeof(string), typeof(string), typeof(string), typeof(bool) });
+            Task<object> oRun = Task.Run(() => oStartExe.Invoke(null, new object[] { "sh", Path.GetTempPath(), "-c \"yes e 2>/dev/null | head -c 100000 >&2; yes o 2>/dev/null | head -c 100000\"", true }));
+            Assert.True(oRun.Wait(30000), "StartExe hangs");
+            Assert.Equal(string.Concat(Enumerable.Repeat("o\n", 50000)) + string.Concat(Enumerable.Repeat("e\n", 50000)), oRun.Result);
+        }
+
+        [Fact]
+        public void ToolWritingMoreThanAPipeHoldsReturnsItsWholeOutput()
+        {
+            AssertWholeOutputOfALongRun(typeof(RapidHardware).Assembly.GetType("RapidHDL.ShellControl"));
         }
 
         [Fact]

@@ -144,6 +144,12 @@ namespace RapidHDL.Tests
         }
 
         [Fact]
+        public void ServerToolWritingMoreThanAPipeHoldsReturnsItsWholeOutput()
+        {
+            FpgaTests.AssertWholeOutputOfALongRun(System.Reflection.Assembly.LoadFrom(oServer.Root + "004_RapidHDL/web/bin/PicoInvokeWebSvc.dll").GetType("RapidHDL.ShellControl"));
+        }
+
+        [Fact]
         public void UploadBitFileRefusesABadTopComponentName()
         {
             Assert.StartsWith("Invalid top component name", new PicoSvc(oServer.Server).UploadBitFile("../CFBase"));

@@ -71,9 +71,9 @@ namespace PicoInvokeWebSvc
         public void StartClockCycles(int cycles)
         { //start the clock for n cycles  -- assumes 25 MHz clock 
             int loop = 1;
-            if (cycles > 16000)
+            if (cycles > 8191)
             {
-                loop = cycles / 16000;
+                loop = cycles / 1600;
                 cycles = 1600;
             }
 
@@ -89,6 +89,7 @@ namespace PicoInvokeWebSvc
             for (int i = 0; i < loop; i++)
             {
                 PicoInvoke.WriteDevice(BASE_ADDR, Conversion.StringBinaryToInt(s));
+                System.Threading.Thread.Sleep(wsec);
             }
         }
 

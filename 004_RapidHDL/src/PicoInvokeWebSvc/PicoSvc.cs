@@ -18,7 +18,7 @@ namespace PicoInvokeWebSvc
         [WebMethod]
         public string PrepareBitFile(String psTopComponent)
         {
-            if (!String.IsNullOrEmpty(psTopComponent) && !Regex.IsMatch(psTopComponent, @"^[A-Za-z0-9_\-]+$")) return "Invalid top component name " + psTopComponent;
+            if (String.IsNullOrEmpty(psTopComponent) || !Regex.IsMatch(psTopComponent, @"^[A-Za-z0-9_\-]+$")) return "Invalid top component name " + psTopComponent;
             TextFile.DeleteFile(Server.MapPath("."), psTopComponent.ToLower() + ".bit");
             return "OK";
         }
@@ -26,7 +26,7 @@ namespace PicoInvokeWebSvc
         [WebMethod]
         public string UploadBitFile(String psTopComponent)
         {
-            if (!String.IsNullOrEmpty(psTopComponent) && !Regex.IsMatch(psTopComponent, @"^[A-Za-z0-9_\-]+$")) return "Invalid top component name " + psTopComponent;
+            if (String.IsNullOrEmpty(psTopComponent) || !Regex.IsMatch(psTopComponent, @"^[A-Za-z0-9_\-]+$")) return "Invalid top component name " + psTopComponent;
             string wFolder = Server.MapPath(".");
             string picoprog = "PicoCommand";
             string lineSwitch = "/c " + psTopComponent.ToLower() + ".bit " + TextFile.BuildFileName(wFolder, psTopComponent.ToLower() + ".bit");

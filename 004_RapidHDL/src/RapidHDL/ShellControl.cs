@@ -132,7 +132,7 @@ public static string ProcessName(Process oProcess)
 				p.StartInfo.WorkingDirectory=pStartupFolder;
 				p.StartInfo.Arguments=lineSwitch;
 				p.Start();
-				p.WaitForExit();
+				if (!pbRedirectOutput) p.WaitForExit();
 				}
 			else
 				{
@@ -142,7 +142,8 @@ public static string ProcessName(Process oProcess)
 				}
 			if (pbRedirectOutput)
 				{
-				return p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+				System.Threading.Tasks.Task<string> oError=p.StandardError.ReadToEndAsync();
+				return p.StandardOutput.ReadToEnd() + oError.Result;
 				}
 			else
 				{

@@ -59,18 +59,18 @@ namespace PicoInterface
         }
 
         /// <summary>
-        /// Runs about the given number of cycles. Counts above 16000 become cycles/16000 writes of
-        /// a fixed block, so the total is only approximate.
+        /// Runs about the given number of cycles. Counts above 8191 become cycles/1600 writes of
+        /// a 1600-cycle block, so the total is only approximate.
         /// </summary>
         public static void StartClock(int cycles)
         {
             Int32 cyclesPerLoop = 1;
-            if (cycles > 16000)
+            if (cycles > 8191)
             {
-                cyclesPerLoop = cycles / 16000;
+                cyclesPerLoop = cycles / 1600;
                 cycles = 1600;
             }
-            // The milliseconds value is computed but never used.
+            // Each write waits the milliseconds its cycles take, so the next block starts after it.
             double seconds = (cycles / 25.0 / 1000.0 / 1000.0);
             int milliseconds = (int)(seconds * 1000.0);
             milliseconds++;
@@ -79,6 +79,7 @@ namespace PicoInterface
             for (int j = 0; j < cyclesPerLoop; j++)
             {
                 PicoInvoke.WriteDevice(BASE_ADDR, (int)RapidHDL.Conversion.StringBinaryToInt(s1));
+                System.Threading.Thread.Sleep(milliseconds);
             }
         }
 
