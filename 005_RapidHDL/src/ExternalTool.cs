@@ -49,7 +49,7 @@ namespace RapidHDL
             oProcess.StartInfo.FileName = BuildCommandLine();
 
             oProcess.Start();
-
+            oProcess.Dispose();
 
         }
 

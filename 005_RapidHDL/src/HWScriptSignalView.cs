@@ -17,8 +17,8 @@ namespace RapidHDL
 		string sFilterValue = "";
 
 		/// <summary>
-		/// Unlike the other constructors, this one rejects an unknown signal name up front instead
-		/// of failing later when the command runs.
+		/// This one and the next reject an unknown signal name up front instead of failing later
+		/// when the command runs.
 		/// </summary>
 		public HWScriptSignalView(RapidHardware poRapidHardware, int piClockTime, string psSignalName, SignalFormat peSignalFormat, string psFilterValue)
 			: base(poRapidHardware, piClockTime, (int)HWScriptCommandPriorities.SignalView)
@@ -34,6 +34,8 @@ namespace RapidHDL
 			: base(poRapidHardware, piClockTime, (int)HWScriptCommandPriorities.SignalView)
 		{
 			oSignalView = oRapidHardware.SystemInterface.GetSignalView(psSignalName);
+			if (oSignalView == null)
+				throw new Exception("Signal View Named " + psSignalName + " was not found.");
 			eSignalFormat = peSignalFormat;
 			sFilterValue = "";
 		}

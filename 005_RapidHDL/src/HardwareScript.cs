@@ -378,7 +378,9 @@ namespace RapidHDL
             // passed yet.
             if (!pbResume || bCompleted || (dLastClock == 0))
             {
-                dStart = 0;
+                // Below every key, so the commands at clock zero (a source set there is keyed
+                // -0.01) run too.
+                dStart = double.MinValue;
                 dLastClock = 0;
                 bCompleted = false;
                 sTranscript = "Starting Hardware Script: " + this.sName + "\n";

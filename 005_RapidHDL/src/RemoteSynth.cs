@@ -107,13 +107,20 @@ namespace RapidHDL
         public bool PostFile(string psFullFilePath, string psShortFileName, string psURL)
         {
             Synth oSynth = new Synth(psURL);
-            BinaryReader oReader = new BinaryReader(File.Open(TextFile.OSPath(psFullFilePath), FileMode.Open, FileAccess.Read));
-            oSynth.Credentials = System.Net.CredentialCache.DefaultCredentials;
-            oReader.BaseStream.Position = 0;
-            // The whole file is read into memory; files over Int32.MaxValue bytes cannot be sent.
-            byte[] lbBytes = oReader.ReadBytes(Convert.ToInt32(oReader.BaseStream.Length));
-            oReader.Close();
-            oSynth.PutFile(lbBytes, psShortFileName);
+            try
+            {
+                BinaryReader oReader = new BinaryReader(File.Open(TextFile.OSPath(psFullFilePath), FileMode.Open, FileAccess.Read));
+                oSynth.Credentials = System.Net.CredentialCache.DefaultCredentials;
+                oReader.BaseStream.Position = 0;
+                // The whole file is read into memory; files over Int32.MaxValue bytes cannot be sent.
+                byte[] lbBytes = oReader.ReadBytes(Convert.ToInt32(oReader.BaseStream.Length));
+                oReader.Close();
+                oSynth.PutFile(lbBytes, psShortFileName);
+            }
+            catch
+            {
+                return false;
+            }
             return true;
         }
 

@@ -330,8 +330,10 @@ namespace RapidHDL
                             return false;
                         }
                         RemoteSynth oRemoteSynth = new RemoteSynth(this);
-                        oRemoteSynth.PostFile(sBitPath, sBitName, RapidHardware.Settings.RemoteFPGAServer);
-                        sResult = oPicoSvc.UploadBitFile(RapidHardware.Settings.TopComponentName);
+                        if (oRemoteSynth.PostFile(sBitPath, sBitName, RapidHardware.Settings.RemoteFPGAServer))
+                            sResult = oPicoSvc.UploadBitFile(RapidHardware.Settings.TopComponentName);
+                        else
+                            sResult = "Error uploading " + sBitName;
                         if (sResult != "OK")
                         {
                             this.RapidHardware.Transcript.AddTranscript("Failed to upload bitfile to remote FPGA.");

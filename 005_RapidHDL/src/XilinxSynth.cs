@@ -34,13 +34,13 @@ namespace RapidHDL {
         }
         
         /// <remarks/>
-        private event GetFileCompletedEventHandler GetFileCompleted;
+        public event GetFileCompletedEventHandler GetFileCompleted;
         
         /// <remarks/>
-        private event PutFileCompletedEventHandler PutFileCompleted;
+        public event PutFileCompletedEventHandler PutFileCompleted;
         
         /// <remarks/>
-        private event SynthXilinxCompletedEventHandler SynthXilinxCompleted;
+        public event SynthXilinxCompletedEventHandler SynthXilinxCompleted;
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://synth-server.example/RemoteSynth/GetFile", RequestNamespace="http://synth-server.example/RemoteSynth", ResponseNamespace="http://synth-server.example/RemoteSynth", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]

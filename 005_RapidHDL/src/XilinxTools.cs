@@ -202,9 +202,8 @@ namespace RapidHDL
             loResults.WriteLine("-top " + psTopComponent);
             loResults.WriteLine("-ofn " + psTopComponent + ".ngc ");
             loResults.WriteLine("-ofmt NGC ");
-            // The target part here is fixed and does not follow psXilinxChip, which only the later
-            // tools receive.
-            loResults.WriteLine("-p xc4vfx12-12-sf363");
+            // The same target part as the later tools receive.
+            loResults.WriteLine("-p " + psXilinxChip);
             // Without pbSpeed no -opt_mode line is written and XST uses its own default.
             if (pbSpeed)
                 loResults.WriteLine("-opt_mode Speed ");

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 
@@ -22,7 +23,8 @@ namespace RapidHDL.Tests
         /// Sets up the worker's folder as the README does, with the stand-in tools on PATH; the
         /// design is top.v with an xst.prj naming psVerilog. "worker": runs RHDLSynthOnly on an
         /// uploaded archive and prints the handshake; "client": starts the build server and builds
-        /// the design there, printing the transcript and the title of the message box it answers No.
+        /// the design there, printing the transcript and the title of the message box it answers No;
+        /// "noserver": the same with no build server running.
         /// </summary>
         internal static int Job(string psJob, string psVerilog, string psFolder)
         {
@@ -44,8 +46,9 @@ namespace RapidHDL.Tests
             }
             int iPort = FPGAServer.FreePort();
             string sServer = "127.0.0.1:" + iPort, sOut = psFolder + "client/";
-            Process.Start(new ProcessStartInfo("mono", sRoot + "stubs/asmxhost/bin/Debug/net48/asmxhost.exe " + iPort + " " + sRoot + "stubs/buildserver/web") { UseShellExecute = false });
-            for (int i = 0; ; i++)
+            if (psJob == "client")
+                Process.Start(new ProcessStartInfo("mono", sRoot + "stubs/asmxhost/bin/Debug/net48/asmxhost.exe " + iPort + " " + sRoot + "stubs/buildserver/web") { UseShellExecute = false });
+            for (int i = 0; psJob == "client"; i++)
                 try { new Synth(sServer).GetFile("handshake.txt"); break; }
                 catch (WebException) { if (i == 60) throw; System.Threading.Thread.Sleep(500); }
             FpgaTests.LinkPicoCommand();
@@ -93,6 +96,7 @@ namespace RapidHDL.Tests
         {
             Assert.Contains("handshake success\n", Run("worker", "worker", "top.v", 0));
             Assert.Equal(sTop, File.ReadAllText(Folder("worker") + "server/CFBase.bit"));
+            Assert.Contains("-p " + new Settings().XilinxChip + "\n", File.ReadAllText(Folder("worker") + "server/CFBase.xst"));
         }
 
         [Fact]
@@ -112,6 +116,24 @@ namespace RapidHDL.Tests
             Assert.Contains("box Remote Build Hardware\n", sOutput);
             Assert.Contains("Building Remotely\nFailed running Remote Synthesis\nxst errors:\nERROR:Xst - cannot read " + sDir + "xst.prj gone.v\n", sOutput);
             Assert.DoesNotContain("Runtime Error", sOutput);
+        }
+
+        [Fact]
+        public void BuildServerThatIsDownIsReportedByTheClient()
+        {
+            string sOutput = Run("noserver", "noserver", "top.v", 1);
+            Assert.Contains("box Remote Build Hardware\n", sOutput);
+            Assert.Contains("Building Remotely\nFailed running Remote Synthesis\nError uploading files to remote server\n", sOutput);
+        }
+
+        [Fact]
+        public async Task AsyncFetchReportsItsErrorToTheCaller()
+        {
+            Synth oSynth = new Synth("127.0.0.1:" + FPGAServer.FreePort());
+            TaskCompletionSource<Exception> oDone = new TaskCompletionSource<Exception>();
+            oSynth.GetFileCompleted += delegate (object sender, GetFileCompletedEventArgs e) { oDone.SetResult(e.Error); };
+            oSynth.GetFileAsync("handshake.txt");
+            Assert.IsType<WebException>(await oDone.Task);
         }
     }
 }

@@ -29,6 +29,21 @@ namespace RapidHDL.Tests
     }
 
     /// <summary>
+    /// ShiftDesign with a script that sets en and d at clock zero and checks d in q1 at clock one.
+    /// </summary>
+    class ClockZeroDesign : ShiftDesign
+    {
+        public override bool GenerateHardwareScripts()
+        {
+            HardwareScript oScript = HardwareScripts.NewScript("zero");
+            oScript.SignalOut(0, "en", "1");
+            oScript.SignalOut(0, "d", "0110");
+            oScript.SignalCheck(1, "q1", "0110");
+            return true;
+        }
+    }
+
+    /// <summary>
     /// A NOT whose self-test expects its input back: a test with a wrong expectation.
     /// </summary>
     class WrongNot : Not
@@ -80,6 +95,14 @@ namespace RapidHDL.Tests
             Assert.Contains("with no reset", hw.HardwareScripts.Transcript);
             Assert.Contains("1 : second", hw.HardwareScripts.Transcript);
             Assert.True(hw.HardwareScripts.Completed);
+        }
+
+        [Fact]
+        public void ScriptSetsASourceAtClockZero()
+        {
+            ClockZeroDesign hw = new ClockZeroDesign();
+            Assert.True(hw.StartRapidHardware());
+            Assert.True(hw.HardwareScripts.DoScripts(), hw.HardwareScripts.Transcript);
         }
 
         [Fact]

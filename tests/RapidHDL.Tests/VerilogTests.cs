@@ -78,6 +78,25 @@ namespace RapidHDL.Tests
         }
     }
 
+    /// <summary>
+    /// VerilogDesign with two registers each of widths 5, 6 and 7, so some copy a variant past the
+    /// first, whichever order they are written in.
+    /// </summary>
+    class RegisterPairs : VerilogDesign
+    {
+        public override bool GenerateStructure(TopLevelComponent top)
+        {
+            int[] aWidths = { 5, 6, 7, 5, 6, 7 };
+            for (int i = 0; i < aWidths.Length; i++)
+            {
+                RegisterComponent r = new RegisterComponent(top, "x" + i, top.MainClock, aWidths[i], true, false);
+                r.InputNodes.Join(0);
+                SystemInterface.AddSignalView("x" + i, r.OutputNodes);
+            }
+            return base.GenerateStructure(top);
+        }
+    }
+
     /// <summary>The shipped TestMicroCore without its script, so nothing is simulated.</summary>
     class CoreOnly : TestMicroCore
     {
@@ -125,6 +144,15 @@ namespace RapidHDL.Tests
             Start(hw);
             Assert.Contains("verilog work rhdl_MicroCoreComponent.v", File.ReadAllText(Path.Combine(sCore, "xst.prj")));
             Assert.False(File.Exists(Path.Combine(sCore, "TOP.v")));
+        }
+
+        [Fact]
+        public void RegistersAlikeShareOneModuleWhateverItsNumber()
+        {
+            string sOut = FpgaTests.Fresh("alike");
+            Start(new RegisterPairs { Out = sOut });
+            // the three widths here and the design's three register variants
+            Assert.Equal(6, Directory.GetFiles(Path.Combine(sOut, "temp"), "rhdl_RegisterComponent*.v").Length);
         }
 
         [Fact]
