@@ -338,7 +338,7 @@ namespace RapidHDL
             {
                 // I_A occupies the top I_A.Width bits of O_A and I_B the low iParamA bits.
                 // Example: width 4 with iParamA 3 gives O_A[6..3] = A and O_A[2..0] = B.
-                O_A[O_A.Width - I_A.Width, O_A.Width].Join(I_A);
+                O_A[O_A.Width - I_A.Width, O_A.Width - 1].Join(I_A);
                 O_A[0, O_A.Width - I_A.Width - 1].Join(I_B);
             }
 			
@@ -453,9 +453,9 @@ namespace RapidHDL
                 case ALUType.TwoComplement:
                     iIn1 = piWidth;
                     iIn2 = 0;
-                    // This reports piWidth for TwoComplement. InitNodeVectors gives TwoComplement
-                    // an iWidth + 1 output because it is adder-based.
-                    iOut = piWidth;
+                    // InitNodeVectors gives TwoComplement an iWidth + 1 output because it is
+                    // adder-based.
+                    iOut = piWidth+1;
                 break;
 
 				case ALUType.AndMask:	 

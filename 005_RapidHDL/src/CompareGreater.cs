@@ -66,9 +66,9 @@ namespace RapidHDL
             }
 
             // Do the compare (just a string compare)
-            if (sA == sB)
+            if (string.CompareOrdinal(sA, sB) > 0)
             {
-                // Out is "1" only when the padded bit strings are identical, and "0" otherwise.
+                // Out is "1" only when A's padded bit string orders after B's, that is A > B.
                 Output.NodeVectorAsString = "1";
             }
             else

@@ -53,15 +53,15 @@ namespace RapidHDL
             // The difference bits are not needed, so they are sunk.
             Utility.SinkExtraBits(this, oAdder.OutputNodes[0, iWidth - 1]);
 
-            // Sign Extend
+            // Zero Extend the narrower input at the adder port; inverted, B's zeros are ones
 
             if (this.InputNodesA.Width < this.InputNodesB.Width)
             {
-                InputNodesB[InputNodesA.Width, InputNodesB.Width - 1].Join(0);
+                oAdder.InputNodesA.Subset(this, InputNodesA.Width, iWidth - 1).Join(0);
             }
             if (this.InputNodesB.Width < this.InputNodesA.Width)
             {
-                InputNodesA[InputNodesB.Width, InputNodesA.Width - 1].Join(0);
+                oAdder.InputNodesB.Subset(this, InputNodesB.Width, iWidth - 1).Join((1 << (iWidth - InputNodesB.Width)) - 1);
             }
         }
 

@@ -96,8 +96,8 @@ namespace RapidHDL
                     switch (psInputVector.ToUpper().ToCharArray()[i])
                     {
                         // Expansion is recursive, so a pattern with n wildcards adds 2^n concrete
-                        // rows. The pattern that still has '*' in it is also stored, but Decode
-                        // never matches it.
+                        // rows. Only the first '*' is expanded here (the calls expand the rest), and
+                        // the pattern that still has '*' in it is not stored.
                         case '*':
                             //when you hit a wild card, cascade two different possibilities
                             cArray = psInputVector.ToUpper().ToCharArray();
@@ -105,7 +105,7 @@ namespace RapidHDL
                             AddTableEntry(new string(cArray), psOutputVector);
                             cArray[i] = '1';
                             AddTableEntry(new string(cArray), psOutputVector);
-                            break;
+                            return;
                     }
                 }
 

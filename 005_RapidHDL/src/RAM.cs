@@ -95,12 +95,12 @@ namespace RapidHDL
             this.ComponentVerilog.WriteVerilogText(sRead);
             this.ComponentVerilog.WriteVerilogText("begin");
             // The address is registered and the read is a continuous assign from it, so read data
-            // follows the address one clock edge later; writes also use the registered address.
+            // follows the address one clock edge later; writes go to the address given with the data.
             this.ComponentVerilog.WriteVerilogText("bramblock_address <= " + I_ADDRESS.Name + ";", 2);
 
             this.ComponentVerilog.WriteVerilogText("if (" + I_WRITE.Name + ")", 3);
             this.ComponentVerilog.WriteVerilogText("begin", 3);
-            this.ComponentVerilog.WriteVerilogText("memory[bramblock_address] <= " + I_DATA.Name + ";", 4);
+            this.ComponentVerilog.WriteVerilogText("memory[" + I_ADDRESS.Name + "] <= " + I_DATA.Name + ";", 4);
             this.ComponentVerilog.WriteVerilogText("end", 3);
 
             this.ComponentVerilog.WriteVerilogText("end");

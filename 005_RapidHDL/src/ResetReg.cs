@@ -17,12 +17,12 @@ namespace RapidHDL
             InputNodes = CreateNodeVector("INPUT_I", piInputWidth);
             OutputNodes = CreateNodeVector("OUTPUT_I", piInputWidth);
 
+            ResetIn = CreateNodeVector("RESET_I", 1);
             NodeVector oTempNodeVector;
             if (pbAsyncReset)
             {
                 ClockIn = new ClockSink(this, "clk_async_reset");
-                // ResetIn is still null at this point, because it is created further down, so the
-                // OR sees no reset vector.
+                // ResetIn is created above, so the reset is ORed into the clock.
                 oTempNodeVector = Operators.OR(this, poClockIn.ClockOut, ResetIn);
                 ClockIn.ClockIn.Connection = oTempNodeVector;
             }
@@ -34,7 +34,6 @@ namespace RapidHDL
             OutputNodes.Connection = oRegisterComponent.OutputNodes;
 
             ResetTo = CreateNodeVector("RESET_VALUE_I", piInputWidth);
-            ResetIn = CreateNodeVector("RESET_I", 1);
             oMux = new Mux(this, "reset_mux", piInputWidth, 2);
             // Select 1 picks ResetTo and select 0 picks InputNodes, so a high reset loads the
             // reset value on the next clock edge.

@@ -96,7 +96,7 @@ namespace RapidHDL
             string sCountToValue = Conversion.IntToBinaryString(iCountTo);
 
             // Implementation
-            Constant oCountBy = new Constant(this, "count_by", sCountBy.Length, this.iCountBy);
+            Constant oCountBy = new Constant(this, "count_by", sCountBy);
             RegisterComponent oDownReg = new RegisterComponent(this, "count_reg", ClockIn, this.iWidth, bRisingEdge, !(this.EnableIn == null));
             Adder oAdder = new Adder(this, "adder", iWidth, sCountBy.Length, false);
             ConstantSelect oConstantSelect = new ConstantSelect(this, "reset_to", this.iWidth, this.iResetValue);
