@@ -181,8 +181,9 @@ namespace RapidHDL
         }
 
         /// <summary>
-        /// Control states and plain inputs become sources starting at 0. An input bus exposes only
-        /// _DATA and _STALL as sources, because its DataReady drives the internal LATCH.
+        /// Control states and plain inputs become sources starting at 0. An input bus exposes
+        /// _DATA and _READY as sources; its DataReady drives the internal LATCH, and its Stall is
+        /// driven by the container's STALL status.
         /// </summary>
         public void AddSignalSources()
         {
@@ -202,7 +203,7 @@ namespace RapidHDL
                 sInput = psInput;
                 oPipeline = InputBuses[sInput];
                 RapidHardware.SystemInterface.AddSignalSource(sInput + "_DATA", oPipeline.Data, 0);
-                RapidHardware.SystemInterface.AddSignalSource(sInput + "_STALL", oPipeline.Stall, 0);
+                RapidHardware.SystemInterface.AddSignalSource(sInput + "_READY", oPipeline.DataReady, 0);
             }
         }
     }

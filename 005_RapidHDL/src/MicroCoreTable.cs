@@ -158,6 +158,9 @@ namespace RapidHDL
         {
             // Values below 1 mean automatic sizing from the address width.
             iWidth = piWidth;
+            // A second compile hands out the same addresses and labels again.
+            iCurrentAddress = 0;
+            Labels.Clear();
             int iMaxAddress = 0;
             MicroCoreOp oOp;
 

@@ -39,6 +39,7 @@ namespace RapidHDL
             this.rtbText.Name = "rtbText";
             this.rtbText.Size = new System.Drawing.Size(243, 187);
             this.rtbText.TabIndex = 0;
+            this.rtbText.WordWrap = false;
             this.rtbText.Text = "";
             this.rtbText.TextChanged += new System.EventHandler(this.rtbText_TextChanged);
             //

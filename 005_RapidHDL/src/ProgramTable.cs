@@ -239,10 +239,9 @@ namespace RapidHDL
                     }
                 }
 
-                // iMin does not hold a true minimum. It ends up as the last constant whose
-                // magnitude beat the previous one, and MinBitWidth is applied to it to size the
-                // constant field.
-                if (System.Math.Abs((long)oEntry.iConstant) > iMin)
+                // iMin does not hold a true minimum. It ends up as the constant of the largest
+                // magnitude, and MinBitWidth is applied to it to size the constant field.
+                if (System.Math.Abs((long)oEntry.iConstant) > System.Math.Abs((long)iMin))
                 {
                     if (oEntry.iConstant < 0)
                     {
@@ -273,7 +272,7 @@ namespace RapidHDL
             // addresses 0 to 4, which is 3 bits.
             iConstAddrWidth = Conversion.MinBitWidth(dicConstants.Count - 1);
             iIRWidth = Conversion.MinBitWidth(oOpTable.ROM.Count - 1);
-            iPCWidth = Conversion.MinBitWidth(dicProgram.Count - 1);
+            iPCWidth = Conversion.MinBitWidth(iStartAddress + dicProgram.Count - 1);
 
             foreach (ProgramEntry oEntry2 in dicProgram.Values)
             {
@@ -462,14 +461,13 @@ namespace RapidHDL
         {
             StreamReader oSR = poStreamReader;
 
-            // Uses do/while, so an empty stream still runs one pass on a null line.
-            do
+            // An empty stream reads no line and gives an empty program.
+            while (!oSR.EndOfStream)
             {
                 string sLine = oSR.ReadLine();
                 sFileText += sLine + "\n";
                 CompileLine(sLine);
             }
-            while (!oSR.EndOfStream);
 
             if (sErrors != "")
             {
@@ -532,7 +530,7 @@ namespace RapidHDL
                 }
 
                 sLine = oEntry.iAddress.ToString().PadRight(10);
-                sLine += Conversion.IntToBinaryString(oEntry.iAddress, Conversion.MinBitWidth(dicProgramROM.Count - 1)) + "  ";
+                sLine += Conversion.IntToBinaryString(oEntry.iAddress, iPCWidth) + "  ";
                 sLine += oEntry.OpCode.PadRight(15);
                 sLine += sIROPCODE + "   ";
                 sLine += oEntry.iOpCode.ToString().PadRight(10);

@@ -85,6 +85,7 @@ namespace RapidHDL.Tests
             Assert.NotNull(hw.SystemInterface.GetSignalView(oData.IRView));
             Assert.NotNull(hw.SystemInterface.GetSignalView(oData.PCView));
             MicroTrace oTrace = new MicroTrace();
+            oTrace.CreateControl();
             oTrace.SetProgramData(oData.ProgramText, oData.AddressToLine, oData.Breakpoints, oData.OpCodes);
             Assert.Equal("JMP_EQI GOT_WORD", oTrace.SetAddress(0));
             Assert.Equal("BREAK", oTrace.SetAddress(2));

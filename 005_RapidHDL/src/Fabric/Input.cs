@@ -20,7 +20,8 @@ namespace RapidHDL.Fabric
         /// </summary>
         protected Dictionary<string, ControlInput> dicConnectionSelect = new Dictionary<string, ControlInput>();
         /// <summary>
-        /// Keyed by output name, so two OR-joined outputs that share a name make Add throw.
+        /// Keyed by the output's full name (block and output), so outputs of different blocks that
+        /// share a short name each get their own entry.
         /// </summary>
         protected Dictionary<string, Output> dicORConnections = new Dictionary<string, Output>();
         internal bool IgnoreConnectionError = false;
@@ -93,7 +94,7 @@ namespace RapidHDL.Fabric
             if (dicConnections.ContainsKey("unique"))
                 bkParentBlock.ReportError("Input {" + this.ToString() + "} is not unique because of output {" + poOutput.ToString() + "}");
 
-            dicORConnections.Add(poOutput.Name, poOutput);
+            dicORConnections.Add(poOutput.FullName, poOutput);
         }
 
         internal virtual void JoinUnique(Output poOutput)

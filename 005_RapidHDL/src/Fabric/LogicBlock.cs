@@ -83,7 +83,7 @@ namespace RapidHDL.Fabric
                 return c;
             }
             else
-                return poExpression.InputWidth;
+                return inn.Width;
         }
 
         /// <summary>
@@ -110,14 +110,15 @@ namespace RapidHDL.Fabric
                 if (sOp.Length > 1)
                 {
                     // The amount is the text between the two shift characters and the last
-                    // character. A bare "<<3" is padded to "<<31", which yields 3.
+                    // character. An operator with no amount, such as "<<L", becomes "<<1L", so the
+                    // shift defaults to one.
                     // ALUTypeFromString still receives the unpadded operator.
                     if (sOp.Substring(0, 2) == "<<" || sOp.Substring(0, 2) == ">>")
                     {
                         if (sOp.Length == 2)
                             sOp += "l";
                         if (sOp.Length == 3)
-                            sOp += "1";
+                            sOp = sOp.Insert(2, "1");
 
                         String s = sOp.Substring(2, sOp.Length - 3);
                         if (!Conversion.IsNumeric(s))
@@ -216,7 +217,7 @@ namespace RapidHDL.Fabric
                         if (sOp.Length == 2)
                             sOp += "l";
                         if (sOp.Length == 3)
-                            sOp += "1";
+                            sOp = sOp.Insert(2, "1");
 
                         String s = sOp.Substring(2, sOp.Length - 3);
                         if (!Conversion.IsNumeric(s))
