@@ -37,7 +37,8 @@ namespace RapidHDL.Tests
         }
 
         /// <summary>
-        /// Puts the command on SysCmd, clocks once and gives the state the controller is in.
+        /// Puts the command on SysCmd, clocks once and gives the state the controller is in. The RAM
+        /// lines are registered on the falling edge, so they show a state one clock after it.
         /// </summary>
         public string Command(string psCommand)
         {
@@ -76,13 +77,13 @@ namespace RapidHDL.Tests
             SDRAMDesign hw = Start();
             hw.SystemInterface.GetSignalSource("addr").ValueAsInt = 0xCAB;
             Assert.Equal("ACTIVE_ST", hw.Command("READ"));
+            Assert.Equal("WAIT_READ_ST", hw.Command("READ"));
             Assert.Equal("10101011", hw.View("ram_addr"));
             Assert.Equal("11", hw.View("ba"));
-            Assert.Equal("WAIT_READ_ST", hw.Command("READ"));
             Assert.Equal("READ_ST", hw.Command("IDLE"));
+            Assert.Equal("CAS_DELAY_ST", hw.Command("IDLE"));
             Assert.Equal("0", hw.View("cas"));
             Assert.Equal("00101100", hw.View("ram_addr"));
-            Assert.Equal("CAS_DELAY_ST", hw.Command("IDLE"));
             Assert.Equal("READ_DATA_ST", hw.Command("IDLE"));
             Assert.Equal("IDLE", hw.Command("IDLE"));
         }
@@ -104,8 +105,8 @@ namespace RapidHDL.Tests
         {
             SDRAMDesign hw = Start();
             Assert.Equal("AUTO_RFS_ST", hw.Command("AUTO_RFS"));
-            Assert.Equal("001", hw.View("ras") + hw.View("cas") + hw.View("we"));
             Assert.Equal("IDLE", hw.Command("IDLE"));
+            Assert.Equal("001", hw.View("ras") + hw.View("cas") + hw.View("we"));
         }
 
         [Fact]
@@ -116,6 +117,7 @@ namespace RapidHDL.Tests
             Assert.Equal("DPD_ST", hw.Command("IDLE"));
             Assert.Equal("0", hw.View("cke"));
             Assert.Equal("IDLE", hw.Command("WAKE_UP"));
+            hw.Command("IDLE");
             Assert.Equal("1", hw.View("cke"));
         }
     }
