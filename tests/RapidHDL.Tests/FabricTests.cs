@@ -77,6 +77,7 @@ namespace RapidHDL.Tests
         [Theory]
         [InlineData("A<4> & A<8>", 0xA5, 0xA5)]
         [InlineData("A<8> <<L B", 0x15, 0x2A)]
+        [InlineData("A<8> <<2L B", 0x15, 0x54)]
         public void LogicBlockOutputCarriesTheWholeResult(string psExpression, int piX, int piY)
         {
             FabricDesign hw = Start(delegate (ContainerBlock c)

@@ -112,7 +112,7 @@ namespace RapidHDL.Fabric
                     // The amount is the text between the two shift characters and the last
                     // character. An operator with no amount, such as "<<L", becomes "<<1L", so the
                     // shift defaults to one.
-                    // ALUTypeFromString still receives the unpadded operator.
+                    // ALUTypeFromString receives the operator without its amount, such as "<<l".
                     if (sOp.Substring(0, 2) == "<<" || sOp.Substring(0, 2) == ">>")
                     {
                         if (sOp.Length == 2)
@@ -125,11 +125,12 @@ namespace RapidHDL.Fabric
                             throw new Exception("Shift expression is not numeric... " + poExpression.sExpression);
 
                         iShift = Conversion.StringToInt(s);
+                        sOp = sOp.Remove(2, s.Length);
                     }
                 }
 
                 // add adapter block for operator...
-                ALUType tAluType = ALUComponent.ALUTypeFromString(poExpression.sOperator);
+                ALUType tAluType = ALUComponent.ALUTypeFromString(sOp);
                 // For Merge the shift argument carries B's width instead of a shift amount.
                 // Otherwise only A's width reaches SizeIO.
                 if (tAluType == ALUType.Merge)
@@ -224,11 +225,12 @@ namespace RapidHDL.Fabric
                             throw new Exception("Shift expression is not numeric... " + poExpression.sExpression);
 
                         iShift = Conversion.StringToInt(s);
+                        sOp = sOp.Remove(2, s.Length);
                     }
                 }
 
                 // add adapter block for operator...
-                ALUType tAluType = ALUComponent.ALUTypeFromString(poExpression.sOperator);
+                ALUType tAluType = ALUComponent.ALUTypeFromString(sOp);
                 String sName = "alu" + ParentComponent.Components.Count.ToString();
                 // Unknown operators are rejected only here. The width pass in the constructor has
                 // no such check.
