@@ -202,14 +202,6 @@ namespace RapidHDL.Tests
             }
             return true;
         }
-
-        internal static int Job(string psPart, string psOut)
-        {
-            IcarusDesign hw = new IcarusDesign { Part = psPart, Out = psOut };
-            bool bOK = hw.StartRapidHardware();
-            Console.Write(hw.Transcript.GetTranscript());
-            return bOK ? 0 : 1;
-        }
     }
 
     public class CoreTests

@@ -71,8 +71,13 @@ namespace RapidHDL.Tests
             if (psArgs[0] == "remote") return ServerTests.RemoteJob(psArgs[1], psArgs[2], psArgs[3], psArgs[4] == "start");
             if (psArgs[0] == "window") return FpgaTests.WindowJob(psArgs[1], psArgs[2]);
             if (psArgs[0] == "snn") return SNNTests.StartJob(psArgs[1]);
-            if (psArgs[0] == "icarus") return IcarusDesign.Job(psArgs[1], psArgs[2]);
-            VerilogDesign hw = new VerilogDesign { Job = psArgs[0], Expect = psArgs[1], View = psArgs[2], Out = psArgs[3] };
+            if (psArgs[0] == "icarus") return Run(new IcarusDesign { Part = psArgs[1], Out = psArgs[2] });
+            return Run(new VerilogDesign { Job = psArgs[0], Expect = psArgs[1], View = psArgs[2], Out = psArgs[3] });
+        }
+
+        /// <summary>Starts the design and prints its transcript; 0 when it started.</summary>
+        static int Run(RapidHardware hw)
+        {
             bool bOK = hw.StartRapidHardware();
             Console.Write(hw.Transcript.GetTranscript());
             return bOK ? 0 : 1;
