@@ -34,8 +34,8 @@ namespace NegBinary
 
       protected override void GenerateTruthTable()
       {
-         long k, k2, k3, a = 0;
-         string sValue, bString;
+         long lLowRange, lHighRange, lValue, a = 0;
+         string bString;
          bool fail = false;
 
          // Finds the largest value representable in iInputWidth negabinary digits by stepping up
@@ -44,7 +44,7 @@ namespace NegBinary
          {
             try
             {
-               sValue = Convert.LongToNegBinary(a + 1, iInputWidth);
+               Convert.LongToNegBinary(a + 1, iInputWidth);
                a += 1;
             }
             catch
@@ -60,7 +60,7 @@ namespace NegBinary
          {
             try
             {
-               sValue = Convert.LongToNegBinary(a - 1, iInputWidth);
+               Convert.LongToNegBinary(a - 1, iInputWidth);
                a -= 1;
             }
             catch
@@ -100,43 +100,43 @@ namespace NegBinary
          TruthTable.AddTableEntry("default", new string('X', iInputWidth + 2));
 
          // Loop bounds cover the union of both ranges, so each direction can add its own entries.
-         k = lLowRangeNega;
-         k2 = lHighRangeNega;
+         lLowRange = lLowRangeNega;
+         lHighRange = lHighRangeNega;
 
-         if (k > lLowRangeBinary)
-            k = lLowRangeBinary;
+         if (lLowRange > lLowRangeBinary)
+            lLowRange = lLowRangeBinary;
 
-         if (k2 < lHighRangeBinary)
-            k2 = lHighRangeBinary;
+         if (lHighRange < lHighRangeBinary)
+            lHighRange = lHighRangeBinary;
 
 
          Console.WriteLine("Nega - " + lLowRangeNega + " " + lHighRangeNega);
          Console.WriteLine("Binary - " + lLowRangeBinary + " " + lHighRangeBinary);
 
-         for (k3 = k; k3 <= k2; k3++)
+         for (lValue = lLowRange; lValue <= lHighRange; lValue++)
          {
             string sInput = "";
             string sOutput = "";
 
-            Console.WriteLine(k3.ToString()+ " - " + Convert.LongToNegBinary(k3, iInputWidth + 2)+ " , "+ Conversion.SignedLongToBinaryString(k3, iInputWidth + 2));
+            Console.WriteLine(lValue.ToString()+ " - " + Convert.LongToNegBinary(lValue, iInputWidth + 2)+ " , "+ Conversion.SignedLongToBinaryString(lValue, iInputWidth + 2));
          
 
 
             // Negabinary to two's complement: key ends in select bit 0.
-            if (k3 >= lLowRangeNega && k3 <= lHighRangeNega)
+            if (lValue >= lLowRangeNega && lValue <= lHighRangeNega)
             {
-               sInput = Convert.LongToNegBinary(k3, iInputWidth) + "0";
-               sOutput = Conversion.SignedLongToBinaryString(k3, iInputWidth + 2);
+               sInput = Convert.LongToNegBinary(lValue, iInputWidth) + "0";
+               sOutput = Conversion.SignedLongToBinaryString(lValue, iInputWidth + 2);
                TruthTable.AddTableEntry(sInput, sOutput);
             }
 
 
             // Two's complement to negabinary: key ends in select bit 1. One value can add entries
             // in both directions.
-            if (k3 >= lLowRangeBinary && k3 <= lHighRangeBinary)
+            if (lValue >= lLowRangeBinary && lValue <= lHighRangeBinary)
             {
-               sInput = Conversion.SignedLongToBinaryString(k3, iInputWidth) + "1";
-               sOutput = Convert.LongToNegBinary(k3, iInputWidth + 2);
+               sInput = Conversion.SignedLongToBinaryString(lValue, iInputWidth) + "1";
+               sOutput = Convert.LongToNegBinary(lValue, iInputWidth + 2);
                TruthTable.AddTableEntry(sInput, sOutput);
             }
 

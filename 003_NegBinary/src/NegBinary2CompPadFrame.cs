@@ -47,8 +47,8 @@ namespace NegBinary
          o2Comp = new NegBinary2Comp(TopLevelComponent, "converter", WIDTH);
 
          //Create the input sources with initial values
-         SignalSource ValA = SystemInterface.AddSignalSource("I_INPUT", o2Comp.I_INPUT, new string('0', WIDTH));
-         SignalSource ValB = SystemInterface.AddSignalSource("I_TO_NEGA", o2Comp.I_TO_NEGA, new string('0', WIDTH));
+         SystemInterface.AddSignalSource("I_INPUT", o2Comp.I_INPUT, new string('0', WIDTH));
+         SystemInterface.AddSignalSource("I_TO_NEGA", o2Comp.I_TO_NEGA, new string('0', WIDTH));
 
          AssignPinCLK(39);
          AssignPinGND(40); //bond pad 40 is used for GND

@@ -50,7 +50,6 @@ namespace NegBinary
         protected override void GenerateTruthTable()
         {
             long c, a = 0;
-            string sValue;
             bool fail = false;
 
             // Raises a until the next value no longer converts at this width; the last success is
@@ -59,7 +58,7 @@ namespace NegBinary
             {
                 try
                 {
-                    sValue = Convert.LongToNegBinary(a + 1, iInputWidth);
+                    Convert.LongToNegBinary(a + 1, iInputWidth);
                     a += 1;
                 }
                 catch
@@ -76,7 +75,7 @@ namespace NegBinary
             {
                 try
                 {
-                    sValue = Convert.LongToNegBinary(a - 1, iInputWidth);
+                    Convert.LongToNegBinary(a - 1, iInputWidth);
                     a -= 1;
                 }
                 catch

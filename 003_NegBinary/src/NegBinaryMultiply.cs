@@ -46,7 +46,6 @@ namespace NegBinary
          protected override void GenerateTruthTable()
          {
             long c, a = 0;
-            string sValue;
             bool fail = false;
 
             // Walks upward from zero until LongToNegBinary throws, giving the largest value that
@@ -55,7 +54,7 @@ namespace NegBinary
             {
                try
                {
-                  sValue = Convert.LongToNegBinary(a + 1, iInputWidth);
+                  Convert.LongToNegBinary(a + 1, iInputWidth);
                   a += 1;
                }
                catch
@@ -72,7 +71,7 @@ namespace NegBinary
             {
                try
                {
-                  sValue = Convert.LongToNegBinary(a - 1, iInputWidth);
+                  Convert.LongToNegBinary(a - 1, iInputWidth);
                   a -= 1;
                }
                catch

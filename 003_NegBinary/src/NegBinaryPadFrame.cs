@@ -46,8 +46,8 @@ namespace NegBinary
          oMultiplier = new NegBinaryMultiply(TopLevelComponent, "NegaMult", WIDTH);
 
          //Create the input sources with initial values
-         SignalSource ValA = SystemInterface.AddSignalSource("I_MUL_A", oMultiplier.InputANodes, new string('0', WIDTH));
-         SignalSource ValB = SystemInterface.AddSignalSource("I_MUL_B", oMultiplier.InputBNodes, new string('0', WIDTH));
+         SystemInterface.AddSignalSource("I_MUL_A", oMultiplier.InputANodes, new string('0', WIDTH));
+         SystemInterface.AddSignalSource("I_MUL_B", oMultiplier.InputBNodes, new string('0', WIDTH));
 
          AssignPinCLK(39);
          AssignPinGND(40); //bond pad 40 is used for GND
