@@ -287,10 +287,7 @@ namespace SNNHardwareInterface
 
         public override UCTestInterface GetTestInterface()
         {
-            CTLSNNDashboard TestInterface;
-
-            TestInterface = new CTLSNNDashboard();
-            return TestInterface;
+            return new CTLSNNDashboard();
         }
     }
 

@@ -155,9 +155,8 @@ namespace SNNHardwareInterface
         public string ReportChangedSynapses()
         {
             string psReport = "";
-            List<Synapse> aoSynapses = GetChangedSynapses();
 
-            foreach (Synapse poSyn in aoSynapses)
+            foreach (Synapse poSyn in GetChangedSynapses())
             {
                 psReport += "Synapse Change " + poSyn.Input.ToString() + " -> " + poSyn.Neuron.ToString();
                 if (poSyn.Potentiated == true)
