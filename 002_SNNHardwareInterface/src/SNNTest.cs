@@ -160,7 +160,7 @@ namespace SNNHardwareInterface
             string psNeurons = "";
             uint uiData = GetFPGAMemory(piInput + I_MEM);
             bool pbMore = false;
-            uint ui, ui2;
+            uint uiIndex, uiWord;
             bool pbBreak;
             if ((uiData >> 30) == 0)
                 return psNeurons;
@@ -176,22 +176,22 @@ namespace SNNHardwareInterface
             if (((uiData >> 31) & 0x01) == 0)
                 return psNeurons + "\n";
 
-            ui = uiData & 0xfffff;
+            uiIndex = uiData & 0xfffff;
 
-            ui2 = 0;
+            uiWord = 0;
             pbBreak = false;
             // Each post-list word has the neuron number in bits 0 to 7, the next index in bits 8
             // to 27, and bit 31 set when another entry follows. For example 0x80000305 lists
             // neuron 5 and continues at index 3.
             do
             {
-                ui2 = GetFPGAMemory((int)ui + PL_MEM);
-                psNeurons += "\n     --> " + ((ui2 & 0xff)).ToString();
+                uiWord = GetFPGAMemory((int)uiIndex + PL_MEM);
+                psNeurons += "\n     --> " + ((uiWord & 0xff)).ToString();
                 pbBreak = false;
-                if (((ui2 >> 31) & 0x01) != 0)
+                if (((uiWord >> 31) & 0x01) != 0)
                     pbBreak = true;
-                ui2 = ui2 >> 8;
-                ui = ui2 & 0xfffff;
+                uiWord = uiWord >> 8;
+                uiIndex = uiWord & 0xfffff;
             } while (pbBreak);
             return psNeurons + "\n";
         }
