@@ -296,7 +296,7 @@ namespace RapidHDL
             string sTempPath = oComponent.RapidHardware.Settings.OutputPath + "temp\\";
 
             oTextWriter.Close();
-            bool fomereMatch = false;
+            bool bMatchFound = false;
 
             VerilogTraceLog("Closed Text Written To '" + VerilogModuleName + ".v'");
 
@@ -312,14 +312,14 @@ namespace RapidHDL
 
                     TextFile.DeleteFile(sTempPath, VerilogModuleName + VERILOG_EXTENTION);
                     VerilogModuleName = sCompare;
-                    fomereMatch = true;
+                    bMatchFound = true;
                     break;
                 }
                 iSuffix++;
                 sCompare = oComponent.ComponentTypeId + iSuffix.ToString();
             }
 
-            if (!fomereMatch)
+            if (!bMatchFound)
             {
                 // Only a newly kept module is added to the XST script, so each distinct file is
                 // listed once.
@@ -364,23 +364,23 @@ namespace RapidHDL
 
         public void WriteVerilogText(string psText, int piIndent)
         {
-            string iTempPath = "";
+            string sIndent = "";
 
             if (piIndent > 0)
-                iTempPath = Utility.StringRepeat(" ", 3 * piIndent);
+                sIndent = Utility.StringRepeat(" ", 3 * piIndent);
 
-            oTextWriter.WriteLine(iTempPath + psText);
+            oTextWriter.WriteLine(sIndent + psText);
         }
 
         public string NodeAsVerilogBitVector(NodeVector poNodeVector)
         {
-            string isTempPath = poNodeVector.Name;
+            string sBitVector = poNodeVector.Name;
             if (poNodeVector.Size == 1)
-                return isTempPath;
+                return sBitVector;
 
             int iWidth = poNodeVector.Size - 1;
-            isTempPath = isTempPath + "[" + iWidth.ToString() + ":0]";
-            return isTempPath;
+            sBitVector = sBitVector + "[" + iWidth.ToString() + ":0]";
+            return sBitVector;
         }
 
         /// <summary>
@@ -388,13 +388,13 @@ namespace RapidHDL
         /// </summary>
         public string NodeVectorAsVerilogBitVectorDeclaration(NodeVector poNodeVector)
         {
-            string isTempPath = poNodeVector.Name;
+            string sDeclaration = poNodeVector.Name;
             if (poNodeVector.Size == 1)
-                return isTempPath;
+                return sDeclaration;
 
             int iWidth = poNodeVector.Size - 1;
-            isTempPath = "[" + iWidth.ToString() + ":0] " + isTempPath;
-            return isTempPath;
+            sDeclaration = "[" + iWidth.ToString() + ":0] " + sDeclaration;
+            return sDeclaration;
         }
 
         /// <summary>
