@@ -61,10 +61,10 @@ namespace RapidHDL
 			string sBinary = Conversion.IntToBinaryString(iConstant, InNodes.Nodes.Count);
 			// sBinary is read from its right end, so bit i of the vector takes the i-th character
 			// from the right.
-			int jj = sBinary.Length -1;
+			int iLast = sBinary.Length -1;
 			for (int i = 0; i < InNodes.Nodes.Count; i++)
 			{
-				if (sBinary[jj-i] == '0')
+				if (sBinary[iLast-i] == '0')
 				{
 					// A single inverter is created the first time it is needed and shared by every
 					// AND gate; it is never built for an all-ones constant.
@@ -98,20 +98,20 @@ namespace RapidHDL
 			string sTest;
 			string sExpected;
 			string sGotten;
-			ConstantSelect t = (ConstantSelect) poTestComponent;
+			ConstantSelect oConstSelect = (ConstantSelect) poTestComponent;
 		
 			sTest = "select constant";
 			sExpected = "0010";
-			t.InNodes.NodeVectorAsString = "1010";
-			t.SelIn.NodeVectorAsString = "1";
-			sGotten = t.OutNodes.NodeVectorAsString;
+			oConstSelect.InNodes.NodeVectorAsString = "1010";
+			oConstSelect.SelIn.NodeVectorAsString = "1";
+			sGotten = oConstSelect.OutNodes.NodeVectorAsString;
 			if (sExpected != sGotten)
 				return sTest + " - expected: " + sExpected + " got " + sGotten;
 
 			sTest = "select input";
 			sExpected = "1010";
-			t.SelIn.NodeVectorAsString = "0";
-			sGotten = t.OutNodes.NodeVectorAsString;
+			oConstSelect.SelIn.NodeVectorAsString = "0";
+			sGotten = oConstSelect.OutNodes.NodeVectorAsString;
 			if (sExpected != sGotten)
 				return sTest + " - expected: " + sExpected + " got " + sGotten;
 
@@ -120,26 +120,26 @@ namespace RapidHDL
 			// With select undefined, only the AND bits whose input is 1 stay undefined. Bit 3
 			// gives 1 AND x, which is x. Bit 1's OR with input 1 stays 1.
 			sExpected = "x010";
-			t.InNodes.NodeVectorAsString = "1010";
-			t.SelIn.NodeVectorAsString = "x";
-			sGotten = t.OutNodes.NodeVectorAsString;
+			oConstSelect.InNodes.NodeVectorAsString = "1010";
+			oConstSelect.SelIn.NodeVectorAsString = "x";
+			sGotten = oConstSelect.OutNodes.NodeVectorAsString;
 			if (sExpected != sGotten)
 				return sTest + " - expected: " + sExpected + " got " + sGotten;
 
 			sTest = "input undefined, const selected";
 			sExpected = "0010";
 			// When the constant is selected, the AND gate for bit 0 outputs 0 even with input x.
-			t.InNodes.NodeVectorAsString = "101x";
-			t.SelIn.NodeVectorAsString = "1";
-			sGotten = t.OutNodes.NodeVectorAsString;
+			oConstSelect.InNodes.NodeVectorAsString = "101x";
+			oConstSelect.SelIn.NodeVectorAsString = "1";
+			sGotten = oConstSelect.OutNodes.NodeVectorAsString;
 			if (sExpected != sGotten)
 				return sTest + " - expected: " + sExpected + " got " + sGotten;
 
 			sTest = "input undefined, and selected";
 			sExpected = "101x";
-			t.InNodes.NodeVectorAsString = "101x";
-			t.SelIn.NodeVectorAsString = "0";
-			sGotten = t.OutNodes.NodeVectorAsString;
+			oConstSelect.InNodes.NodeVectorAsString = "101x";
+			oConstSelect.SelIn.NodeVectorAsString = "0";
+			sGotten = oConstSelect.OutNodes.NodeVectorAsString;
 			if (sExpected != sGotten)
 				return sTest + " - expected: " + sExpected + " got " + sGotten;
 
