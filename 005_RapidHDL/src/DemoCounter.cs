@@ -27,22 +27,22 @@ namespace RapidHDL
 
         public override bool GenerateStructure(TopLevelComponent TopLevelComponent)
         {
-            UpCounter mixCounterA;
+            UpCounter oCounter;
 
             // The meaning of the numeric arguments is set by UpCounter. The name "counter" must
             // match the "counter.COUNT_O" path used in ConfigureSignalViews.
-            mixCounterA = new UpCounter(TopLevelComponent, "counter",
+            oCounter = new UpCounter(TopLevelComponent, "counter",
                                         TopLevelComponent.MainClock, 14,
                                         true, true, 0, 15, 1);
             // Lets the host drive the counter's enable line under the name "enable".
-            SystemInterface.AddSignalSource("enable", mixCounterA.EnableIn, 1);
+            SystemInterface.AddSignalSource("enable", oCounter.EnableIn, 1);
             // The counter clears on the board's main reset, so each run starts from a known count.
-            mixCounterA.ResetIn.Connection = TopLevelComponent.MainReset;
+            oCounter.ResetIn.Connection = TopLevelComponent.MainReset;
 
             //*********** Directly connect test bus for 1-to-1 testing ***********
 
             TopLevelComponent.TestBusWrite.ConnectSubset
-              (0, 0, mixCounterA.CountOut, 4, 4);
+              (0, 0, oCounter.CountOut, 4, 4);
 
             // Bus bits 1 to 12 are tied to a 12-bit constant zero, so only bit 0 carries the
             // counter bit and the rest read as 0.
