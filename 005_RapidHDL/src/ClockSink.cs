@@ -13,7 +13,7 @@ namespace RapidHDL
 
         public override void CalculateOutput()
         {
-            Node oClockInNode = (RapidHDL.Node)ClockIn[0];
+            Node oClockInNode = ClockIn[0];
             // Both conditions test the same thing, so only an undefined input is skipped.
             if ((oClockInNode.NodeState != NodeState.Undefined) &&
                (oClockInNode.NodeState != NodeState.Undefined))

@@ -68,9 +68,7 @@ namespace RapidHDL
 			else
 				if (alOrs.Count == 1) // No sweat!
 				{
-					NodeVector nvIn = (NodeVector)alOrs[0];
-
-					OutputNodes.Connection = nvIn;
+					OutputNodes.Connection = (NodeVector)alOrs[0];
 				}
 				else
 				{

@@ -44,8 +44,7 @@ namespace RapidHDL
 
         public void AddCode(string psName, string psBinaryCode)
         {
-            int i = RapidHDL.Conversion.StringBinaryToInt(psBinaryCode);
-            AddCode(psName, i);
+            AddCode(psName, RapidHDL.Conversion.StringBinaryToInt(psBinaryCode));
         }
 
 
