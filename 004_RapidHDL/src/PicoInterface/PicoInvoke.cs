@@ -17,7 +17,7 @@ namespace PicoInterface
         public static extern int GetLastErrorCode();
 
         [DllImport("PicoInvoke.dll", EntryPoint = "#4")]
-        public static extern int GetLastErrorMessage(StringBuilder program_name);
+        public static extern int GetLastErrorMessage(StringBuilder message_out);
 
         [DllImport("PicoInvoke.dll", EntryPoint = "#5")]
         public static extern int ReadDevice(int address);
@@ -38,10 +38,10 @@ namespace PicoInterface
         public static string GetLastError()
         {
             StringBuilder msg = new StringBuilder(1024, 1024);
-            int i = PicoInvoke.GetLastErrorMessage(msg);
+            int error = PicoInvoke.GetLastErrorMessage(msg);
             if (!msg.ToString().EndsWith("Unknown error", StringComparison.Ordinal))
             {
-                return "Error Code: " + i.ToString() + "\n" + msg.ToString();
+                return "Error Code: " + error.ToString() + "\n" + msg.ToString();
             }
             else return "Unknown Error";
         }

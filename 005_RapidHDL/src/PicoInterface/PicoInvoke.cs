@@ -38,7 +38,7 @@ namespace PicoInterface
         /// is not large enough.
         /// </summary>
         [DllImport("PicoInvoke.dll", EntryPoint = "#4")]
-        public static extern int GetLastErrorMessage(StringBuilder program_name);
+        public static extern int GetLastErrorMessage(StringBuilder message_out);
 
         /// <summary>
         /// read an address in the design module of the prog
