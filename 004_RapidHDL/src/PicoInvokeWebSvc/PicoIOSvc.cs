@@ -79,9 +79,9 @@ namespace PicoInvokeWebSvc
 
             //determine how long the clock should run
             double waitfor = cycles / 25.0 / 1000000;
-            int wsec = (int)(waitfor * 1000);
+            int milliseconds = (int)(waitfor * 1000);
             // get some additional time to make sure that the PICO writes the needed addresses before the clock starts
-            wsec++;
+            milliseconds++;
 
             
             string s = Conversion.IntToBinaryString(cycles*2, 14) + "01"; //I thought 0x1 should have been enough but I must be missing something
@@ -89,7 +89,7 @@ namespace PicoInvokeWebSvc
             for (int i = 0; i < loop; i++)
             {
                 PicoInvoke.WriteDevice(BASE_ADDR, Conversion.StringBinaryToInt(s));
-                System.Threading.Thread.Sleep(wsec);
+                System.Threading.Thread.Sleep(milliseconds);
             }
         }
 

@@ -64,10 +64,10 @@ namespace PicoInterface
         /// </summary>
         public static void StartClock(int cycles)
         {
-            Int32 cyclesPerLoop = 1;
+            Int32 loops = 1;
             if (cycles > 8191)
             {
-                cyclesPerLoop = cycles / 1600;
+                loops = cycles / 1600;
                 cycles = 1600;
             }
             // Each write waits the milliseconds its cycles take, so the next block starts after it.
@@ -76,7 +76,7 @@ namespace PicoInterface
             milliseconds++;
             // The count is doubled and must fit in 14 bits.
             string s1 = RapidHDL.Conversion.IntToBinaryString(cycles * 2, 14) + "01";
-            for (int j = 0; j < cyclesPerLoop; j++)
+            for (int j = 0; j < loops; j++)
             {
                 PicoInvoke.WriteDevice(BASE_ADDR, (int)RapidHDL.Conversion.StringBinaryToInt(s1));
                 System.Threading.Thread.Sleep(milliseconds);
