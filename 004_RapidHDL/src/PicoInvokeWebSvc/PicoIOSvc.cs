@@ -114,8 +114,7 @@ namespace PicoInvokeWebSvc
         {
             string s = Conversion.IntToBinaryString(addr, 14) + "10";
             PicoInvoke.WriteDevice(BASE_ADDR, Conversion.StringBinaryToInt(s));
-            int read = PicoInvoke.ReadDevice(BASE_ADDR);
-            return read;
+            return PicoInvoke.ReadDevice(BASE_ADDR);
 
         }
 

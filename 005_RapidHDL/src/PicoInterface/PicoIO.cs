@@ -78,7 +78,7 @@ namespace PicoInterface
             string s1 = RapidHDL.Conversion.IntToBinaryString(cycles * 2, 14) + "01";
             for (int j = 0; j < loops; j++)
             {
-                PicoInvoke.WriteDevice(BASE_ADDR, (int)RapidHDL.Conversion.StringBinaryToInt(s1));
+                PicoInvoke.WriteDevice(BASE_ADDR, RapidHDL.Conversion.StringBinaryToInt(s1));
                 System.Threading.Thread.Sleep(milliseconds);
             }
         }
@@ -89,7 +89,7 @@ namespace PicoInterface
         public static void WriteData(int value)
         {
             string s = RapidHDL.Conversion.IntToBinaryString(value, 13) + "100";
-            PicoInvoke.WriteDevice(BASE_ADDR, (int)RapidHDL.Conversion.StringBinaryToInt(s));
+            PicoInvoke.WriteDevice(BASE_ADDR, RapidHDL.Conversion.StringBinaryToInt(s));
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace PicoInterface
         public static void StoreAddress(int addr)
         {
             string s = RapidHDL.Conversion.IntToBinaryString(addr, 13) + "000";
-            PicoInvoke.WriteDevice(BASE_ADDR, (int)RapidHDL.Conversion.StringBinaryToInt(s));
+            PicoInvoke.WriteDevice(BASE_ADDR, RapidHDL.Conversion.StringBinaryToInt(s));
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace PicoInterface
         public static int Read(int addr)
         {
             string s = RapidHDL.Conversion.IntToBinaryString(addr, 14) + "10";
-            PicoInvoke.WriteDevice(BASE_ADDR, (int)RapidHDL.Conversion.StringBinaryToInt(s));
+            PicoInvoke.WriteDevice(BASE_ADDR, RapidHDL.Conversion.StringBinaryToInt(s));
             return PicoInvoke.ReadDevice(BASE_ADDR);
         }
 
