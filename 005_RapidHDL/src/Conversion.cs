@@ -396,22 +396,22 @@ namespace RapidHDL
                 return StringBinaryToLong(psBinary);		// positive
             else
             {
-                string t;
-                t = StringBinaryTwosComp(psBinary, psBinary.Length);
-                return StringBinaryToLong(t) * -1;		// negative
+                string sTemp;
+                sTemp = StringBinaryTwosComp(psBinary, psBinary.Length);
+                return StringBinaryToLong(sTemp) * -1;		// negative
             }
         }
 
         // =======================================================================================
         // Convert a signed long to a twos complement binary string
         // =======================================================================================
-        public static string SignedLongToBinaryString(long plUnsigned, int piLength)
+        public static string SignedLongToBinaryString(long plSigned, int piLength)
         {
-            if (plUnsigned >= 0)
-                return LongToBinaryString(plUnsigned, piLength);		// positive
+            if (plSigned >= 0)
+                return LongToBinaryString(plSigned, piLength);		// positive
 
-            string t = LongToBinaryString(plUnsigned * -1, piLength);		// negative
-            return StringBinaryTwosComp(t, piLength);
+            string sTemp = LongToBinaryString(plSigned * -1, piLength);		// negative
+            return StringBinaryTwosComp(sTemp, piLength);
         }
 
         // =======================================================================================

@@ -280,10 +280,10 @@ namespace RapidHDL
 
 		//****************************************************
 		//****************************************************
-		public static string SignedLongToBinaryString(long plUnsigned, int piLength)
+		public static string SignedLongToBinaryString(long plSigned, int piLength)
 			{
-			if(plUnsigned>=0) return LongToBinaryString(plUnsigned,piLength);
-			string sTemp=LongToBinaryString(plUnsigned*-1,piLength);
+			if(plSigned>=0) return LongToBinaryString(plSigned,piLength);
+			string sTemp=LongToBinaryString(plSigned*-1,piLength);
 			return StringBinaryTwosComp(sTemp,piLength);
 			}
 
@@ -407,8 +407,8 @@ namespace RapidHDL
         //---- BOOL Conversion
         public static bool StringBinaryToBool(string psBinary)
         {
-            string pstry = new string('0', psBinary.Length);
-            if (pstry == psBinary) return false;
+            string sZero = new string('0', psBinary.Length);
+            if (sZero == psBinary) return false;
             return true;
         }
 
@@ -470,7 +470,7 @@ namespace RapidHDL
 			{
 			try
 				{
-				int transcount=AnyStringToInt(psValue);
+				int iDummy=AnyStringToInt(psValue);
 				}
 			catch (System.Exception)
 				{
@@ -484,11 +484,11 @@ namespace RapidHDL
 		//************************************************************
 		public static int AnyStringToInt(string psValue)
 			{
-			string sval=psValue.Trim().ToUpper();
+			string sUpperValue=psValue.Trim().ToUpper();
 			if (IsNumeric(psValue)) return StringToInt(psValue);
-			if (sval.Length<3) throw new System.Exception(psValue+" is not numeric.");
-			string prefix=sval.Substring(0,2);
-			string sVal=sval.Substring(2,sval.Length-2);
+			if (sUpperValue.Length<3) throw new System.Exception(psValue+" is not numeric.");
+			string prefix=sUpperValue.Substring(0,2);
+			string sVal=sUpperValue.Substring(2,sUpperValue.Length-2);
 			if (prefix=="0X")
 				{//hex
 				string test=sVal.Replace('A','1');
