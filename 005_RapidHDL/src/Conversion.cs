@@ -198,8 +198,7 @@ namespace RapidHDL
         /// </summary>
         public static int MinBitWidth(int iSize)
         {
-            string sDummy = IntToBinaryString(iSize);
-            return sDummy.Length;
+            return IntToBinaryString(iSize).Length;
         }
 
         // =======================================================================================
@@ -712,8 +711,7 @@ namespace RapidHDL
         {
             unchecked
             {
-                UInt32 piResult = (((UInt32)psHigh) << 16) | psLow;
-                return piResult;
+                return (((UInt32)psHigh) << 16) | psLow;
             }
         }
 

@@ -126,8 +126,7 @@ namespace RapidHDL
 		//***************************************************
 		public static int MinBitWidth(int iSize)
 			{
-			string s=IntToBinaryString(iSize);
-			return s.Length;
+			return IntToBinaryString(iSize).Length;
 			}
 
 		//***************************************************
@@ -460,8 +459,7 @@ namespace RapidHDL
 		//************************************************************
 		public static uint ShortsToUInt(ushort psHigh, ushort psLow)
 			{
-			uint r=((uint)psHigh<<16)|psLow;
-			return r;
+			return ((uint)psHigh<<16)|psLow;
 			}
 
 		//************************************************************
