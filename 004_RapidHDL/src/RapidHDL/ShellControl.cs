@@ -28,9 +28,9 @@ namespace RapidHDL
 		//*************************************************************
 		public static int GetProcessCount(string pProcessName)
 			{
-			Process[] LocalByName = Process.GetProcesses();
+			Process[] procList = Process.GetProcesses();
 			int count=0;
-			foreach (Process p in LocalByName) 
+			foreach (Process p in procList) 
 				{
 				if (ProcessName(p).Trim().ToUpper()==pProcessName.Trim().ToUpper())
 					{
@@ -44,10 +44,10 @@ namespace RapidHDL
 		//*************************************************************
 		public static int KillAllProcesses(string pProcessName)
 			{
-			Process[] LocalByName = Process.GetProcesses();
+			Process[] procList = Process.GetProcesses();
 			Console.WriteLine("killing processes "+pProcessName);
 			int count=0;
-			foreach (Process p in LocalByName) 
+			foreach (Process p in procList) 
 				{
 				if (p.ProcessName.Trim().ToUpper()==pProcessName.Trim().ToUpper())
 					{
