@@ -216,12 +216,12 @@ namespace RapidHDL
 
         public static string ReduceSpaces(string psValue)
         {
-            string liTemp = psValue.Trim();
-            while (liTemp.Contains("  "))
+            string lsTemp = psValue.Trim();
+            while (lsTemp.Contains("  "))
             {
-                liTemp = liTemp.Replace("  "," ");
+                lsTemp = lsTemp.Replace("  "," ");
             }
-            return (liTemp.Trim());
+            return (lsTemp.Trim());
         }
 
         /// <summary>
