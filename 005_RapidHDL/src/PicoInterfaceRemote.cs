@@ -38,8 +38,7 @@ namespace RapidHDL
         public override int ReadMemory(int piAddress)
         {
             bClockRunning = false;
-            int iValue = PicoIORemote.Read(piAddress);
-            return iValue;
+            return PicoIORemote.Read(piAddress);
         }
 
         public override Boolean WriteMemory(int piAddress, int piValue)

@@ -218,10 +218,8 @@ namespace RapidHDL
         public void CompileToROM()
         {
             int iMin = 0;
-            foreach (ProgramEntry oEntry2 in dicProgram.Values)
+            foreach (ProgramEntry oEntry in dicProgram.Values)
             {
-                ProgramEntry oEntry = oEntry2;
-
                 if (Conversion.IsAnyStringNumeric(oEntry.Constant))
                     oEntry.iConstant = Conversion.AnyStringToInt(oEntry.Constant);
                 else
@@ -274,9 +272,8 @@ namespace RapidHDL
             iIRWidth = Conversion.MinBitWidth(oOpTable.ROM.Count - 1);
             iPCWidth = Conversion.MinBitWidth(iStartAddress + dicProgram.Count - 1);
 
-            foreach (ProgramEntry oEntry2 in dicProgram.Values)
+            foreach (ProgramEntry oEntry in dicProgram.Values)
             {
-                ProgramEntry oEntry = oEntry2;
                 string sIROPCODE = Conversion.IntToBinaryString(oEntry.iOpCode, iIRWidth);
                 string sIRAdd = Conversion.IntToBinaryString(oEntry.iConstantAddress, iConstAddrWidth);
 

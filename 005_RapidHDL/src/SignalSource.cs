@@ -208,8 +208,7 @@ namespace RapidHDL
             }
             set
             {
-                String sValue = Conversion.StringFormatToBinary(value, sfFormat, iWidth);
-                ValueAsString = sValue;
+                ValueAsString = Conversion.StringFormatToBinary(value, sfFormat, iWidth);
             }
         }
 

@@ -108,8 +108,7 @@ namespace RapidHDL
         {
             get 
             {
-                String sValue = ValueAsString;
-                return Conversion.StringBinaryToInt(sValue);
+                return Conversion.StringBinaryToInt(ValueAsString);
             }
         }
 
