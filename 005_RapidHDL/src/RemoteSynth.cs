@@ -133,7 +133,7 @@ namespace RapidHDL
                 byte[] lbBytes = oSynth.GetFile(psShortFileName);
 
                 BinaryWriter oWriter = new BinaryWriter(File.Open(TextFile.OSPath(psFullFilePath), FileMode.Create, FileAccess.Write));
-                oWriter.Write(lbBytes, 0, Convert.ToInt32(lbBytes.Length));
+                oWriter.Write(lbBytes, 0, lbBytes.Length);
                 oWriter.Close();
             }
             catch

@@ -66,7 +66,7 @@ namespace RapidHDL.PipeLine
 			if (DownstreamStages.Count == 1)
 			{
 				// "Hard link" stalls into this control, as only one is downstream, no need for ORs
-				StageRegister oNextStage = (StageRegister)DownstreamStages[0];
+				StageRegister oNextStage = DownstreamStages[0];
 				// With one downstream stage its stall is joined directly, so no OR gate is needed.
 				PipeSync.InputStall.Join(oNextStage.PipeSync.OutputStall);
 				PipeSync.OutputDataReady.Join(oNextStage.PipeSync.InputDataReady);
