@@ -12,8 +12,8 @@ namespace RapidHDL
 			sResult += "\n";
 			// Each value is written and read back from the same register. The first mismatch ends
 			// the run and returns the partial report.
-			PicoInvoke.WriteDevice(184549376, 5);
-			if (PicoInvoke.ReadDevice(184549376) != 5)
+			PicoInvoke.WriteDevice(PicoIO.BASE_ADDR, 5);
+			if (PicoInvoke.ReadDevice(PicoIO.BASE_ADDR) != 5)
 			{
 				sResult += "Error On First Try";
 				return sResult + "\n";
@@ -24,11 +24,11 @@ namespace RapidHDL
 			{
 				for (int j = 0; j < 10; j++)
 				{
-					PicoInvoke.WriteDevice(184549376, j);
-					if (PicoInvoke.ReadDevice(184549376) != j)
+					PicoInvoke.WriteDevice(PicoIO.BASE_ADDR, j);
+					if (PicoInvoke.ReadDevice(PicoIO.BASE_ADDR) != j)
 					{
 						// The register is read a second time here, and that value goes unused.
-						int iRead = PicoInvoke.ReadDevice(184549376);
+						int iRead = PicoInvoke.ReadDevice(PicoIO.BASE_ADDR);
 						sResult = sResult + "--" + PicoInvoke.GetLastError() + "--";
 						count = i * 10 + j;
 						sResult = sResult + "Error On Loop " + count + " and rep " + i;
