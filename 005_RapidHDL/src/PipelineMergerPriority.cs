@@ -27,9 +27,9 @@ namespace RapidHDL
 
             for (int i = 0; i < piInputs; i++)
             {
-                PipelineStage oTemp = new PipelineStage(this, "pipe_in_" + i.ToString(), poClock, pnvReset, iWidth);
-                dicPipesIn.Add(dicPipesIn.Count, oTemp);
-                InputBuses.Add(InputBuses.Count, oTemp.InputBus);
+                PipelineStage oPipeIn = new PipelineStage(this, "pipe_in_" + i.ToString(), poClock, pnvReset, iWidth);
+                dicPipesIn.Add(dicPipesIn.Count, oPipeIn);
+                InputBuses.Add(InputBuses.Count, oPipeIn.InputBus);
             }
         }
 
@@ -51,19 +51,19 @@ namespace RapidHDL
 
             foreach (int iBuses in dicPipesIn.Keys)
             {
-                PipelineStage oTempPipe = dicPipesIn[iBuses];
+                PipelineStage oPipeIn = dicPipesIn[iBuses];
                 // An input stalls when the output stage stalls or when the priority decoder has
                 // not picked it. This way only the chosen ready input moves forward in a cycle.
-                NodeVector nvDataReadyTemp = oPipeOut.InputBus.Stall | !(oDecode.OutputNodes[iBuses, iBuses]);
-                oTempPipe.OutputBus.Stall.Join(nvDataReadyTemp);
+                NodeVector nvStall = oPipeOut.InputBus.Stall | !(oDecode.OutputNodes[iBuses, iBuses]);
+                oPipeIn.OutputBus.Stall.Join(nvStall);
 
-                NodeVector nvTemp = oMux.InputNodes[iBuses];
-                oTempPipe.OutputBus.Data.Join(nvTemp[0, iWidth - 1]);
-                oTempPipe.OutputBus.DataReady.Join(nvTemp[iWidth, iWidth]);
+                NodeVector nvMuxInput = oMux.InputNodes[iBuses];
+                oPipeIn.OutputBus.Data.Join(nvMuxInput[0, iWidth - 1]);
+                oPipeIn.OutputBus.DataReady.Join(nvMuxInput[iWidth, iWidth]);
 
                 // Each input's DataReady drives its own encoder input, so the index of the bus
                 // decides its priority.
-                oEnc.InputNodes[iBuses, iBuses].Join(oTempPipe.OutputBus.DataReady);
+                oEnc.InputNodes[iBuses, iBuses].Join(oPipeIn.OutputBus.DataReady);
             }
         }//GenerateStructure
     }

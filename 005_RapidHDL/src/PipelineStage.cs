@@ -72,17 +72,17 @@ namespace RapidHDL
             //
 
             ResetReg oRegDataRegister = new ResetReg(this, "data_reg", oClock, iLoopCount, true, true, false);
-            ResetReg oRegDataRegY = new ResetReg(this, "reg_data_ready", oClock, 1, true, true, false);
+            ResetReg oRegDataReady = new ResetReg(this, "reg_data_ready", oClock, 1, true, true, false);
 
             // Both registers reset to zero, so DATA_READY_O is 0 after reset and the stage starts
             // out holding no valid data.
             oRegDataRegister.ResetIn.Join(nvReset);
-            oRegDataRegY.ResetIn.Join(nvReset);
+            oRegDataReady.ResetIn.Join(nvReset);
             oRegDataRegister.ResetTo.Join(0);
-            oRegDataRegY.ResetTo.Join(0);
+            oRegDataReady.ResetTo.Join(0);
 
-            oRegDataRegY.InputNodes.Join(InputDataReady);
-            oRegDataRegY.OutputNodes.Join(OutputDataReady);
+            oRegDataReady.InputNodes.Join(InputDataReady);
+            oRegDataReady.OutputNodes.Join(OutputDataReady);
 
             //
             // DataIn --> Register --> DataOut
@@ -96,7 +96,7 @@ namespace RapidHDL
             // input data   ----|----> Register
             //
 
-            oRegDataRegY.EnableNodes.Join(OutputEnable);
+            oRegDataReady.EnableNodes.Join(OutputEnable);
             // Data and ready bit share one enable, so a stall freezes both and they cannot drift
             // apart by a cycle.
             oRegDataRegister.EnableNodes.Join(OutputEnable);

@@ -16,8 +16,8 @@ namespace RapidHDL
         [STAThread]
         static void Main()
         {
-            Workbench foo = new Workbench();
-            foo.ShowWorkbench();
+            Workbench oWorkbench = new Workbench();
+            oWorkbench.ShowWorkbench();
         }
     }
 }
