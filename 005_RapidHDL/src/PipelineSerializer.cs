@@ -95,7 +95,7 @@ namespace RapidHDL
 			}
 
 
-			int iTemp = 0;
+			int iBitOffset = 0;
 
 			for (int i = 0; i < iSequenceLength; i++)
 			{
@@ -108,10 +108,10 @@ namespace RapidHDL
 				
 				dicAddresses.Add(i, nvAddress);
 
-				// Word i takes input bits iTemp to iTemp+iOutputWidth-1, e.g. width 8 gives bits
-				// 0-7, 8-15 and so on.
-				mData.InputNodes[i].ConnectSubset(oInputStage.OutputBus.Data, iTemp, iTemp+(iOutputWidth-1));
-				iTemp += iOutputWidth;
+				// Word i takes input bits iBitOffset to iBitOffset+iOutputWidth-1, e.g. width 8
+				// gives bits 0-7, 8-15 and so on.
+				mData.InputNodes[i].ConnectSubset(oInputStage.OutputBus.Data, iBitOffset, iBitOffset+(iOutputWidth-1));
+				iBitOffset += iOutputWidth;
 
 				string sState = "state_" + i.ToString();
 
@@ -150,13 +150,12 @@ namespace RapidHDL
 			// Output is valid in every state except reset.
 			oOutputStage.InputBus.DataReady.Join(!oStateMachine.StateCurrent("state_reset"));
 
-			int iTemp1 = iSequenceLength-1;
-			string sState1 = "state_" + iTemp1.ToString();
+			string sLastState = "state_" + (iSequenceLength-1).ToString();
 
 			// Figure out the stalling conditions for the data bus here
 
 			oInputStage.OutputBus.Stall.Join(Operators.AND(this,
-				Operators.OR(this, !oStateMachine.StateCurrent(sState1), OutputBus.Stall),
+				Operators.OR(this, !oStateMachine.StateCurrent(sLastState), OutputBus.Stall),
 				Operators.OR(this, 
 				!oStateMachine.StateCurrent("state_reset"), 
 				oOutputStage.InputBus.Stall, 

@@ -217,7 +217,7 @@ namespace RapidHDL
         /// </summary>
         public void CompileToROM()
         {
-            int iMin = 0;
+            int iLargest = 0;
             foreach (ProgramEntry oEntry in dicProgram.Values)
             {
                 if (Conversion.IsAnyStringNumeric(oEntry.Constant))
@@ -237,17 +237,17 @@ namespace RapidHDL
                     }
                 }
 
-                // iMin does not hold a true minimum. It ends up as the constant of the largest
-                // magnitude, and MinBitWidth is applied to it to size the constant field.
-                if (System.Math.Abs((long)oEntry.iConstant) > System.Math.Abs((long)iMin))
+                // iLargest ends up as the constant of the largest magnitude, and MinBitWidth is
+                // applied to it to size the constant field.
+                if (System.Math.Abs((long)oEntry.iConstant) > System.Math.Abs((long)iLargest))
                 {
                     if (oEntry.iConstant < 0)
                     {
-                        if (oEntry.iConstant < iMin)
-                            iMin = oEntry.iConstant;
+                        if (oEntry.iConstant < iLargest)
+                            iLargest = oEntry.iConstant;
                     }
                     else
-                        iMin = oEntry.iConstant;
+                        iLargest = oEntry.iConstant;
                 }
 
                 if (dicConstantIndex.ContainsKey(oEntry.iConstant))
@@ -265,7 +265,7 @@ namespace RapidHDL
 
             // The extra bit leaves room for a sign. For example, if the widest constant is 5,
             // MinBitWidth gives 3 and the constant field is 4 bits wide.
-            iConstWidth = Conversion.MinBitWidth(iMin) + 1;
+            iConstWidth = Conversion.MinBitWidth(iLargest) + 1;
             // Count - 1 is the highest slot index. For example, 5 distinct constants need
             // addresses 0 to 4, which is 3 bits.
             iConstAddrWidth = Conversion.MinBitWidth(dicConstants.Count - 1);
