@@ -199,7 +199,7 @@ namespace RapidHDL
             NodeVector nvSelB = poTestComponent.ParentComponent.GetNodeVector(".sel_b");
             NodeVector nvReset = poTestComponent.ParentComponent.GetNodeVector(".reset");
             AssignmentMux amCurrentState = (AssignmentMux)stm.GetComponent("current_state");
-            Condition cndS_ = (Condition)stm.GetComponent("next_S_state_d");
+            Condition cndNextStateD = (Condition)stm.GetComponent("next_S_state_d");
             State sA = stm.GetState("state_a");
             State sB = stm.GetState("state_b");
             State sC = stm.GetState("state_c");

@@ -41,39 +41,39 @@ namespace RapidHDL
 
       // Output widths follow each operation's range: a sum of two 3-bit values reaches 7 + 7 = 14,
       // so it needs 4 bits. Masks, shifts and rotates stay at 3 bits, and comparisons give 1 bit.
-      NodeVector lnvAdd096 = new NodeVector(TopLevelComponent, "add_out", 4);
+      NodeVector lnvAdd = new NodeVector(TopLevelComponent, "add_out", 4);
       ALUComponent lalcAdd = new ALUComponent(TopLevelComponent, "add", ALUType.Add, 3);
       lalcAdd.I_A.Join(lnvA);
       lalcAdd.I_B.Join(lnvB);
-      lalcAdd.O_A.Join(lnvAdd096);
+      lalcAdd.O_A.Join(lnvAdd);
 
-      NodeVector lnvInv096 = new NodeVector(TopLevelComponent, "inv_out", 4);
+      NodeVector lnvInv = new NodeVector(TopLevelComponent, "inv_out", 4);
       ALUComponent lalcInv = new ALUComponent(TopLevelComponent, "inv", ALUType.Inv, 3);
       lalcInv.I_A.Join(lnvA);
-      lalcInv.O_A.Join(lnvInv096);
+      lalcInv.O_A.Join(lnvInv);
 
-      NodeVector lnvTwos096 = new NodeVector(TopLevelComponent, "twos_out", 4);
+      NodeVector lnvTwos = new NodeVector(TopLevelComponent, "twos_out", 4);
       ALUComponent laluTwos = new ALUComponent(TopLevelComponent, "twos", ALUType.TwoComplement, 3);
       laluTwos.I_A.Join(lnvA);
-      laluTwos.O_A.Join(lnvTwos096);
+      laluTwos.O_A.Join(lnvTwos);
 
-      NodeVector lnvAndMask096 = new NodeVector(TopLevelComponent, "AndMask_out", 3);
+      NodeVector lnvAndMask = new NodeVector(TopLevelComponent, "AndMask_out", 3);
       ALUComponent laluAndMask = new ALUComponent(TopLevelComponent, "AndMask", ALUType.AndMask, 3);
       laluAndMask.I_A.Join(lnvA);
       laluAndMask.I_B.Join(lnvB);
-      laluAndMask.O_A.Join(lnvAndMask096);
+      laluAndMask.O_A.Join(lnvAndMask);
 
-      NodeVector lnvOrMask096 = new NodeVector(TopLevelComponent, "OrMask_out", 3);
+      NodeVector lnvOrMask = new NodeVector(TopLevelComponent, "OrMask_out", 3);
       ALUComponent laluOrMask = new ALUComponent(TopLevelComponent, "OrMask", ALUType.OrMask, 3);
       laluOrMask.I_A.Join(lnvA);
       laluOrMask.I_B.Join(lnvB);
-      laluOrMask.O_A.Join(lnvOrMask096);
+      laluOrMask.O_A.Join(lnvOrMask);
 
-      NodeVector lnvXorMask096 = new NodeVector(TopLevelComponent, "XorMask_out", 3);
+      NodeVector lnvXorMask = new NodeVector(TopLevelComponent, "XorMask_out", 3);
       ALUComponent laluXorMask = new ALUComponent(TopLevelComponent, "XorMask", ALUType.XorMask, 3);
       laluXorMask.I_A.Join(lnvA);
       laluXorMask.I_B.Join(lnvB);
-      laluXorMask.O_A.Join(lnvXorMask096);
+      laluXorMask.O_A.Join(lnvXorMask);
 
       NodeVector lnvCompareGreater = new NodeVector(TopLevelComponent, "CompareGreater_out", 1);
       ALUComponent laluCompareGreater = new ALUComponent(TopLevelComponent, "CompareGreater", ALUType.CompareGreater, 3);
@@ -179,7 +179,7 @@ namespace RapidHDL
 
     public override bool GenerateHardwareScripts()
     {
-      HardwareScript h = HardwareScripts.NewScript("test");
+      HardwareScript oHardwareScript = HardwareScripts.NewScript("test");
 
 
 

@@ -261,8 +261,8 @@ namespace RapidHDL
         /// </summary>
         public string VerilogNodeVectorCriticalPortMap(NodeVector poNodeVector, Component poComponent)
         {
-            Node lo;
-            Component lc;
+            Node loCriticalNode;
+            Component lcParentComponent;
             int liStart = 0;
             int liEnd = 0;
             int liFirstStart = 0;
@@ -272,14 +272,14 @@ namespace RapidHDL
             string lsReturnVal = "";
             int i = 1;
 
-            lc = poNodeVector.ParentComponent;
+            lcParentComponent = poNodeVector.ParentComponent;
             ArrayList laNodes = new ArrayList(poNodeVector.Size);
             foreach (Node lon in poNodeVector.Nodes)
             {
-                lo = lon.Net.SelectCriticalNode(poComponent);
-                if (lo == null)
+                loCriticalNode = lon.Net.SelectCriticalNode(poComponent);
+                if (loCriticalNode == null)
                     Debug.Fail("Verilog error in structure of " + lon.HirarchicalName + " because no critical node found to connect port.");
-                laNodes.Add(lo);
+                laNodes.Add(loCriticalNode);
             }
             i = 0;
             int liCount = 0;
