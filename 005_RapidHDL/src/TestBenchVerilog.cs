@@ -42,14 +42,12 @@ namespace RapidHDL
 
         private string SafeVerilogName(string psName)
         {
-            string lsName = psName.Replace(".", "_");
-            return lsName;
+            return psName.Replace(".", "_");
         }
 
         private string WireName(string psName)
         {
-            string lsName = SafeVerilogName(psName);
-            return lsName;
+            return SafeVerilogName(psName);
         }
 
         private string WireName(string psName, int piBit)
@@ -59,7 +57,6 @@ namespace RapidHDL
 
         private string WireName(string psName, int piStart, int piEnd)
         {
-            string lsName = SafeVerilogName(psName);
             // piStart and piEnd are written in the order given, so callers pass the high bit
             // first; equal bounds collapse to a single bit, e.g. (3,3) gives "name[3]" rather than
             // "name[3:3]".
@@ -81,33 +78,28 @@ namespace RapidHDL
             WriteVerilogComment("Input Ports");
             foreach (NodeVector lnv in oTopLevel.InputNodeVectors)
             {
-                string lsComment = "wire " + WireName("I_" + lnv.Name, lnv) + ";";
-                WriteVerilogText(lsComment);
+                WriteVerilogText("wire " + WireName("I_" + lnv.Name, lnv) + ";");
             }
 
             WriteVerilogSkip();
             WriteVerilogComment("Output Ports");
             foreach (NodeVector lnv in oTopLevel.OutputNodeVectors)
             {
-                string lsComment = "wire " + WireName("O_" + lnv.Name, lnv) + ";";
-                WriteVerilogText(lsComment);
+                WriteVerilogText("wire " + WireName("O_" + lnv.Name, lnv) + ";");
             }
 
             WriteVerilogSkip();
             WriteVerilogComment("Signal Views");
             foreach (SignalView lnv in RapidHardware.SystemInterface.SignalViews.Values)
             {
-                string lsComment = "wire " + WireName(lnv.Name, lnv.DataView) + ";";
-                WriteVerilogText(lsComment);
+                WriteVerilogText("wire " + WireName(lnv.Name, lnv.DataView) + ";");
             }
 
             WriteVerilogSkip();
             WriteVerilogComment("Signal Sources");
             foreach (SignalSource lnv in RapidHardware.SystemInterface.SignalSources.Values)
             {
-                string lsComment = "";
-                lsComment = "wire " + WireName(lnv.Name, lnv.DataOut) + ";";
-                WriteVerilogText(lsComment);
+                WriteVerilogText("wire " + WireName(lnv.Name, lnv.DataOut) + ";");
             }
 
             WriteVerilogSkip();

@@ -28,8 +28,7 @@ namespace RapidHDL
         /// </summary>
         override public RapidHardware BuildRapidHardware()
         {
-            TestMicroCore loTestMicroCore = new TestMicroCore();
-            return loTestMicroCore;
+            return new TestMicroCore();
         }
 
         

@@ -83,8 +83,7 @@ namespace RapidHDL
             sLine = "always @(SEL_I,";
             foreach (NodeVector oNV in this.InputNodes)
             {
-                oNode = oNV;
-                sLine = sLine + oNode.Name + ",";
+                sLine = sLine + oNV.Name + ",";
             }
             sLine = sLine.Remove(sLine.Length - 1, 1) + ")";
             this.ComponentVerilog.WriteVerilogText(sLine);
