@@ -86,7 +86,7 @@ namespace RapidHDL
             // The serializer splits each 48-bit word back into FIFO words going to the PC.
             oSerializer.InputBus.Join(oShrinkBuffer.OutputBus);
             oSerializer.OutputBus.Join(TopLevelComponent.FIFOInterface.BusFromInternal);
-            // OffsetAddress is set after the buses are joined; this order is kept as it stands.
+            // OffsetAddress is set after the buses are joined.
             oSerializer.OffsetAddress = true;
             return true;
         }
@@ -207,10 +207,10 @@ namespace RapidHDL
             // Each word is counted as 32 bits, so 156240 I/Os make 4999680 bits.
             int BitsSent = IOs * 32;
 
-            double IOsPerSecond = (double)IOs / (double)timer.Duration;
+            double IOsPerSecond = (double)IOs / timer.Duration;
             // The value is divided only by the duration, so the label calls it Mbits, but no
             // per-million scaling is applied.
-            double MbitsPerSecond = (double)BitsSent / (double)timer.Duration;
+            double MbitsPerSecond = (double)BitsSent / timer.Duration;
             double SecondsMillionIOs = (1 / IOsPerSecond) * 1000000;
 
             // The error rate is errors per post, for example 39 errors gives about 0.001.
