@@ -12,7 +12,7 @@ namespace RapidHDL
     public class TestFIFOInterface : RapidHardware
     {
         /// <summary>
-        /// Unused in the shown code; the PC tests use literal sizes.
+        /// Unused; the PC tests use literal sizes.
         /// </summary>
         const int len = 4;
         public override bool ConfigureSettings()
