@@ -179,7 +179,7 @@ namespace RapidHDL
 
     public override bool GenerateHardwareScripts()
     {
-      HardwareScript oHardwareScript = HardwareScripts.NewScript("test");
+      HardwareScripts.NewScript("test");
 
 
 
