@@ -98,29 +98,27 @@ namespace RapidHDL.Fabric
             string sError = "";
             Input oInput;
             Output oOutput;
-            foreach (Input p_oInput in dicInputs.Values)
+            foreach (Input oDataInput in dicInputs.Values)
             {
-                oInput = p_oInput;
-                sError = oInput.ValidateStructure();
+                sError = oDataInput.ValidateStructure();
                 if (sError != "") sErrors = sErrors + sError + "\n";
             }
             // ControlInput and StatusOutput are assigned to Input and Output variables, so they
             // use those base validation paths.
-            foreach (ControlInput p_oInput in dicControlInputs.Values)
+            foreach (ControlInput oControlInput in dicControlInputs.Values)
             {
-                oInput = p_oInput;
+                oInput = oControlInput;
                 sError = oInput.ValidateStructure();
                 if (sError != "") sErrors = sErrors + sError + "\n";
             }
-            foreach (Output p_oOutput in dicOutputs.Values)
+            foreach (Output oDataOutput in dicOutputs.Values)
             {
-                oOutput = p_oOutput;
-                sError = oOutput.ValidateStructure();
+                sError = oDataOutput.ValidateStructure();
                 if (sError != "") sErrors = sErrors + sError + "\n";
             }
-            foreach (StatusOutput p_oOutput in dicStatusOutputs.Values)
+            foreach (StatusOutput oStatusOutput in dicStatusOutputs.Values)
             {
-                oOutput = p_oOutput;
+                oOutput = oStatusOutput;
                 sError = oOutput.ValidateStructure();
                 if (sError != "") sErrors = sErrors + sError + "\n";
             }
