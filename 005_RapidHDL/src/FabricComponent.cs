@@ -79,24 +79,20 @@ namespace RapidHDL
             DefineFabric();
             ContainerBlock.BaseGenerateStructure(this, oClock, nvReset);
 
-            ExternalIOBlock oExternalIO;
             NodeVector nvVector;
-            ExternalBusBlock oExternalBus;
             PipelineBus oBus;
 
             // Each external input gets a vector named after its block, so two external blocks with
             // one name would collide in Inputs.
-            foreach (ExternalIOBlock oIO in oContainerBlock.ExternalInputs.Values)
+            foreach (ExternalIOBlock oExternalIO in oContainerBlock.ExternalInputs.Values)
             {
-                oExternalIO = (ExternalIOBlock)oIO;
                 nvVector = new NodeVector(this, oExternalIO.Name, oExternalIO.Inputs["IN"].Width);
                 oExternalIO.Inputs["IN"].NodeVector.Join(nvVector);
                 Inputs.Add(oExternalIO.Name, nvVector);
             }
 
-            foreach (ExternalIOBlock oIO in oContainerBlock.ExternalOutputs.Values)
+            foreach (ExternalIOBlock oExternalIO in oContainerBlock.ExternalOutputs.Values)
             {
-                oExternalIO = (ExternalIOBlock)oIO;
                 nvVector = new NodeVector(this, oExternalIO.Name, oExternalIO.Outputs["OUT"].Width);
                 oExternalIO.Outputs["OUT"].NodeVector.Join(nvVector);
                 Outputs.Add(oExternalIO.Name, nvVector);
@@ -104,9 +100,8 @@ namespace RapidHDL
 
             // An input bus feeds the container's LATCH from the bus DataReady, and its STALL
             // status drives the bus Stall back to the sender.
-            foreach (ExternalBusBlock oEB in oContainerBlock.ExternalBusInputs.Values)
+            foreach (ExternalBusBlock oExternalBus in oContainerBlock.ExternalBusInputs.Values)
             {
-                oExternalBus = (ExternalBusBlock)oEB;
                 oBus = new PipelineBus(this, oExternalBus.Name, oExternalBus.Inputs["IN"].Width);
                 oExternalBus.Inputs["IN"].NodeVector.Join(oBus.Data);
                 oExternalBus.StatusOutputs["STALL"].NodeVector.Join(oBus.Stall);
@@ -115,9 +110,8 @@ namespace RapidHDL
             }
             // On an output bus the container's READ is driven by the inverted Stall, so data is
             // taken only while the receiver is not stalling.
-            foreach (ExternalBusBlock oEB in oContainerBlock.ExternalBusOutputs.Values)
+            foreach (ExternalBusBlock oExternalBus in oContainerBlock.ExternalBusOutputs.Values)
             {
-                oExternalBus = (ExternalBusBlock)oEB;
                 oBus = new PipelineBus(this, oExternalBus.Name, oExternalBus.Outputs["OUT"].Width);
                 oExternalBus.Outputs["OUT"].NodeVector.Join(oBus.Data);
                 oExternalBus.StatusOutputs["READY"].NodeVector.Join(oBus.DataReady);
@@ -161,18 +155,15 @@ namespace RapidHDL
         {
             oContainerBlock.AddSignalViews();
 
-            string sOutput;
             PipelineBus oPipeline;
 
-            foreach (string psOutput in Outputs.Keys)
+            foreach (string sOutput in Outputs.Keys)
             {
-                sOutput = psOutput;
                 RapidHardware.SystemInterface.AddSignalView(sOutput, Outputs[sOutput]);
             }
 
-            foreach (string psOutput in OutputBuses.Keys)
+            foreach (string sOutput in OutputBuses.Keys)
             {
-                sOutput = psOutput;
                 oPipeline = OutputBuses[sOutput];
                 RapidHardware.SystemInterface.AddSignalView(sOutput + "_DATA", oPipeline.Data);
                 RapidHardware.SystemInterface.AddSignalView(sOutput + "_READY", oPipeline.DataReady);
@@ -191,16 +182,13 @@ namespace RapidHDL
             {
                 RapidHardware.SystemInterface.AddSignalSource(sName, ControlStates[sName], 0);
             }
-            string sInput;
             PipelineBus oPipeline;
-            foreach (string psInput in Inputs.Keys)
+            foreach (string sInput in Inputs.Keys)
             {
-                sInput = psInput;
                 RapidHardware.SystemInterface.AddSignalSource(sInput, Inputs[sInput], 0);
             }
-            foreach (string psInput in InputBuses.Keys)
+            foreach (string sInput in InputBuses.Keys)
             {
-                sInput = psInput;
                 oPipeline = InputBuses[sInput];
                 RapidHardware.SystemInterface.AddSignalSource(sInput + "_DATA", oPipeline.Data, 0);
                 RapidHardware.SystemInterface.AddSignalSource(sInput + "_READY", oPipeline.DataReady, 0);

@@ -108,8 +108,7 @@ namespace RapidHDL.Fabric
 
         public int AddROMValue(string psName, int piValue, bool pbCompact)
         {
-            Block b = (Block)dicBlocks[psName];
-            ROMBlock oROM = (ROMBlock)b;
+            ROMBlock oROM = (ROMBlock)dicBlocks[psName];
             return oROM.AddValue(piValue, pbCompact);
         }
 
@@ -239,15 +238,12 @@ namespace RapidHDL.Fabric
                 oCS.GenerateStructure(ParentComponent);
             }
 
-            StatusOutput oStatus;
             NodeVector nvStatus;
-            Block oBlock;
             string sNVName;
             Output oOutput;
 
-            foreach (StatusOutput oSO in dicNewStatusOutputs.Keys)
+            foreach (StatusOutput oStatus in dicNewStatusOutputs.Keys)
             {
-                oStatus = (StatusOutput)oSO;
                 nvStatus = new NodeVector(ParentComponent, oStatus.Name + "_O", 1);
                 oStatus.LinkNodeVector(nvStatus);
             }
@@ -256,9 +252,8 @@ namespace RapidHDL.Fabric
             // output, including those from nested containers, under the name block_status.
             UpdateContainerStatusOutputs();
 
-            foreach (Block oB in Blocks.Values)
+            foreach (Block oBlock in Blocks.Values)
             {
-                oBlock = oB;
                 oBlock.BaseGenerateStructure(ParentComponent, this.Clock, this.Reset);
                 foreach (ControlInput oControlInput in oBlock.ControlInputs.Values)
                 {
@@ -272,17 +267,15 @@ namespace RapidHDL.Fabric
                 }
             }
 
-            foreach (StatusOutput oSO in dicNewStatusOutputs.Keys)
+            foreach (StatusOutput oStatus in dicNewStatusOutputs.Keys)
             {
-                oStatus = (StatusOutput)oSO;
                 oOutput = dicNewStatusOutputs[oStatus];
                 oOutput.NodeVector.Join(oStatus.NodeVector);
             }
 
             // Joins are expanded last, after every node vector has been created.
-            foreach (Block oB in Blocks.Values)
+            foreach (Block oBlock in Blocks.Values)
             {
-                oBlock = (Block)oB;
                 oBlock.ExpandJoins();
             }
         }
