@@ -92,8 +92,7 @@ namespace RapidHDL
 
             // Each of the 100 ticks lasts a hundredth of the delay, so 5 seconds gives 50 ms.
             // Below 0.1 seconds the interval truncates to 0, which Timer rejects.
-            Double dbl = (pdblSeconds / 100.0) * 1000;
-            tmrWait.Interval = (Int32)dbl; // timer object requires whole miliseconds
+            tmrWait.Interval = (Int32)((pdblSeconds / 100.0) * 1000); // timer object requires whole miliseconds
             tmrWait.Enabled = true;
         }
 

@@ -198,9 +198,7 @@ namespace RapidHDL
         {
             get
             {
-                bool result = false;
-
-                return result;
+                return false;
             }
         }
 

@@ -41,8 +41,7 @@ internal class HWScriptSignalCheck : HWScriptCommand {
         return oSignalView.NameHDL;
     }
     public override string SignalValue() {
-        string sValueTemp=Conversion.StringFormatToBinary(sValue,eSignalFormat,oSignalView.Width); 
-        return sValueTemp;
+        return Conversion.StringFormatToBinary(sValue,eSignalFormat,oSignalView.Width);
     }
 }
 }

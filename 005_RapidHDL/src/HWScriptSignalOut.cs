@@ -68,8 +68,7 @@ namespace RapidHDL
 
         public override string SignalValue()
         {
-            string toHardware = Conversion.StringFormatToBinary(sValue, eSignalFormat, oSignalSource.Width);
-            return toHardware;
+            return Conversion.StringFormatToBinary(sValue, eSignalFormat, oSignalSource.Width);
         }
     }
 }

@@ -86,8 +86,7 @@ namespace RapidHDL
 				}
 			}
 
-			string sOutput = oSignalView.Name + " = {" + sValue + "}";  
-			return sOutput;
+			return oSignalView.Name + " = {" + sValue + "}";
 		}
 
 

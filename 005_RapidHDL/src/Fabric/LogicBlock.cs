@@ -33,8 +33,7 @@ namespace RapidHDL.Fabric
 
 
             // determine width of output of logic block from expression
-            Int32 c = GetOutputWidth(oExpression);
-            CreateOutput("OUT", c);
+            CreateOutput("OUT", GetOutputWidth(oExpression));
         }
 
         #region BLOCK WIDTH CHECKING
