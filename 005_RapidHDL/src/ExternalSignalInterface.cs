@@ -130,8 +130,7 @@ namespace RapidHDL
 			for (int iIndex = 0; iIndex < oEnables.Count; iIndex++)
 			{
 				NodeVector oEnableVector = (NodeVector)oEnables[iIndex];
-				Node oNodeVector = oEnableVector[0];
-				oDecoder.OutputNodes[iIndex].Net.Connect(oNodeVector.Net);
+				oDecoder.OutputNodes[iIndex].Net.Connect(oEnableVector[0].Net);
 			}
 
 			int iTotalWidth = 0;
@@ -143,7 +142,7 @@ namespace RapidHDL
 
 				// This is ceiling division of view width by DATA_O width, worked out in floating
 				// point. Example: a 10-bit view on a 4-bit bus takes 3 mux inputs.
-				iTotalWidth += (int)(((double)oSignalViewOut.Width / (double)DataOut.Nodes.Count) + 0.99999999);
+				iTotalWidth += (int)(((double)oSignalViewOut.Width / DataOut.Nodes.Count) + 0.99999999);
 			}
 
 			Mux oMux = new Mux(this, "out_mux", DataOut.Nodes.Count, iTotalWidth);
