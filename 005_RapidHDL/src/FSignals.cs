@@ -139,8 +139,7 @@ namespace RapidHDL
         case SelectedHardwareType.Verilog:
           cbTrace.Checked = false;
           cbTranscript.Checked = false;
-        	ComponentVerilog co = (ComponentVerilog)o;
-          ctlTextView.LoadVerilog(co);
+          ctlTextView.LoadVerilog((ComponentVerilog)o);
         break;
 
         case SelectedHardwareType.Log:
