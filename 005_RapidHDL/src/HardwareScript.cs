@@ -86,13 +86,13 @@ namespace RapidHDL
         }
         public void Pause(int piClockTime)
         {
-            HWScriptPause oSignalOut = new HWScriptPause(oRapidHardware, piClockTime);
-            AddScript(oSignalOut.ScheduleTime, oSignalOut);
+            HWScriptPause oPause = new HWScriptPause(oRapidHardware, piClockTime);
+            AddScript(oPause.ScheduleTime, oPause);
         }
 
         #endregion
 
-        #region Write Tes tBench
+        #region Write Test Bench
         /// <summary>
         /// Keys must be unique, so a command at an occupied time is nudged up by 0.0000001 until
         /// free; e.g. three commands at clock 5 land at 5, 5.0000001 and 5.0000002, keeping
@@ -643,17 +643,17 @@ namespace RapidHDL
                 String sResult = "";
 
 
-                String sInopus = "";
+                String sInputs = "";
                 if (pdssValues.ContainsKey("RESET_I"))
                 {
-                    sInopus = sInopus + pdssValues["RESET_I"];
+                    sInputs = sInputs + pdssValues["RESET_I"];
                 }
                 foreach (SignalSource oSignalSource in oRapidHardware.SystemInterface.SignalSources.Values)
                 {
                     if (!oSignalSource.IsIOTest)
                     {
                         String sV = pdssValues[oSignalSource.NameHDL];
-                        sInopus = sInopus + sV;
+                        sInputs = sInputs + sV;
                     }
                 }
                 String sOutDef = "";
@@ -674,12 +674,12 @@ namespace RapidHDL
                 if (itestTime > 0)
                     poScript.WriteLine("@" + itestTime.ToString() + " " + sResult);
 
-                sLastResult = sInopus;
+                sLastResult = sInputs;
 
 
 
                 itestTime = t * 2 * piClockHalfPeriod;
-                sResult = "<0" + sInopus + ">";
+                sResult = "<0" + sInputs + ">";
                 // At the falling-edge row outputs are masked with X; only the 2 ns early row
                 // checks them.
                 sResult = sResult+new string('X', sOutDef.Length);
@@ -689,7 +689,7 @@ namespace RapidHDL
 
 
 
-                sResult = "<1" + sInopus + ">";
+                sResult = "<1" + sInputs + ">";
                 itestTime = t * 2 * piClockHalfPeriod + piClockHalfPeriod;
                 foreach (SignalView oSignalView in oRapidHardware.SystemInterface.SignalViews.Values)
                 {
