@@ -270,7 +270,7 @@ namespace RapidHDL
                     double dTest = dClockDelta * 2;
                     sTimer = "#" + dTest.ToString() + " ";
                 }
-                HWScriptCommand oScriptCommand = (HWScriptCommand)kvp.Value;
+                HWScriptCommand oScriptCommand = kvp.Value;
                 String sResult = oScriptCommand.ToVerilog();
                 // Commands with no Verilog form return an empty string and are left out of the
                 // bench; their delay goes to the next line written.
@@ -401,9 +401,8 @@ namespace RapidHDL
             }
 
             int idt = 0;
-            foreach (double key in dicScript.Keys)
+            foreach (double dkey in dicScript.Keys)
             {
-                double dkey = (double)key;
                 // Clocks are advanced in whole steps by truncating the keys, so nudged keys at the
                 // same clock cause no extra Go.
                 idt = (int)dkey - (int)dLastClock;
@@ -598,7 +597,7 @@ namespace RapidHDL
             {
 
                 double dSchedule = kvp.Key;
-                HWScriptCommand oScriptCommand = (HWScriptCommand)kvp.Value;
+                HWScriptCommand oScriptCommand = kvp.Value;
                 String sName = oScriptCommand.SignalNameHDL();
                 String sValue = oScriptCommand.SignalValue();
                 // Nudged keys round back to their integer clock, so commands at one clock update

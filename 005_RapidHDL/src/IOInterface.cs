@@ -286,7 +286,7 @@ namespace RapidHDL
                 // route shifted right by 2.
                 if (!packet.CompareRoute(ROUTE.BOTH)) // packet is to memory echo
                 {
-                    UInt32 RequestTag = (UInt32)(packet.Route >> 2);
+                    UInt32 RequestTag = packet.Route >> 2;
                     oNonMemoryPackets.AddPacket(RequestTag, packet.Data);
                     continue;
                 }

@@ -128,7 +128,7 @@ namespace RapidHDL
 
 			foreach (string sName in this.oTable.ControlStates.Keys)
 			{
-				int iVal = (int)this.oTable.ControlStates[sName];
+				int iVal = this.oTable.ControlStates[sName];
 
 				string sNameEN = sName + "_enable";
 
@@ -143,7 +143,7 @@ namespace RapidHDL
 
 			foreach (string sInput in this.oTable.StatusBits.Keys)
 			{
-				int iVal = (int)this.oTable.StatusBits[sInput];
+				int iVal = this.oTable.StatusBits[sInput];
 
 				//Connect input nodes to mux
 				this.I_StatusBits[sInput + "_I"].Join(oStatusBitInputMux.InputNodes[iVal]);

@@ -216,29 +216,29 @@ namespace RapidHDL
             ResetReg cSysAddrReg = new ResetReg(this, "sys_addr_reg", cClock,
                 SysAddr.Nodes.Count, true, false, false);
             cSysAddrReg.ResetIn.Connection = SysReset;
-            cSysAddrReg.ResetTo.Connection = Operators.CONST(this, 0, (int)SysAddr.Nodes.Count);
+            cSysAddrReg.ResetTo.Connection = Operators.CONST(this, 0, SysAddr.Nodes.Count);
             cSysAddrReg.InputNodes.Connection = SysAddr;
 
             ResetReg cSysDataInReg = new ResetReg(this, "sys_data_in_reg", cClock,
                 SysDataIn.Nodes.Count, true, false, false);
             cSysDataInReg.ResetIn.Connection = SysReset;
-            cSysDataInReg.ResetTo.Connection = Operators.CONST(this, 0, (int)SysDataIn.Nodes.Count);
+            cSysDataInReg.ResetTo.Connection = Operators.CONST(this, 0, SysDataIn.Nodes.Count);
             cSysDataInReg.InputNodes.Connection = SysDataIn;
 
             ResetReg cSysDataOutReg = new ResetReg(this, "sys_data_out_reg", cClock,
             SysDataIn.Nodes.Count, true, false, false);
             cSysDataOutReg.ResetIn.Connection = SysReset;
-            cSysDataOutReg.ResetTo.Connection = Operators.CONST(this, 0, (int)SysDataIn.Nodes.Count);
+            cSysDataOutReg.ResetTo.Connection = Operators.CONST(this, 0, SysDataIn.Nodes.Count);
             cSysDataOutReg.InputNodes.Connection = SysDataOut;
 
             ResetReg cSysCmdReg = new ResetReg(this, "sys_cmd_reg", cClock,
             SysCmd.Nodes.Count, true, false, false);
             cSysCmdReg.ResetIn.Connection = SysReset;
-            cSysCmdReg.ResetTo.Connection = Operators.CONST(this, 0, (int)SysCmd.Nodes.Count);
+            cSysCmdReg.ResetTo.Connection = Operators.CONST(this, 0, SysCmd.Nodes.Count);
             cSysCmdReg.InputNodes.Connection = SysCmd;
 
             NodeVector nvNotReset = Operators.NOT(this, SysReset);
-            NodeVector nvZeroAddr = Operators.CONST(this, 0, (int)RamAddr.Nodes.Count);
+            NodeVector nvZeroAddr = Operators.CONST(this, 0, RamAddr.Nodes.Count);
 
             // SysAddr.Subset(this, 0, RamAddr.Width - 1) defines a NodeVector that is size of the input to RamAddr
             NodeVector nvSysAddrLow = SysAddr.Subset(this, 0, RamAddr.Width - 1);
@@ -246,7 +246,7 @@ namespace RapidHDL
             NodeVector nvBankAddr = SysAddr.Subset(this, SysAddr.Width - 2, SysAddr.Width - 1);
 
             NodeVector nvModeRegOut = CreateNodeVector("mode_reg_o", RamAddr.Nodes.Count);
-            AssignmentMux cModeRegMux = new AssignmentMux(this, "mode_reg", (int)RamAddr.Nodes.Count, nvModeRegOut);
+            AssignmentMux cModeRegMux = new AssignmentMux(this, "mode_reg", RamAddr.Nodes.Count, nvModeRegOut);
             cModeRegMux.RegisterOutput(cClock, false);
             nvModeRegOut.Connection = cModeRegMux.OutputNodes;
 
@@ -282,7 +282,7 @@ namespace RapidHDL
             nvSysAddrLow);
 
             NodeVector nvExtModeRegOut = CreateNodeVector("ext_mode_reg_o", RamAddr.Nodes.Count);
-            AssignmentMux cExtModeRegMux = new AssignmentMux(this, "ext_mode_reg", (int)RamAddr.Nodes.Count, nvExtModeRegOut);
+            AssignmentMux cExtModeRegMux = new AssignmentMux(this, "ext_mode_reg", RamAddr.Nodes.Count, nvExtModeRegOut);
             cExtModeRegMux.RegisterOutput(cClock, false);
             nvExtModeRegOut.Connection = cExtModeRegMux.OutputNodes;
 
