@@ -141,24 +141,19 @@ namespace RapidHDL
         {
             Root.TreeView.BeginUpdate();
 
-            TreeNode oNode;
             SignalSource oSignalSource;
             SignalView oSignalView;
-            String sText;
 
-            foreach (TreeNode oRootNode in SignalSources.Nodes)
+            foreach (TreeNode oNode in SignalSources.Nodes)
             {
-                oNode = oRootNode;
                 oSignalSource = (SignalSource)oNode.Tag;
                 oNode.Text = SourceNodeText(oSignalSource);
             }
 
-            foreach (TreeNode oRootNode in SignalViews.Nodes)
+            foreach (TreeNode oNode in SignalViews.Nodes)
             {
-                oNode = oRootNode;
                 oSignalView = (SignalView)oNode.Tag;
-                sText = ViewNodeText(oSignalView);
-                oNode.Text = sText;
+                oNode.Text = ViewNodeText(oSignalView);
             }
 
             Root.TreeView.EndUpdate();
@@ -245,29 +240,25 @@ namespace RapidHDL
 
             int iSignals = 0;
             TreeNode oNode;
-            NodeVector oNodeVector;
 
-            foreach(NodeVector oInNodeVector in poComponent.SourceNodeVectors.Values)
+            foreach(NodeVector oNodeVector in poComponent.SourceNodeVectors.Values)
             {
-                oNodeVector = (NodeVector)oInNodeVector;
                 oNode = new TreeNode(oNodeVector.Name + " {" + oNodeVector.Size.ToString() + "}", iImgNVSource, iImgNVSource);
                 oNode.Tag = oNodeVector;
                 oSignalsNode.Nodes.Add(oNode);
                 iSignals++;
             }
 
-            foreach (NodeVector oOutNodeVector in poComponent.SinkNodeVectors.Values)
+            foreach (NodeVector oNodeVector in poComponent.SinkNodeVectors.Values)
             {
-                oNodeVector = (NodeVector)oOutNodeVector;
                 oNode = new TreeNode(oNodeVector.Name + " {" + oNodeVector.Size.ToString() + "}", iImgNVSink, iImgNVSink);
                 oNode.Tag = oNodeVector;
                 oSignalsNode.Nodes.Add(oNode);
                 iSignals++;
             }
 
-            foreach (NodeVector oPassthroughNodeVector in poComponent.PassthroughNodeVectors.Values)
+            foreach (NodeVector oNodeVector in poComponent.PassthroughNodeVectors.Values)
             {
-                oNodeVector = (NodeVector)oPassthroughNodeVector;
                 oNode = new TreeNode(oNodeVector.Name + " {" + oNodeVector.Size.ToString() + "}", iImgNVPassthrough, iImgNVPassthrough);
                 oNode.Tag = oNodeVector;
                 oSignalsNode.Nodes.Add(oNode);

@@ -162,19 +162,16 @@ namespace RapidHDL
             iCurrentAddress = 0;
             Labels.Clear();
             int iMaxAddress = 0;
-            MicroCoreOp oOp;
 
             // Every op is compiled before any PostCompile runs, so labels from all ops exist
             // before addresses are resolved.
-            foreach (MicroCoreOp oT in Ops.Values)
+            foreach (MicroCoreOp oOp in Ops.Values)
             {
-                oOp = oT;
                 oOp.Compile();
             }
 
-            foreach (MicroCoreOp oT in Ops.Values)
+            foreach (MicroCoreOp oOp in Ops.Values)
             {
-                oOp = oT;
                 int iMax = oOp.PostCompile();
                 if (iMax > iMaxAddress) iMaxAddress = iMax;
             }
@@ -192,9 +189,8 @@ namespace RapidHDL
             // scratch below.
             ROM.Clear();
 
-            foreach (MicroCoreOp oT in Ops.Values)
+            foreach (MicroCoreOp oOp in Ops.Values)
             {
-                oOp = oT;
                 oOp.WriteROMTable(iWidth - 2); //account for the top 2 bits now which do not exist
             }
             ReportContents();
@@ -207,9 +203,8 @@ namespace RapidHDL
         public string ReportContents()
         {
             string sTable = "";
-            foreach (MicroCoreOp oT in Ops.Values)
+            foreach (MicroCoreOp oOp in Ops.Values)
             {
-                MicroCoreOp oOp = oT;
                 sTable += oOp.ReportContents() + "\n";
             }
             // This writes to the console on every compile.
