@@ -267,8 +267,7 @@ namespace RapidHDL
                 String sTimer = "";
                 if (dClockDelta > 0)
                 {
-                    double dTest = dClockDelta * 2;
-                    sTimer = "#" + dTest.ToString() + " ";
+                    sTimer = "#" + (dClockDelta * 2).ToString() + " ";
                 }
                 HWScriptCommand oScriptCommand = kvp.Value;
                 String sResult = oScriptCommand.ToVerilog();

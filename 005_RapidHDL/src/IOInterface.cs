@@ -379,8 +379,7 @@ namespace RapidHDL
                     if (!oEntry.WriteBit)
                         uWrite = 0;
                     UInt32 uHeader = uWrite | uRoute | uAddress;
-                    UInt32 uData = oEntry.Data;
-                    oOutputPackets.AddPacket(uHeader, uData);
+                    oOutputPackets.AddPacket(uHeader, oEntry.Data);
                 }
 
                 ProcessOutputPacketBlock(ref oOutputPackets);

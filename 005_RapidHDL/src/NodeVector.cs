@@ -150,8 +150,7 @@ namespace RapidHDL
 
 		public string NodeVectorAsStringSubset(int piStartBit, int piEndBit, bool pbPadLeft)
 		{
-			string sValue = NodeVectorAsString;
-			return Conversion.SelectBinarySubset(sValue, piStartBit, piEndBit, pbPadLeft);
+			return Conversion.SelectBinarySubset(NodeVectorAsString, piStartBit, piEndBit, pbPadLeft);
 		}
 
 
@@ -448,8 +447,7 @@ namespace RapidHDL
 		public static NodeVector operator !(NodeVector pnvA)
 		{
 			// New operator components are created in the left operand's parent component.
-			Component poParentComponent = pnvA.ParentComponent;
-			return Operators.NOT(poParentComponent, pnvA);
+			return Operators.NOT(pnvA.ParentComponent, pnvA);
 		}
 
 		/// <summary>
@@ -457,8 +455,7 @@ namespace RapidHDL
 		/// </summary>
 		public static NodeVector operator | (NodeVector pnvA, NodeVector pnvB)
 		{
-			Component poParentComponent = pnvA.ParentComponent;
-			return Operators.OR(poParentComponent, pnvA, pnvB);
+			return Operators.OR(pnvA.ParentComponent, pnvA, pnvB);
 		}
 
 		/// <summary>
@@ -466,8 +463,7 @@ namespace RapidHDL
 		/// </summary>
 		public static NodeVector operator & (NodeVector pnvA, NodeVector pnvB)
 		{
-			Component poParentComponent = pnvA.ParentComponent;
-			return Operators.AND(poParentComponent, pnvA, pnvB);
+			return Operators.AND(pnvA.ParentComponent, pnvA, pnvB);
 		}
 
 		/// <summary>

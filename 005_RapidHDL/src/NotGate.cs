@@ -32,11 +32,7 @@ namespace RapidHDL
 
 		protected override Component TestBuildStructure(Component poTopComponent, string psTestName)
 		{
-			NotGate oTestComponent;
-
-			oTestComponent = new NotGate (poTopComponent, "testNotGate", 3);
-
-			return oTestComponent;
+			return new NotGate (poTopComponent, "testNotGate", 3);
 		}
 
 		/// <summary>

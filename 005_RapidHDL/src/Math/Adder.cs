@@ -146,10 +146,8 @@ namespace RapidHDL.Math
         {
             // Unequal widths (4 and 3) with carry-in exercise the full-adder, half-adder and
             // carry-in paths together.
-            Adder TestObject = new Adder(poTopComponent,
+            return new Adder(poTopComponent,
               "testAdder", 4, 3, true);
-
-            return TestObject;
         }
 
         /// <summary>
