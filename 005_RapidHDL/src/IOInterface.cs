@@ -316,10 +316,10 @@ namespace RapidHDL
             // iterate in opposite order so that we can remove items without effecting the index of the next item down
             for (int i = MemoryBlocksNotReady.Count - 1; i >= 0; i--)
             {
-                MemoryBlock poBlock = MemoryBlocksNotReady[i];
+                MemoryBlock oBlock = MemoryBlocksNotReady[i];
                 // Each block checks only the slots updated in this pass instead of every packet.
-                poBlock.CheckForMemoryUpdates(ref RequestSlots, ref iaUpdateSlots, uRequestSlotsUpdated);
-                if (poBlock.IsReady)
+                oBlock.CheckForMemoryUpdates(ref RequestSlots, ref iaUpdateSlots, uRequestSlotsUpdated);
+                if (oBlock.IsReady)
                     MemoryBlocksNotReady.RemoveAt(i);
             }
         }

@@ -134,16 +134,16 @@ public static class Operators {
     }    
 
     public static NodeVector NOT(Component poComponent,params NodeVector[] pnvsIn) {
-        string psOutputName="out";
+        string sOutputName="out";
         int iCollectedWidths=0;
         foreach (NodeVector nvCurIn in pnvsIn) {
             iCollectedWidths+=nvCurIn.Width;
             // Output name takes the last input's name.
-            psOutputName=nvCurIn.Name;
+            sOutputName=nvCurIn.Name;
         }
         string sName=poComponent.NewComponentName("not");
         NotGate oNotGate=new NotGate(poComponent,sName,iCollectedWidths);
-        sName=poComponent.NewNodeVectorName("not_"+psOutputName);
+        sName=poComponent.NewNodeVectorName("not_"+sOutputName);
         NodeVector nvOut=poComponent.CreateNodeVector(sName,iCollectedWidths);
         oNotGate.OutputNodes.Connection=nvOut;
         int iCurBitOut=0;
@@ -159,7 +159,7 @@ public static class Operators {
     /// Reduces all bits of all inputs to a single bit.
     /// </summary>
     public static NodeVector OR(Component poComponent,params NodeVector[] pnvsIn) {
-        string psOutputName=pnvsIn[0].Name;
+        string sOutputName=pnvsIn[0].Name;
 
         int iCollectedWidths=0;
         foreach (NodeVector nvCurIn in pnvsIn) {
@@ -182,13 +182,13 @@ public static class Operators {
     /// Reduces all bits of all inputs to a single bit; the gate is named after the first input.
     /// </summary>
     public static NodeVector AND(Component poComponent,params NodeVector[] pnvsIn) {
-        string psOutputName=pnvsIn[0].Name;
+        string sOutputName=pnvsIn[0].Name;
 
         int iCollectedWidths=0;
         foreach (NodeVector nvCurIn in pnvsIn) {
             iCollectedWidths+=nvCurIn.Width;
         }
-        string sName=poComponent.NewComponentName("and_"+psOutputName);
+        string sName=poComponent.NewComponentName("and_"+sOutputName);
         AndGate oAndGate=new AndGate(poComponent,sName,iCollectedWidths);
         sName=poComponent.NewNodeVectorName(oAndGate.Name+"_out");
         NodeVector nvOut=poComponent.CreateNodeVector(sName,1);
@@ -218,8 +218,8 @@ public static class Operators {
         if (pnvIn.Width==piWidth) return pnvIn;
         else if (pnvIn.Width<piWidth) return pnvIn.PadZero(poComponent,piWidth);
         else {
-            string psNewName=poComponent.NewNodeVectorName(pnvIn.Name+"_trunc_"+piWidth.ToString());
-            NodeVector nvNew=poComponent.CreateNodeVector(psNewName,piWidth);
+            string sNewName=poComponent.NewNodeVectorName(pnvIn.Name+"_trunc_"+piWidth.ToString());
+            NodeVector nvNew=poComponent.CreateNodeVector(sNewName,piWidth);
             nvNew.ConnectSubset(pnvIn,0,piWidth-1);
             return nvNew;
         }

@@ -82,17 +82,17 @@ namespace RapidHDL
             ushort lHigh = 0;
             int i;
 
-            int piOffset = 0;
+            int liOffset = 0;
             for (i = 0; i < iIndex; i++)
             {
                 Packet loPacket = Packets[i];
                 Conversion.UIntToShorts(loPacket.Data, ref lLow, ref lHigh);
-                laStream[piOffset] = lHigh;
-                laStream[piOffset + 1] = lLow;
+                laStream[liOffset] = lHigh;
+                laStream[liOffset + 1] = lLow;
                 Conversion.UIntToShorts(loPacket.Route, ref lLow, ref lHigh);
-                laStream[piOffset + 2] = lHigh;
-                laStream[piOffset + 3] = lLow;
-                piOffset = piOffset + 4;
+                laStream[liOffset + 2] = lHigh;
+                laStream[liOffset + 3] = lLow;
+                liOffset = liOffset + 4;
             }
             return laStream;
         }
