@@ -75,8 +75,8 @@ namespace RapidHDL
                 {
                     if (bError)
                     {
-                        int iMax2 = h - 1;
-                        sError = "BAD MEM: " + iStart.ToString() + " to " + iMax2.ToString();
+                        int iEnd = h - 1;
+                        sError = "BAD MEM: " + iStart.ToString() + " to " + iEnd.ToString();
                         Console.WriteLine(sError);
                         bError = false;
                     }
@@ -85,8 +85,8 @@ namespace RapidHDL
             }
             if (bError)
             {
-                int iMax2 = piMax - 1;
-                sError = "BAD MEM: " + iStart.ToString() + " to " + iMax2.ToString();
+                int iEnd = piMax - 1;
+                sError = "BAD MEM: " + iStart.ToString() + " to " + iEnd.ToString();
                 Console.WriteLine(sError);
                 bError = false;
             }

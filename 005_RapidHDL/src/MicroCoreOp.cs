@@ -148,7 +148,7 @@ namespace RapidHDL
         public int PostCompile()
         {
             // Returns the largest code value among control, status and jump, not a bit count.
-            int iMaxBitWidth = 0;
+            int iMaxCode = 0;
 
             foreach (MicroCoreInstruction oInstruction in Instructions.Values)
             {
@@ -157,12 +157,12 @@ namespace RapidHDL
                     oInstruction.iJumpToAddress = oParentTable.LabelToAddress(oInstruction.JumpToLabel);
                 }
 
-                if (oInstruction.iControlCode > iMaxBitWidth) iMaxBitWidth = oInstruction.iControlCode;
-                if (oInstruction.iStatusCode > iMaxBitWidth) iMaxBitWidth = oInstruction.iStatusCode;
-                if (oInstruction.iJumpToAddress > iMaxBitWidth) iMaxBitWidth = oInstruction.iJumpToAddress;
+                if (oInstruction.iControlCode > iMaxCode) iMaxCode = oInstruction.iControlCode;
+                if (oInstruction.iStatusCode > iMaxCode) iMaxCode = oInstruction.iStatusCode;
+                if (oInstruction.iJumpToAddress > iMaxCode) iMaxCode = oInstruction.iJumpToAddress;
             }
 
-            return iMaxBitWidth;
+            return iMaxCode;
         }
 
         // Writes the information to Parent Table (actual binary Program ROM)

@@ -262,52 +262,52 @@ namespace RapidHDL
         /// </summary>
         public ArrayList SelectNodes(Component poComponent, NetStructure peNetStructure)
         {
-            ArrayList oAssayList = new ArrayList();
+            ArrayList oNodeList = new ArrayList();
 
             foreach (Node oNode in oSourceNodes) 
             {
                 if (oNode.ParentNodeVector.ParentComponent == poComponent && oNode.NodeStructure == peNetStructure)
-                    oAssayList.Add(oNode);
+                    oNodeList.Add(oNode);
             }
 
             foreach (Node oNode in oSinkNodes)
             {
                 if (oNode.ParentNodeVector.ParentComponent == poComponent && oNode.NodeStructure == peNetStructure)
-                    oAssayList.Add(oNode);
+                    oNodeList.Add(oNode);
             }
 
             foreach (Node oNode in oPassThroughNodes)
             {
                 if (oNode.ParentNodeVector.ParentComponent == poComponent && oNode.NodeStructure == peNetStructure)
-                    oAssayList.Add(oNode);
+                    oNodeList.Add(oNode);
             }
 
-            return (oAssayList);
+            return (oNodeList);
         }
 
         public ArrayList SelectNodes(Component poComponent)
         {
-            ArrayList oAssayList = new ArrayList();
+            ArrayList oNodeList = new ArrayList();
 
             foreach (Node oNode in oSourceNodes)
             {
                 if (oNode.ParentNodeVector.ParentComponent == poComponent)
-                    oAssayList.Add(oNode);
+                    oNodeList.Add(oNode);
             }
 
             foreach (Node oNode in oSinkNodes)
             {
                 if (oNode.ParentNodeVector.ParentComponent == poComponent)
-                    oAssayList.Add(oNode);
+                    oNodeList.Add(oNode);
             }
 
             foreach (Node oNode in oPassThroughNodes)
             {
                 if (oNode.ParentNodeVector.ParentComponent == poComponent)
-                    oAssayList.Add(oNode);
+                    oNodeList.Add(oNode);
             }
 
-            return (oAssayList);
+            return (oNodeList);
         }
         #endregion
  
