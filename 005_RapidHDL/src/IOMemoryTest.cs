@@ -19,7 +19,7 @@ namespace RapidHDL
             for (int h = piStart; h < piMax; h++)
             {
                 // Writes are sent in batches of 4, the queue limit noted above.
-                if (MB.MemoryList.Count == 4)
+                if (MB.MemoryList.Count == IOInterface.OUTPUT_BLOCK_WORDS_MAX)
                 {
                     // A failed post is only displayed, and the test carries on.
                     if (!IOInterface.PostMemory(ref MB))
@@ -32,7 +32,7 @@ namespace RapidHDL
             }
             for (int h = piStart; h < piMax; h++)
             {
-                if (MB.MemoryList.Count == 4)
+                if (MB.MemoryList.Count == IOInterface.OUTPUT_BLOCK_WORDS_MAX)
                 {
                     if (!IOInterface.PostMemory(ref MB))
                     {
