@@ -65,12 +65,16 @@ namespace RapidHDL.Tests
         }
 
         /// <summary>
-        /// Makes PicoCommand reachable where Mono looks for c:\pico\bin\PicoCommand.
+        /// Makes PicoCommand reachable where Mono looks for c:\pico\bin\PicoCommand. A link left by
+        /// another checkout may point nowhere (Mono still sees it as a file), so it is made again
+        /// unless it reads as this checkout's stand-in.
         /// </summary>
         internal static void LinkPicoCommand()
         {
-            if (!File.Exists("/pico/bin/PicoCommand"))
+            lock (typeof(FpgaTests))
             {
+                try { if (File.ReadAllText("/pico/bin/PicoCommand") == File.ReadAllText(sRoot + "stubs/pico/PicoCommand")) return; }
+                catch (IOException) { }
                 Directory.CreateDirectory("/pico/bin");
                 Process.Start("ln", "-sf " + sRoot + "stubs/pico/PicoCommand /pico/bin/PicoCommand").WaitForExit();
             }
