@@ -73,10 +73,11 @@ namespace RapidHDL.Tests
         {
             lock (typeof(FpgaTests))
             {
-                try { if (File.ReadAllText("/pico/bin/PicoCommand") == File.ReadAllText(sRoot + "stubs/pico/PicoCommand")) return; }
+                string sStub = sRoot + "005_RapidHDL/bin/Debug/net48/PicoCommand";
+                try { if (File.ReadAllBytes("/pico/bin/PicoCommand").SequenceEqual(File.ReadAllBytes(sStub))) return; }
                 catch (IOException) { }
                 Directory.CreateDirectory("/pico/bin");
-                Process.Start("ln", "-sf " + sRoot + "stubs/pico/PicoCommand /pico/bin/PicoCommand").WaitForExit();
+                Process.Start("ln", "-sf " + sStub + " /pico/bin/PicoCommand").WaitForExit();
             }
         }
 
